@@ -1,0 +1,66 @@
+using System.Collections;
+
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+
+/// <summary>
+/// Shows a randomly chosen in-house banner. Banners whose link was already clicked are never
+/// loaded.
+/// </summary>
+public class BannerLink : MonoBehaviour
+{
+	public RawImage mBannerPic = null;
+
+    private string linkStr = string.Empty;
+    private string _urlStr = string.Empty;
+
+    IEnumerator GetPic (string urlStr)
+    {
+        _urlStr = urlStr;
+        WWW url = new WWW("https://www.banners.example/word_bites/banners/" + urlStr + ".jpg");
+
+        // LoadImageIntoTexture resizes this texture to the downloaded image.
+        Texture2D picTexture = new Texture2D(800, 165, TextureFormat.ARGB32, false);
+
+        yield return url;
+
+        url.LoadImageIntoTexture(picTexture);
+
+        mBannerPic.texture = picTexture;
+        mBannerPic.color = Color.white;
+		mBannerPic.raycastTarget = true;
+    }
+
+    public void OnBannerClicked()
+    {
+        // Recorded so ShowFriendBanner skips this link afterwards.
+        DBM.res.AddClickedBanner(linkStr);
+    }
+
+    string GetLinkURL (CD_BannerData.Data bannerData)
+    {
+        return bannerData.AndroidURL;
+    }
+
+    public void ShowFriendBanner()
+    {
+		// Kept transparent and unclickable until GetPic finishes loading the picture.
+		mBannerPic.raycastTarget = false;
+        mBannerPic.color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
+        int index = DRANORIX.Utils.RndRange(0, CDM.inst.mBanners.GetCount());
+
+        CD_BannerData.Data bannerData = CDM.inst.mBanners.GetData(index);
+
+        linkStr = GetLinkURL(bannerData);
+
+        if (!DBM.res.IsBannerClicked(linkStr))
+            StartCoroutine(GetPic(bannerData.picURL));
+    }
+
+    public void HideFriendBanner()
+    {
+		mBannerPic.raycastTarget = false;
+        mBannerPic.color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Component with no members.
+/// </summary>
+public class DigitalMessage : MonoBehaviour {
+}
