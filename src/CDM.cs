@@ -142,6 +142,7 @@ public class CD_BannerData
 	public void Load(string jsonData)
 	{		
 		items.Clear();
+		if (string.IsNullOrEmpty(jsonData)) return;
 		
 		Hashtable table = JSON.JsonDecode(jsonData) as Hashtable;			
 		
@@ -222,6 +223,7 @@ public class CD_ConfigData
 	public void Load(string jsonData)
 	{		
 		items.Clear();
+		if (string.IsNullOrEmpty(jsonData)) return;
 		
 		Hashtable table = JSON.JsonDecode(jsonData) as Hashtable;			
 		

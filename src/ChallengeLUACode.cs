@@ -67,7 +67,7 @@ public class ChallengeLUACode : LUALogicBase
         // a blast before the first word is ignored.
         if (ID == "LineBlast")
         {
-            TUTORIAL_TYPES help = CDM.inst.mLevels.GetCurrent().help;
+            TUTORIAL_TYPES help = (TUTORIAL_TYPES)(int)CDM.inst.mLevels.GetCurrent().help;
             if (help == TUTORIAL_TYPES.PARAH_LLNCHER)
             {
                 if (tutorialLevel == 2)
@@ -84,7 +84,7 @@ public class ChallengeLUACode : LUALogicBase
 
         if (ID == "WordSubmitted")
         {
-            TUTORIAL_TYPES help = CDM.inst.mLevels.GetCurrent().help;
+            TUTORIAL_TYPES help = (TUTORIAL_TYPES)(int)CDM.inst.mLevels.GetCurrent().help;
             switch(help)
             {
                 case TUTORIAL_TYPES.WORD_ATTACK:

@@ -2303,11 +2303,11 @@ public class CoreLoopBase : MonoBehaviour {
     }
 
     IEnumerator ExplodeTilesOff() {
-        foreach (Tile t in inst._tileList) {
-            frontTileList.Add(new ObGob(t.gameObject, Vector3.zero));
-            t.UnlockX();
-            t.GetComponent<BoxCollider2D>().enabled = false;
-            t.GetComponent<Rigidbody2D>().simulated = false;
+        foreach (Tile tl in inst._tileList) {
+            frontTileList.Add(new ObGob(tl.gameObject, Vector3.zero));
+            tl.UnlockX();
+            tl.GetComponent<BoxCollider2D>().enabled = false;
+            tl.GetComponent<Rigidbody2D>().simulated = false;
         }
         foreach (ObGob og in frontTileList) {
             og.vOfs = new Vector3(DRANORIX.Utils.RndRange(-20, 20), DRANORIX.Utils.RndRange(50, 100), 0) * 5f;

@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 /// <summary>
 /// Static logging helpers. Every method is [Conditional], so calls to it, and the evaluation of
 /// their arguments, are dropped unless one of the listed symbols is defined.

@@ -507,7 +507,7 @@ public class DB_Resources
         return info.bannersClicked.IndexOf(id + ",", System.StringComparison.InvariantCulture) > -1;
     }
 
-    public bool LevelHasTutorial(int? levelCheck)
+    public bool LevelHasTutorial(int? levelCheck = null)
     {
         // The chosen level only decides which tutorial is looked up. Whether the level has help at
         // all is always checked against CurrentLevel, even when levelCheck is given.
@@ -606,7 +606,7 @@ public class DB_Resources
         return currentLevel >= levelCount;
     }
 
-    public int CumulateScores(int? excludeLevel)
+    public int CumulateScores(int? excludeLevel = null)
     {
         int ret = 0;
         // This loop assumes the keys run from "0" to Count-1. Any key beyond Count is never

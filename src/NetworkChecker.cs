@@ -6,12 +6,14 @@ public class NetworkChecker : MonoBehaviour
 	public static bool bOnline;
 	
 	public static bool bWaiting = true;
+
+	public string checkURL = "https://www.gamestudio.example/netcheck.php?val=";
 	
 	IEnumerator Start()
 	{
 		int rndNr = DRANORIX.Utils.RndRange(0, 10000);
 		
-		var UWR = UnityEngine.Experimental.Networking.UnityWebRequest.Get("https://www.gamestudio.example/netcheck.php?val="+rndNr.ToString());
+		var UWR = UnityEngine.Experimental.Networking.UnityWebRequest.Get(checkURL+rndNr.ToString());
 		UWR.SetRequestHeader("Access-Control-Allow-Origin", "*");
 		UWR.Send();
 		

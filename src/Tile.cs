@@ -200,7 +200,7 @@ public class Tile : MonoBehaviour
 
     public void SetAlpha( float alpha ) { Letter.alpha = alpha; LetterScore.alpha = alpha; }
 
-    public void OverrideInfo( string letterCode, NeedManager.NeedTypes? newColor ) {
+    public void OverrideInfo( string letterCode, NeedManager.NeedTypes? newColor = null ) {
         LetterStr = letterCode;
         Letter.text = letterCode;
         LetterValue = LetterGenerator.inst.LookupValue( letterCode );

@@ -1,0 +1,116 @@
+// The start program: plays Unity's part. It builds each scene in code, runs the frames, takes typed
+// commands as the touch screen and prints the screen as text.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+public static class Program
+{
+	static string shownScene;
+
+	public static int Main(string[] args)
+	{
+		bool offline = args.Contains("--offline");
+		int dataAt = Array.IndexOf(args, "--data");
+		string data = dataAt >= 0 && dataAt + 1 < args.Length ? args[dataAt + 1]
+			: Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".wordgame");
+		Directory.CreateDirectory(data);
+		Engine.DataFolder = data;
+		PlayFab.PlayFabSettings.TitleDataFile = Path.Combine(AppContext.BaseDirectory, "data", "titledata.json");
+		PlayFab.PlayFabSettings.CatalogFile = Path.Combine(AppContext.BaseDirectory, "data", "catalog.json");
+		// Offline, nothing answers on this machine's port 1, so the net check fails at once.
+		Scenes.NetCheckURL = (offline ? "http://127.0.0.1:1/" : NetCheck.NetCheckServer.Start()) + "netcheck.php?val=";
+		Scenes.Register();
+		Engine.Boot("Boot");
+		Frame();
+
+		string line;
+		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+		{
+			string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#"))
+				continue;
+			if (!Run(words))
+				break;
+		}
+		Engine.Quit();
+		return 0;
+	}
+
+	static bool Run(string[] w)
+	{
+		switch (w[0])
+		{
+			case "wait":
+				int frames = (int)Math.Round(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture) * 60);
+				for (int i = 0; i < frames && !Engine.QuitRequested; i++)
+					Frame();
+				break;
+			case "show":
+				Show();
+				break;
+			case "click":
+				var button = Active<UnityEngine.UI.Button>(w[1]);
+				if (button == null)
+					Console.WriteLine("no button " + w[1]);
+				else
+				{
+					button.onClick.Invoke();
+					Frame();
+				}
+				break;
+			case "key":
+				KeyCode key = w[1].ToLower() == "escape" ? KeyCode.Escape : (KeyCode)Enum.Parse(typeof(KeyCode), w[1], true);
+				Engine.SetKey(key, true);
+				Frame();
+				Engine.SetKey(key, false);
+				break;
+			case "type":
+				var field = Active<UnityEngine.UI.InputField>(w[1]);
+				if (field == null)
+					Console.WriteLine("no input field " + w[1]);
+				else
+				{
+					field.text = w.Length > 2 ? w[2] : string.Empty;
+					Frame();
+				}
+				break;
+			case "quit":
+				return false;
+			default:
+				Console.WriteLine("unknown command: " + w[0]);
+				break;
+		}
+		return true;
+	}
+
+	/// <summary>Runs one frame and prints the screen when a new scene has come up.</summary>
+	static void Frame()
+	{
+		Engine.RunFrame();
+		if (Engine.ActiveScene != shownScene)
+			Show();
+	}
+
+	static T Active<T>(string name) where T : Component
+	{
+		return Engine.Objects.Where(go => go.name == name && go.activeInHierarchy)
+			.Select(go => go.GetComponent<T>()).FirstOrDefault(c => c != null);
+	}
+
+	static void Show()
+	{
+		shownScene = Engine.ActiveScene;
+		Console.WriteLine("== " + shownScene + " ==");
+		foreach (GameObject go in Engine.Objects.Where(o => o.activeInHierarchy).ToList())
+		{
+			string text = go.GetComponent<TMPro.TMP_Text>()?.text ?? go.GetComponent<UnityEngine.UI.Text>()?.text
+				?? go.GetComponent<UnityEngine.UI.InputField>()?.text;
+			if (!string.IsNullOrEmpty(text))
+				Console.WriteLine(go.name + ": " + text.Replace("\n", " / "));
+			if (go.GetComponent<UnityEngine.UI.Button>() != null)
+				Console.WriteLine("[" + go.name + "]");
+		}
+	}
+}
