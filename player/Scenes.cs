@@ -18,9 +18,9 @@ public static class Scenes
 	{
 		Engine.RegisterScene("Boot", Boot);
 		Engine.RegisterScene("PostLoad", PostLoad);
-		Engine.RegisterScene("TitleScene_mobile", () => { });
-		Engine.RegisterScene("LevelMode", () => { });
-		Engine.RegisterScene("ChallengeMode", () => { });
+		Engine.RegisterScene("TitleScene_mobile", TitleScene.Build);
+		Engine.RegisterScene("LevelMode", LevelScene.Build);
+		Engine.RegisterScene("ChallengeMode", ChallengeScene.Build);
 	}
 
 	static void Boot()

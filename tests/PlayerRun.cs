@@ -1,9 +1,40 @@
 using System.Diagnostics;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using CodeStage.AntiCheat.ObscuredTypes;
 
 /// <summary>Runs the start program as a user would: typed commands in, the printed screen out.</summary>
 public static class PlayerRun
 {
 	public static string NewDataFolder() => Directory.CreateTempSubdirectory("wordgame").FullName;
+
+	/// <summary>
+	/// A data folder whose player has played before: the server holds their saved data (obscured
+	/// values with a zero key read as they are), their levels' top scores and stars, and their gems.
+	/// </summary>
+	public static string ReturningPlayer(int gamesPlayed, int gems = 0, params (int top, int stars)[] levels)
+	{
+		string data = NewDataFolder();
+		File.WriteAllText(Path.Combine(data, "prefs.json"), "{\"ints\":{\"FirstRun\":1},\"strings\":{\"PFCustomID\":\"returning\"}}");
+		string resource = "{\"GamesPlayed\":{\"currentCryptoKey\":0,\"hiddenValue\":" + gamesPlayed + "}}";
+		string levelData = "{" + string.Join(",", levels.Select((l, i) => $"\"{i}\":{{\"top_score\":{l.top},\"stars\":{l.stars}}}")) + "}";
+		var player = new
+		{
+			PlayFabId = "RETURNING0000001", CustomId = "returning",
+			UserData = new Dictionary<string, string> { ["X__RESOURCE"] = resource, ["X__LEVELDATA"] = levelData },
+			VirtualCurrency = new Dictionary<string, int> { ["GM"] = gems }
+		};
+		File.WriteAllText(Path.Combine(data, "playfab.json"), System.Text.Json.JsonSerializer.Serialize(new { Players = new[] { player } }));
+		return data;
+	}
+
+	/// <summary>An obscured int of the player's saved resources, as the server holds it after a run.</summary>
+	public static int SavedResource(string data, string field)
+	{
+		var state = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "playfab.json")));
+		var resource = JsonNode.Parse(state["Players"][0]["UserData"]["X__RESOURCE"].GetValue<string>());
+		return JsonSerializer.Deserialize<ObscuredInt>(resource[field].ToJsonString(), new JsonSerializerOptions { IncludeFields = true });
+	}
 
 	public static string Run(string commands, string data = null, bool offline = false)
 	{
