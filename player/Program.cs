@@ -51,7 +51,8 @@ public static class Program
 				Show();
 				break;
 			case "click":
-				var button = Active<UnityEngine.UI.Button>(w[1]);
+				// "click NAME N" presses the N-th of several active buttons of that name, in screen order.
+				var button = Active<UnityEngine.UI.Button>(w[1], w.Length > 2 ? int.Parse(w[2]) : 1);
 				if (button == null)
 					Console.WriteLine("no button " + w[1]);
 				else
@@ -76,6 +77,10 @@ public static class Program
 					Frame();
 				}
 				break;
+			case "drag":
+			case "tap":
+				Touch(string.Join(" ", w.Skip(1)).Split(' ', StringSplitOptions.RemoveEmptyEntries), w[0] == "tap");
+				break;
 			case "quit":
 				return false;
 			default:
@@ -93,10 +98,10 @@ public static class Program
 			Show();
 	}
 
-	static T Active<T>(string name) where T : Component
+	static T Active<T>(string name, int nth = 1) where T : Component
 	{
 		return Engine.Objects.Where(go => go.name == name && go.activeInHierarchy)
-			.Select(go => go.GetComponent<T>()).FirstOrDefault(c => c != null);
+			.Select(go => go.GetComponent<T>()).Where(c => c != null).Skip(nth - 1).FirstOrDefault();
 	}
 
 	static void Show()
@@ -107,10 +112,52 @@ public static class Program
 		{
 			string text = go.GetComponent<TMPro.TMP_Text>()?.text ?? go.GetComponent<UnityEngine.UI.Text>()?.text
 				?? go.GetComponent<UnityEngine.UI.InputField>()?.text;
-			if (!string.IsNullOrEmpty(text))
+			if (!string.IsNullOrEmpty(text) && go.transform.parent?.GetComponent<Tile>() == null)   // a tile's letters show on the board
 				Console.WriteLine(go.name + ": " + text.Replace("\n", " / "));
 			if (go.GetComponent<UnityEngine.UI.Button>() != null)
 				Console.WriteLine("[" + go.name + "]");
 		}
+		var board = BoardSource();
+		if (board.tops != null && board.tiles != null && board.tiles.Any())
+		{
+			Console.WriteLine("Board:");
+			foreach (string row in Board.Text(board.tops, board.tiles))
+				Console.WriteLine(row);
+		}
+	}
+
+	/// <summary>
+	/// The board of the round in play, which show prints and drag/tap touch: its columns' top cells and
+	/// its tiles (the challenge scene points it at VIPChallenge).
+	/// </summary>
+	public static Func<(GameObject[] tops, System.Collections.Generic.IEnumerable<Tile> tiles)> BoardSource =
+		() => CoreLoopBase.inst != null ? (CoreLoopBase.inst.mTopSpots, CoreLoopBase.inst._tileList) : (null, null);
+
+	/// <summary>
+	/// Touches the first board cell ("C,R": column from the left, row from the bottom), moves through
+	/// the others a quarter of a cell a frame, then lifts the finger; a tap touches and lifts.
+	/// </summary>
+	static void Touch(string[] cells, bool tap)
+	{
+		GameObject[] tops = BoardSource().tops;
+		if (tops == null || cells.Length == 0)
+		{
+			Console.WriteLine("no board");
+			return;
+		}
+		var points = cells.Select(c => c.Split(',')).Select(c => (Vector2)Camera.main.WorldToScreenPoint(
+			Board.Cell(tops, int.Parse(c[0]), int.Parse(c[1])))).ToList();
+		Engine.SetTouch(points[0], TouchPhase.Began);
+		Frame();
+		for (int i = 1; i < points.Count && !tap; i++)
+			for (int step = 1; step <= 4; step++)
+			{
+				Engine.SetTouch(points[i - 1] + (points[i] - points[i - 1]) * (step / 4f), TouchPhase.Moved);
+				Frame();
+			}
+		Engine.SetTouch(points[points.Count - 1], TouchPhase.Ended);
+		Frame();
+		Engine.ClearTouch();
+		Frame();
 	}
 }

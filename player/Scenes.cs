@@ -50,5 +50,6 @@ public static class Scenes
 		Build.Add<AdManager>("AdManager");
 		Build.Add<GateKeeper>("GateKeeper");
 		Build.Add<TimeKeeper>("TimeKeeper");
+		Build.Add<UnityStoreModule>("UnityStoreModule");
 	}
 }

@@ -2136,7 +2136,7 @@ public class CoreLoopBase : MonoBehaviour {
         bool bWaiting = true;
         // The final score adds 100 for each untriggered bomb, 50 for each tesla and 100 for each
         // word left.
-        int finalScore = _score + CompileExtraScores() + ((int)_wordsLeft * 100);
+        int finalScore = _finalScore + CompileExtraScores() + ((int)_wordsLeft * 100);
         int stars = StarBonusController.inst.GetStars(finalScore);
         PlayfabManager.inst.LogEventParams("missionCompleted", 
             "missionID", ("M" + DBM.res.currentLevel.ToString().PadLeft(4, '0')),

@@ -29,6 +29,7 @@ public class PlayfabManager : MonoBehaviour
 	public static Texture mProfilePic = null;
 
 	private const string GEMS = "GM";
+	private const string HIGH_SCORE = "HighScore";
 	private const string CUSTOM_ID_KEY = "PFCustomID";
 	private const string ONESIGNAL_APP_ID = "wordgame";
 
@@ -182,9 +183,19 @@ public class PlayfabManager : MonoBehaviour
 		PlayFabClientAPI.WritePlayerEvent(request, null, null);
 	}
 
+	/// <summary>
+	/// Spends gems on the server; the caller has already taken them off the local count. If the
+	/// server refuses (it holds fewer), the local count is read back from it.
+	/// </summary>
 	public void UseGems(int count)
 	{
-		throw new NotImplementedException();
+		if (mRunningOffline)
+		{
+			return;
+		}
+		PlayFabClientAPI.SubtractUserVirtualCurrency(new SubtractUserVirtualCurrencyRequest() { VirtualCurrency = GEMS, Amount = count }, null, error => {
+			ReadGems();
+		});
 	}
 
 	public Promise FacebookConnect(bool flag)
@@ -192,9 +203,27 @@ public class PlayfabManager : MonoBehaviour
 		throw new NotImplementedException();
 	}
 
+	/// <summary>
+	/// Reads the player's and their Facebook friends' high scores into mRankings, keyed by rank from
+	/// 0 (a FriendData each). Rejected offline or when the server refuses.
+	/// </summary>
 	public Promise GetMyFriendRankings()
 	{
-		throw new NotImplementedException();
+		Deferred def = new Deferred();
+		if (mRunningOffline)
+		{
+			def.Reject();
+			return def.Promise;
+		}
+		PlayFabClientAPI.GetFriendLeaderboard(new GetFriendLeaderboardRequest() { StatisticName = HIGH_SCORE, MaxResultsCount = 100, IncludeFacebookFriends = true }, result => {
+			mRankings.Clear();
+			foreach (PlayerLeaderboardEntry entry in result.Leaderboard)
+			{
+				mRankings[entry.Position] = new FriendData() { name = entry.DisplayName ?? string.Empty, lastScore = entry.StatValue };
+			}
+			def.Resolve();
+		}, error => def.Reject());
+		return def.Promise;
 	}
 
 	public void GetMyFriends(Action onDone)
@@ -202,14 +231,32 @@ public class PlayfabManager : MonoBehaviour
 		throw new NotImplementedException();
 	}
 
+	/// <summary>
+	/// Posts the player's high score (the sum of their levels' best scores) to the server; offline
+	/// there is nothing to post, and it resolves at once.
+	/// </summary>
 	public Promise UpdateHighScore(int score)
 	{
-		throw new NotImplementedException();
+		Deferred def = new Deferred();
+		if (mRunningOffline)
+		{
+			def.Resolve();
+			return def.Promise;
+		}
+		PlayFabClientAPI.UpdateUserStatistics(new UpdateUserStatisticsRequest() { UserStatistics = new Dictionary<string, int>() { { HIGH_SCORE, score } } },
+			result => def.Resolve(), error => def.Reject());
+		return def.Promise;
 	}
 
+	/// <summary>
+	/// Sets the player's display name on the server; rejected when the server refuses the name.
+	/// </summary>
 	public Promise UpdateDisplayName(string name)
 	{
-		throw new NotImplementedException();
+		Deferred def = new Deferred();
+		PlayFabClientAPI.UpdateUserTitleDisplayName(new UpdateUserTitleDisplayNameRequest() { DisplayName = name },
+			result => def.Resolve(), error => def.Reject());
+		return def.Promise;
 	}
 
 	public Promise SendFriendInvites(List<string> ids)
@@ -217,8 +264,24 @@ public class PlayfabManager : MonoBehaviour
 		throw new NotImplementedException();
 	}
 
+	/// <summary>
+	/// Posts a challenge score to the "VIP" statistic, which keeps the player's best: a lower score
+	/// leaves it as it is. Resolves once the statistic is settled, so a rank read after it counts
+	/// this run.
+	/// </summary>
 	public Promise UpdateVIPScore(int score)
 	{
-		throw new NotImplementedException();
+		Deferred def = new Deferred();
+		PlayFabClientAPI.GetUserStatistics(new GetUserStatisticsRequest(), result => {
+			int best;
+			if (result.UserStatistics.TryGetValue("VIP", out best) && best >= score)
+			{
+				def.Resolve();
+				return;
+			}
+			PlayFabClientAPI.UpdateUserStatistics(new UpdateUserStatisticsRequest() { UserStatistics = new Dictionary<string, int>() { { "VIP", score } } },
+				done => def.Resolve(), error => def.Reject());
+		}, error => def.Reject());
+		return def.Promise;
 	}
 }

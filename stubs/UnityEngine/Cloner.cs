@@ -14,7 +14,7 @@ namespace UnityEngine
         static readonly object Skip = new object();
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        internal static Object Instantiate(Object original, Transform parent, bool worldStays)
+        internal static Object Instantiate(Object original)
         {
             if (Object.Dead(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             var srcGo = original as GameObject ?? (original as Component)?.gameObject;
@@ -26,7 +26,6 @@ namespace UnityEngine
             {
                 copy = CopyTree(srcGo, map);
                 copy.name = srcGo.name + "(Clone)";
-                if (parent != null) copy.transform.SetParent(parent, worldStays);
                 foreach (var pair in map.ToArray())
                     if (pair.Key is Component c && !(c is Transform)) CopyFields(c, pair.Value, map, 0);
             }

@@ -122,7 +122,7 @@ namespace UnityEngine
             if (t == typeof(string)) return node.GetValueKind() == JsonValueKind.String ? node.GetValue<string>() : node.ToJsonString();
             if (t == typeof(bool)) return node.GetValueKind() == JsonValueKind.True || (node.GetValueKind() == JsonValueKind.Number && node.GetValue<double>() != 0);
             if (t.IsEnum) return Enum.ToObject(t, (long)node.GetValue<double>());
-            if (t.IsPrimitive) return Convert.ChangeType(node.GetValue<double>(), t, CultureInfo.InvariantCulture);
+            if (t.IsPrimitive) return Convert.ChangeType(node.AsValue().TryGetValue<long>(out var l) ? l : node.GetValue<double>(), t, CultureInfo.InvariantCulture);
             if (typeof(Object).IsAssignableFrom(t)) return current;
             var et = ElementType(t);
             if (et != null)

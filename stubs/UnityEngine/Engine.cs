@@ -99,7 +99,7 @@ namespace UnityEngine
         internal static void LoadScene(string name, bool additive)
         {
             if (!scenes.ContainsKey(name)) throw new ArgumentException($"Scene '{name}' couldn't be loaded because it has not been registered");
-            if (!additive) pendingLoads.RemoveAll(p => true);
+            if (!additive) pendingLoads.RemoveAll(p => !p.additive);   // an additive load asked for first still comes in (its kept objects survive)
             pendingLoads.Add((name, additive));
         }
 
@@ -124,7 +124,7 @@ namespace UnityEngine
             {
                 if (asm.IsDynamic) continue;
                 var n = asm.GetName().Name;
-                if (n.StartsWith("System") || n.StartsWith("Microsoft") || n == "netstandard" || n == "mscorlib") continue;
+                if (n.StartsWith("System") || n.StartsWith("Microsoft") || n.StartsWith("xunit") || n == "netstandard" || n == "mscorlib") continue;
                 Type[] types;
                 try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
                 foreach (var t in types)

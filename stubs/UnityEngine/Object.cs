@@ -31,9 +31,8 @@ namespace UnityEngine
             if (!Dead(go)) go.transform.root.gameObject.keep = true;
         }
 
-        public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, true);
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null, true);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, false);
+        public static Object Instantiate(Object original) => Cloner.Instantiate(original);
+        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original);
 
         // Objects on active GameObjects (all if includeInactive), as an array of the asked element type.
         internal static Object[] Live(Type type, bool includeInactive)
