@@ -262,6 +262,8 @@ public static class LevelScene
 		friends.gameObject.AddComponent<CanvasGroup>();
 		friends.mGroups = new[] { B.Obj("FriendList", friends.transform, false), B.Obj("ConnectPrompt", friends.transform, false) };
 		B.Label("ConnectText", friends.mGroups[1].transform, "CONNECT TO FACEBOOK TO SEE YOUR FRIENDS");
+		B.Button("FBConnectBtn", friends.mGroups[1].transform, eol.OnFBConnect);
+		eol.mPleaseWait = Hidden(B.Label("PleaseWait", box, "PLEASE WAIT...").gameObject);
 		eol.mFriendDlg = friends.gameObject;
 		eol.mFriendItem = Hidden(B.Add<LabelBinder>("FriendItem", friends.mGroups[0].transform).gameObject);
 		eol.mInviteItem = Hidden(B.Add<LabelBinder>("InviteItem", friends.mGroups[0].transform).gameObject);
@@ -269,6 +271,9 @@ public static class LevelScene
 			B.Label(label, eol.mFriendItem.transform);
 		foreach (string label in new[] { "InviteRank", "InviteName" })
 			B.Label(label, eol.mInviteItem.transform);
+		// The invite button sits two levels below its row, where OnInviteFriendBtnPressed looks for it.
+		B.Button("InviteBtn", B.Obj("InviteBtnRoot", eol.mInviteItem.transform).transform, eol.OnInviteFriendBtnPressed);
+		eol.mInviteFriendDlg = TitleScene.InviteFriends(eol.transform, eol.OnCloseInviteSent);
 		B.Fill(eol).gameObject.SetActive(false);
 		return eol.gameObject;
 	}

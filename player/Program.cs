@@ -57,6 +57,8 @@ public static class Program
 					Console.WriteLine("no button " + w[1]);
 				else
 				{
+					// A press selects the button, as Unity's event system does.
+					UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject = button.gameObject;
 					button.onClick.Invoke();
 					Frame();
 				}

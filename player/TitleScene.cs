@@ -43,17 +43,27 @@ public static class TitleScene
 		title.mFBConnectRoot = Make.Obj("FBConnectRoot", root);
 		var fbPanel = Make.Obj("FBConnectPanel", title.mFBConnectRoot.transform);
 		fbPanel.transform.localPosition = new Vector3(0f, -120f, 0f);
-		Make.Button("FBConnectBtn", fbPanel.transform, title.OnTitleFBConnect);
+		var slide = fbPanel.AddComponent<SlidingPanel>();
+		slide.hiddenY = -120f;
+		slide.content = Make.Button("FBConnectBtn", fbPanel.transform, title.OnTitleFBConnect).gameObject;
+		title.mConnectingScreen = Make.Label("ConnectingScreen", root, "CONNECTING TO FACEBOOK...").gameObject;
+		title.mConnectingScreen.SetActive(false);
 
-		// The friends' rank tray; its cards are templates it copies.
+		// The friends' rank tray, five cards wide, with its arrows; its cards are templates it copies.
 		var tray = Make.Add<FBRankTray>("FBRankTray", root);
-		tray.mRankItem = Make.Obj("RankItem", tray.transform, false);
-		tray.mRankItem.AddComponent<RectTransform>();
+		tray.mRankItem = RankCard(tray.transform);
 		tray.mInviteItem = Make.Obj("InviteItem", tray.transform, false);
+		Make.Label("InviteText", tray.mInviteItem.transform, "INVITE");
+		Make.Button("InviteCardBtn", tray.mInviteItem.transform, title.InviteFriends);
+		Make.Button("TrayLeftBtn", tray.transform, tray.OnLeftBtnPressed);
+		Make.Button("TrayRightBtn", tray.transform, tray.OnRightBtnPressed);
+		Make.Label("TrayView", tray.transform).gameObject.AddComponent<TrayView>().tray = tray;
+		title.mFriendInviteDlg = InviteFriends(root, title.OnCloseInviteSent);
 
 		// Dialogs.
 		title.mNoInternetDlg = Dialog("NoInternetDlg", root, "NoInternetText", "NO INTERNET CONNECTION");
 		title.mVIPLockedDlg = Dialog("VIPLockedDlg", root, "VIPLockedText", "THE VIP CHALLENGE OPENS AT LEVEL 10");
+		title.mVIPYouWonDlg = Dialog("VIPYouWonDlg", root, "VIPYouWonText", "YOU WON THE VIP CHALLENGE!");
 		var levelSelect = LevelSelect(root);
 		var refill = RefillEnergy(root);
 		levelSelect.mGetEnergyDlg = title.mRefillEnergyDlg = refill.gameObject;
@@ -77,6 +87,45 @@ public static class TitleScene
 		Make.Label(textName, box.transform, text);
 		Make.Button(name.Replace("Dlg", "OkBtn"), box.transform, () => dlg.SetActive(false));
 		return dlg;
+	}
+
+	/// <summary>A friend's card in the rank tray: rank, name (Text, as FBRankItem reads it), score and picture.</summary>
+	static GameObject RankCard(Transform parent)
+	{
+		var card = Make.Add<FBRankItem>("RankItem", parent);
+		card.gameObject.AddComponent<RectTransform>();
+		card.mPosition = Make.Label("FriendRank", card.transform);
+		card.mName = Make.Add<Text>("FriendName", card.transform);
+		card.mScore = Make.Label("FriendScore", card.transform);
+		card.mProfilePic = Make.Add<RawImage>("ProfilePic", card.transform);
+		card.gameObject.SetActive(false);
+		return card.gameObject;
+	}
+
+	/// <summary>
+	/// The invite picker (shared with the end-of-level dialog): a row per invitable friend, copied
+	/// from a hidden template and ticked by a press, the "sent" notice and the "no friends" notice.
+	/// </summary>
+	public static GameObject InviteFriends(Transform parent, UnityEngine.Events.UnityAction onCloseSent)
+	{
+		var dlg = Make.Add<InviteFriendsDlg>("InviteFriendsDlg", parent);
+		dlg.gameObject.SetActive(false);
+		Make.Label("InviteFriendsTitle", dlg.transform, "INVITE YOUR FRIENDS");
+		dlg.mScrollArea = Make.Add<RectTransform>("ScrollArea", dlg.transform);
+		var item = Make.Add<InviteFriendsItem>("InviteRow", dlg.mScrollArea.transform);
+		item.gameObject.AddComponent<Button>().onClick.AddListener(item.OnBtnToggle);
+		item.mName = Make.Label("InviteName", item.transform);
+		item.mTickOn = Make.Label("TickOn", item.transform, "[x]").gameObject;
+		item.mTickOff = Make.Label("TickOff", item.transform, "[ ]").gameObject;
+		item.gameObject.SetActive(false);
+		dlg.mInviteItem = item.gameObject;
+		Make.Button("SendInvitesBtn", dlg.transform, dlg.OnInviteBtnPressed);
+		Make.Button("InviteCancelBtn", dlg.transform, dlg.CancelDlgPressed);
+		dlg.mInviteSentMsg = Make.Obj("InviteSentDlg", dlg.transform, false);
+		Make.Label("InviteSentText", dlg.mInviteSentMsg.transform, "YOUR INVITES ARE ON THEIR WAY!");
+		Make.Button("InviteSentOkBtn", dlg.mInviteSentMsg.transform, onCloseSent);
+		dlg.mNoFriendsDlg = Dialog("NoFriendsDlg", dlg.transform, "NoFriendsText", "NO FRIENDS TO INVITE YET");
+		return dlg.gameObject;
 	}
 
 	static GameObject Shop(Transform parent)
@@ -109,6 +158,9 @@ public static class TitleScene
 		Make.Label("Gems", credits.transform).gameObject.AddComponent<MonitorCredits>();
 		fill.mWaitScreen = Make.Label("WaitScreen", fill.transform, "PLEASE WAIT...").gameObject;
 		fill.mWaitScreen.SetActive(false);
+		fill.mNeedFBConnectForShop = Make.Obj("NeedFBConnectForShop", fill.transform);
+		Make.Label("NeedFBConnectText", fill.mNeedFBConnectForShop.transform, "CONNECT TO FACEBOOK FOR THE SHOP");
+		Make.Button("ShopFBConnectBtn", fill.mNeedFBConnectForShop.transform, fill.ShopFBConnect);
 		return fill;
 	}
 
@@ -190,4 +242,42 @@ public static class TitleScene
 		Make.Button("PNNoBtn", box.transform, push.OnNoBtn);
 		return push.gameObject;
 	}
+}
+
+/// <summary>
+/// Says which of the rank tray's cards are in its five-card window, as the screen would show them:
+/// the cards sit one card width apart from the template's x, and the arrows slide them.
+/// </summary>
+public class TrayView : MonoBehaviour
+{
+	public FBRankTray tray;
+
+	void LateUpdate()
+	{
+		var cards = new System.Collections.Generic.List<Transform>();
+		for (int i = 0; i < tray.transform.childCount; i++)
+		{
+			Transform child = tray.transform.GetChild(i);
+			if (child.gameObject.activeSelf && (child.name == "RankItem" || child.name == "InviteItem"))
+				cards.Add(child);
+		}
+		var text = GetComponent<TMPro.TMP_Text>();
+		if (cards.Count == 0)
+		{
+			text.text = string.Empty;
+			return;
+		}
+		float w = tray.mRankItem.GetComponent<RectTransform>().rect.width + 5f;
+		int first = (int)System.Math.Round((tray.mRankItem.transform.localPosition.x - cards[0].localPosition.x) / w);
+		text.text = string.Format("cards {0}-{1} of {2}", first + 1, Mathf.Min(first + 5, cards.Count), cards.Count);
+	}
+}
+
+/// <summary>Shows its content only while the panel has slid up from below the screen (y above hiddenY).</summary>
+public class SlidingPanel : MonoBehaviour
+{
+	public GameObject content;
+	public float hiddenY;
+
+	void LateUpdate() => content.SetActive(transform.localPosition.y > hiddenY);
 }

@@ -1618,15 +1618,14 @@ public class ChallengeGameCode : CoreLoopBase {
     {
         SoundManager.inst.PlaySfx("NormalClick");
 
-        // Restart needs at least 1 energy. Setting mPlayLevel makes the reloaded scene play the
-        // level instead of opening level select.
+        // Restart needs at least 1 energy, which the reloaded scene's Start spends. Setting
+        // mPlayLevel makes the reloaded scene play the level instead of opening level select.
         if (DBM.res.energy <= 0)
         {
             mGetEnergyDlg.SetActive(true);
         }
         else
         {
-            DBM.res.energy--;
             DBM.mPlayLevel = true;
             GateKeeper.inst.Clear();
             FaderController.inst.GoToBlack(()=>

@@ -39,6 +39,7 @@ public class PlayfabManager : MonoBehaviour
 	public List<CatalogItem> mShopItems = new List<CatalogItem>();
 
 	bool mLoggedIn = false;
+	bool mProfilePicAsked = false;
 	// Events logged before the login is done wait here and are sent once it is.
 	List<WriteClientPlayerEventRequest> mPendingEvents = new List<WriteClientPlayerEventRequest>();
 
@@ -58,7 +59,16 @@ public class PlayfabManager : MonoBehaviour
 	{
 		if (!FB.IsInitialized)
 		{
-			FB.Init(() => { FB.ActivateApp(); });
+			FB.Init(() => { FB.ActivateApp(); ReadMyFBID(); });
+		}
+	}
+
+	// A session kept from an earlier run is logged in again at init; its user is the player.
+	static void ReadMyFBID()
+	{
+		if (FB.IsLoggedIn)
+		{
+			mMyFBID = AccessToken.CurrentAccessToken.UserId;
 		}
 	}
 
@@ -198,9 +208,45 @@ public class PlayfabManager : MonoBehaviour
 		});
 	}
 
-	public Promise FacebookConnect(bool flag)
+	/// <summary>
+	/// Logs in to Facebook (initialising it first if need be), links the PlayFab account to it when
+	/// linkAccount is set, then reads the player's details, friends and rankings before resolving.
+	/// A cancelled or failed login, or a refused link, rejects and leaves the player logged out.
+	/// </summary>
+	public Promise FacebookConnect(bool linkAccount)
 	{
-		throw new NotImplementedException();
+		Deferred def = new Deferred();
+		if (mRunningOffline)
+		{
+			def.Reject();
+			return def.Promise;
+		}
+		Action login = () => FB.LogInWithReadPermissions(new List<string>() { "public_profile", "user_friends" }, result => {
+			if (result.Cancelled || !string.IsNullOrEmpty(result.Error) || result.AccessToken == null)
+			{
+				def.Reject();
+				return;
+			}
+			Action readFriends = () => GetMyFriends(() => GetMyFriendRankings().Done(() => def.Resolve()).Fail(() => def.Resolve()));
+			if (!linkAccount)
+			{
+				readFriends();
+				return;
+			}
+			PlayFabClientAPI.LinkFacebookAccount(new LinkFacebookAccountRequest() { AccessToken = result.AccessToken.TokenString }, linked => readFriends(), error => {
+				FB.LogOut();
+				def.Reject();
+			});
+		});
+		if (FB.IsInitialized)
+		{
+			login();
+		}
+		else
+		{
+			FB.Init(() => { FB.ActivateApp(); login(); });
+		}
+		return def.Promise;
 	}
 
 	/// <summary>
@@ -219,16 +265,59 @@ public class PlayfabManager : MonoBehaviour
 			mRankings.Clear();
 			foreach (PlayerLeaderboardEntry entry in result.Leaderboard)
 			{
-				mRankings[entry.Position] = new FriendData() { name = entry.DisplayName ?? string.Empty, lastScore = entry.StatValue };
+				// Only the player's own entry is known by Facebook id; FBRankItem shows it as "Me".
+				mRankings[entry.Position] = new FriendData() { name = entry.DisplayName ?? string.Empty, lastScore = entry.StatValue, FBID = entry.PlayFabId == mMyPFID ? mMyFBID : string.Empty };
 			}
 			def.Resolve();
 		}, error => def.Reject());
 		return def.Promise;
 	}
 
+	/// <summary>
+	/// Reads the player's Facebook id, name and picture, and the friends who can be invited into
+	/// invitableFriends, then calls onDone (at once when not logged in to Facebook).
+	/// </summary>
 	public void GetMyFriends(Action onDone)
 	{
-		throw new NotImplementedException();
+		if (mRunningOffline || !FB.IsLoggedIn)
+		{
+			onDone?.Invoke();
+			return;
+		}
+		FB.API("/me?fields=id,name", HttpMethod.GET, me => {
+			if (string.IsNullOrEmpty(me.Error))
+			{
+				mMyFBID = me.ResultDictionary["id"].ToString();
+				mProfileName = me.ResultDictionary["name"].ToString();
+				if (!mProfilePicAsked)
+				{
+					mProfilePicAsked = true;
+					StartCoroutine(ReadProfilePic());
+				}
+			}
+			FB.API("/me/invitable_friends?fields=id,name", HttpMethod.GET, friends => {
+				if (string.IsNullOrEmpty(friends.Error))
+				{
+					invitableFriends.Clear();
+					foreach (object item in (List<object>)friends.ResultDictionary["data"])
+					{
+						Dictionary<string, object> friend = (Dictionary<string, object>)item;
+						invitableFriends.Add(new FriendData() { FBID = friend["id"].ToString(), name = friend["name"].ToString() });
+					}
+				}
+				onDone?.Invoke();
+			});
+		});
+	}
+
+	IEnumerator ReadProfilePic()
+	{
+		WWW www = new WWW("https://graph.facebook.com/" + mMyFBID + "/picture?type=square");
+		yield return www;
+		if (string.IsNullOrEmpty(www.error))
+		{
+			mProfilePic = www.texture;
+		}
 	}
 
 	/// <summary>
@@ -259,9 +348,17 @@ public class PlayfabManager : MonoBehaviour
 		return def.Promise;
 	}
 
+	/// <summary>
+	/// Sends a Facebook app request to the friends' ids; resolves true when it went out, false when
+	/// it was cancelled or failed.
+	/// </summary>
 	public Promise SendFriendInvites(List<string> ids)
 	{
-		throw new NotImplementedException();
+		Deferred def = new Deferred();
+		FB.AppRequest("Come and play with me!", ids, null, null, null, string.Empty, "Invite friends", result => {
+			def.Resolve(!result.Cancelled && string.IsNullOrEmpty(result.Error));
+		});
+		return def.Promise;
 	}
 
 	/// <summary>

@@ -394,7 +394,7 @@ public class VIPChallenge : MonoBehaviour
 
 		if (Input.GetKey(KeyCode.Escape))
 		{
-            PauseDlg dlg = DRANORIX.Utils.FindClass<PauseDlg>();
+            PauseDlg dlg = DRANORIX.Utils.FindClass<PauseDlg>(true);
 			if (!dlg.isActiveAndEnabled)
 			{
 				dlg.gameObject.SetActive(true);

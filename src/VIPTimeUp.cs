@@ -83,9 +83,9 @@ public class VIPTimeUp : MonoBehaviour
                     if ( PlayfabManager.mMyPFID == item.PlayFabId ) {
                         _rankPosition = item.Position;
                         // Position counts from 0, so one is added for display. The suffix comes
-                        // from the last digit alone, e.g. 11 shows "11st" and 12 shows "12nd".
+                        // from the last digit, except that 11 to 13 take "th".
                         mRank.text = (item.Position+1).ToString();
-                        switch ( mRank.text.Substring( mRank.text.Length-1 ) ) {
+                        switch ( (item.Position+1) % 100 / 10 == 1 ? "th" : mRank.text.Substring( mRank.text.Length-1 ) ) {
                         case "1":
                             mRank.text += "st";
                             break;

@@ -1,0 +1,248 @@
+using System.Collections;
+using System.Reflection;
+using System.Text.Json.Nodes;
+
+/// <summary>Playing a level (the LevelMode scene) as a player would, then the rules it rests on.</summary>
+public class LevelTests
+{
+	/// <summary>
+	/// A new player's data folder whose server holds a first level with a fixed board (rows top
+	/// first; ~ is a jelly I), 100/500/1000 for the stars, a plain second level, and an interstitial
+	/// ad before every game.
+	/// </summary>
+	static string Level(int moves, string collect, params string[] rows)
+	{
+		var first = new JsonObject
+		{
+			["stringid"] = "L1", ["moves"] = moves, ["star1"] = 100, ["star2"] = 500, ["star3"] = 1000, ["mode"] = 0, ["timed"] = 0,
+			["chance"] = 0, ["collect"] = collect, ["level"] = "", ["help"] = 0,
+			// The level string is read backwards from the last cell: each row is written right to left.
+			["helplevel"] = string.Concat(rows.Select(r => new string(r.Reverse().ToArray())))
+		};
+		var second = first.DeepClone();
+		second["collect"] = "B4";
+		second["helplevel"] = "";
+		var ads = new JsonObject { ["ALL"] = new JsonObject { ["stringid"] = "ALL", ["waitcount"] = 0, ["modulo"] = 1, ["friendchance"] = 0, ["introbanners"] = 0 } };
+		string data = PlayerRun.NewDataFolder();
+		var titleData = new JsonObject { ["DROID_Levels"] = new JsonObject { ["0"] = first, ["1"] = second }.ToJsonString(), ["DROID_AdFreq"] = ads.ToJsonString() };
+		File.WriteAllText(Path.Combine(data, "playfab.json"), new JsonObject { ["TitleData"] = titleData }.ToJsonString());
+		return data;
+	}
+
+	/// <summary>CAT on the bottom row, S, a jelly I and T above it, XQZ above those.</summary>
+	static readonly string[] Words = { "ZZZZZZZ", "ZZZZZZZ", "ZZZZZZZ", "ZZZZZZZ", "XQZZZZZ", "S~TZZZZ", "CATZZZZ" };
+	/// <summary>Eight CATs, two a row, over four rows.</summary>
+	static readonly string[] Cats = { "ZZZZZZZ", "ZZZZZZZ", "ZZZZZZZ", "CATCATZ", "CATCATZ", "CATCATZ", "CATCATZ" };
+	const string Cat = "drag 0,0 1,0 2,0\n", Cat2 = "drag 3,0 4,0 5,0\n";
+
+	/// <summary>The screens printed, in order (each from its "== scene ==" line).</summary>
+	static string[] Screens(string output) => output.Split("== ").Skip(1).ToArray();
+
+	/// <summary>The last board printed: 7 rows of 7 cells, top row first.</summary>
+	static string[] Board(string output)
+	{
+		string[] lines = output.Substring(output.LastIndexOf("Board:")).Split('\n');
+		return lines.Skip(1).Take(7).Select(l => l.Substring(0, 7)).ToArray();
+	}
+
+	/// <summary>Asserts that the parts were printed in this order.</summary>
+	static void InOrder(string output, params string[] parts)
+	{
+		int at = 0;
+		foreach (string part in parts)
+		{
+			int found = output.IndexOf(part, at);
+			Assert.True(found >= 0, "not printed after the earlier parts: " + part + "\n" + output.Substring(at));
+			at = found + part.Length;
+		}
+	}
+
+	static JsonNode SavedLevels(string data) => JsonNode.Parse(JsonNode.Parse(File.ReadAllText(Path.Combine(data, "playfab.json")))
+		["Players"][0]["UserData"]["X__LEVELDATA"].GetValue<string>());
+
+	[Fact]
+	public void ANewPlayerStartsTheFirstLevelWithItsGoalsAndABoardOfLetters()
+	{
+		string data = PlayerRun.NewDataFolder();
+		string[] screens = Screens(PlayerRun.Run("wait 3\nshow\nwait 3\nshow\nquit\n", data));
+		InOrder(screens[^2], "CurrentLevel: LEVEL 1\nMoves: 10\nScore: 00000", "IntroLevel: Level 1", "BlueTiles: 4 BLUE");
+		Assert.DoesNotContain("IntroLevel", screens[^1]);
+		Assert.Contains("BlueLeft: 4", screens[^1]);
+		Assert.All(Board(screens[^1]), row => Assert.Matches("^[A-Z]{7}$", row));
+		Assert.Equal(4, PlayerRun.SavedResource(data, "Energy"));
+		Assert.Equal(1, PlayerRun.SavedResource(data, "GamesPlayed"));
+	}
+
+	[Fact]
+	public void AWordScoresItsLettersTimesItsLengthTakesAMoveAndTheColumnsRefill()
+	{
+		// XQZ is no word and CA too short; the last drag steps onto the T above and back, which takes that T off.
+		string output = PlayerRun.Run("wait 5\ndrag 0,2 1,2 2,2\ndrag 0,0 1,0\nshow\ndrag 0,0 1,0 2,0 2,1 2,0\nwait 3\nshow\nquit\n",
+			Level(10, "J1", Words));
+		string[] screens = Screens(output);
+		Assert.Contains("Moves: 10\nScore: 00000", screens[^2]);
+		Assert.Equal(Words, Board(screens[^2]).Select(r => r.Replace('I', '~')).ToArray());
+		Assert.Contains("Moves: 9\nScore: 00015", screens[^1]);   // (C 3 + A 1 + T 1) x 3
+		string[] board = Board(screens[^1]);
+		Assert.Equal("SITZZZZ", board[6]);
+		Assert.Equal("XQZZZZZ", board[5]);
+		Assert.Matches("^[A-Z]{7}$", board[0]);
+	}
+
+	[Fact]
+	public void MeetingTheGoalsWinsWithABonusForEachMoveLeftAndUnlocksTheNextLevel()
+	{
+		string data = Level(10, "J1", Words);
+		string output = PlayerRun.Run("wait 5\ndrag 0,1 1,1 2,1\nwait 18\nshow\nclick ContinueBtn\nwait 1\nshow\nquit\n", data);
+		string[] screens = Screens(output);
+		// SIT is (1 + 1 + 1) x 3 = 9, and the 9 moves left add 100 each: 909, two stars against 100/500/1000.
+		InOrder(screens[^2], "LevelValue: Level 1\nStar1: *\nStar2: *\nScoreLabel: SCORE\nScoreValue: 909",
+			"[ContinueBtn]\n[ReplayBtn]\n[LevelSelectBtn]", "JellyDone: DONE");
+		Assert.Contains("CurrentLevel: LEVEL 2", screens[^1]);
+		Assert.Equal(909, SavedLevels(data)["0"]["top_score"].GetValue<int>());
+		Assert.Equal(2, SavedLevels(data)["0"]["stars"].GetValue<int>());
+		Assert.NotNull(SavedLevels(data)["1"]);
+	}
+
+	[Fact]
+	public void OutOfMovesContinuesCostTwoThenThreeThenFourEnergyAndQuittingShowsGameOver()
+	{
+		string data = Level(1, "J1", Cats);
+		string output = PlayerRun.Run("wait 5\n" + Cat + "wait 2\nshow\nclick ContinueBtn\nshow\n"
+			+ Cat + Cat2 + "wait 1\n" + Cat + "wait 2\nshow\nclick ContinueBtn\nshow\n"
+			+ "click WatchMovieBtn\nwait 1\nclick ContinueBtn\n" + Cat2 + "wait 1\n" + Cat + Cat2 + "wait 2\nshow\nclick ContinueBtn\nshow\n"
+			+ "click CloseBtn\nclick QuitBtn\nwait 2\nshow\nclick RestartBtn\nwait 3\nshow\n"
+			+ "wait 2\n" + Cat + "wait 2\nclick QuitBtn\nwait 2\nshow\nclick QuitBtn\nwait 1\nquit\n", data);
+		InOrder(output, "Offer: +3 MOVES FOR 2 ENERGY", "Moves: 3",
+			"Offer: +3 MOVES FOR 3 ENERGY", "GetEnergyText",   // 2 energy left
+			"Offer: +3 MOVES FOR 4 ENERGY", "GetEnergyText",   // the video refilled it to 5 and the continue took 3
+			"GameOverText: GAME OVER\n[RestartBtn]\n[QuitBtn]", "== LevelMode ==", "Moves: 1\n", "GAME OVER", "== TitleScene_mobile ==");
+		Assert.Equal(1, PlayerRun.SavedResource(data, "Energy"));   // the restart spent one of the 2 left
+	}
+
+	[Fact]
+	public void PauseStopsInputAndResumesRestartsPicksALevelTogglesSoundAndQuits()
+	{
+		string output = PlayerRun.Run("wait 5\nclick PauseBtn\nshow\n" + Cat + "click SoundOnBtn\nclick MusicOnBtn\nshow\nclick ResumeBtn\nwait 0.5\n"
+			+ Cat + "wait 3\nshow\nkey escape\nclick RestartBtn\nwait 6\nshow\nkey escape\nclick LevelsBtn\nwait 1\nshow\nclick LevelBtn\nwait 6\nshow\n"
+			+ "click PauseBtn\nclick QuitBtn\nwait 1\nquit\n", Level(10, "J1", Words));
+		InOrder(output, "PauseTitle: PAUSED", "SoundOnLabel: ON", "MusicOnLabel: ON",
+			"Score: 00000", "SoundOnLabel: OFF", "MusicOnLabel: OFF",   // a drag while paused does nothing
+			"Moves: 9\nScore: 00015",
+			"Moves: 10\nScore: 00000", "CATZZZZ",   // restarted
+			"LevelSelectTitle: SELECT A LEVEL", "LevelNr: 1\n[LevelBtn]\n[LevelBtn]\nLocked: LOCKED",
+			"Moves: 10\nScore: 00000", "== TitleScene_mobile ==");
+	}
+
+	[Fact]
+	public void AWonLevelsStarsAndTheNextLevelAreThereInANewRun()
+	{
+		string data = Level(10, "J1", Words);
+		PlayerRun.Run("wait 5\ndrag 0,1 1,1 2,1\nwait 1\nquit\n", data);
+		string output = PlayerRun.Run("wait 4\nclick PlayBtn\nwait 5\nshow\nclick PauseBtn\nclick LevelsBtn\nwait 1\nshow\nquit\n", data);
+		InOrder(output, "== TitleScene_mobile ==", "CurrentLevel: LEVEL 2",
+			"LevelNr: 1\n[LevelBtn]\nStar1: *\nStar2: *\nLevelNr: 2\n[LevelBtn]\n[LevelBtn]\nUnderConstruction: COMING SOON");
+	}
+
+	[Fact]
+	public void ATileMoreThanOneCellAwayIsNotAddedButADiagonalNeighbourIs()
+	{
+		string[] board = { "ZZZZZZZ", "ZZZZZZZ", "ZZZZZZZ", "ZZZZZZZ", "ZZTZZZT", "ZAZZZZA", "CZZZCZZ" };
+		string output = PlayerRun.Run("wait 5\ndrag 4,0 6,1 6,2\nshow\ndrag 0,0 1,1 2,2\nwait 3\nshow\nquit\n", Level(10, "J1", board));
+		InOrder(output, "Moves: 10\nScore: 00000", "Moves: 9\nScore: 00015");
+	}
+
+	static WordChecker Checker()
+	{
+		var checker = new WordChecker { WordPairs = global::Board.WordLists() };
+		((IEnumerator)typeof(WordChecker).GetMethod("Start", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(checker, null)).MoveNext();
+		return checker;
+	}
+
+	[Fact]
+	public void TheWordListsAreKeyedByTheirFirstTwoLettersAndTakeWordsOfThreeLettersOrMore()
+	{
+		Assert.All(global::Board.WordLists(), list => Assert.StartsWith(list.name, list.text));
+		WordChecker checker = Checker();
+		Assert.True(checker.IsValidWord("CAT"));
+		Assert.True(checker.IsValidWord("ZOOLOGY"));
+		Assert.False(checker.IsValidWord("AT"));       // in the list's source, but too short
+		Assert.False(checker.IsValidWord("AACHEN"));   // a capitalised name
+		Assert.False(checker.IsValidWord("ISNT"));     // isn't: not all letters
+		Assert.False(checker.IsValidWord("QXZ"));      // no list for QX
+		Assert.True(checker.IsValidWord("C*T"));
+		Assert.Equal("CAT", checker.ExpandWildCard("C*T"));   // the first letter from A that makes a word
+		Assert.Equal("Q*X", checker.ExpandWildCard("Q*X"));
+		Assert.False(checker.IsValidWord("Q*X"));
+	}
+
+	[Fact]
+	public void TheLetterDrawTakesAConsonantWhenVowelsOutnumberConsonantsAndElseAVowelNotTheLastOneDrawn()
+	{
+		var letters = new LetterGenerator();
+		LetterGenerator.inst = letters;
+		letters.BuildLetterPool();
+		var game = new ChallengeGameCode();
+		CoreLoopBase.inst = ChallengeGameCode.gameCodeInst = game;
+		void Board(string onBoard)
+		{
+			game._tileList.Clear();
+			foreach (char c in onBoard)
+			{
+				var tile = new LetterTile { Letter = new TMPro.TextMeshProUGUI(), LetterScore = new TMPro.TextMeshProUGUI() };
+				tile.OverrideInfo(c.ToString());
+				game._tileList.Add(tile);
+			}
+		}
+		bool Vowel(string l) => "AEIOU".Contains(l);
+		Board("AEIOUTS");
+		Assert.All(Enumerable.Range(0, 20), _ => Assert.False(Vowel(letters.GetNextLetter().Glyph)));
+		Board("AETS");
+		string last = null;
+		foreach (int _ in Enumerable.Range(0, 20))
+		{
+			string drawn = letters.GetNextLetter().Glyph;
+			Assert.True(Vowel(drawn));
+			Assert.NotEqual(last, drawn);
+			last = drawn;
+		}
+	}
+
+	[Fact]
+	public void StarsAreCountedAgainstInclusiveThresholds()
+	{
+		var stars = new StarBonusController();
+		foreach (var (field, value) in new[] { ("star1", 100), ("star2", 500), ("star3", 1000) })
+			typeof(StarBonusController).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(stars, value);
+		Assert.Equal(new[] { 0, 1, 1, 2, 2, 3, 3 }, new[] { 99, 100, 499, 500, 999, 1000, 5000 }.Select(s => stars.GetStars(s)));
+	}
+
+	[Fact]
+	public void SavingALevelKeepsTheBestScoreAndStarsAndUnlocksTheNextLevelButNoneAfterTheLast()
+	{
+		bool wasOffline = PlayfabManager.mRunningOffline;
+		PlayfabManager.mRunningOffline = true;
+		try
+		{
+			PlayfabManager.inst = new PlayfabManager();
+			CDM.inst = new CDM();
+			CDM.inst.mLevels.Load("{\"0\":{\"moves\":10},\"1\":{\"moves\":10}}");
+			var res = new DB_Resources();
+			res.Load();
+			bool saved = false;
+			res.SetLevelInfo(0, 500, 2).Done(() => saved = true);
+			Assert.True(saved);
+			res.SetLevelInfo(0, 300, 3);
+			res.SetLevelInfo(0, 400, 1);
+			Assert.Equal((500, 3), (res.GetLevelData(0).topScore, res.GetLevelData(0).stars));
+			Assert.Equal(2, res.GetLevelCount());
+			res.SetLevelInfo(1, 200, 1);
+			Assert.Equal(2, res.GetLevelCount());
+			Assert.Equal(700, res.globalHS);
+		}
+		finally
+		{
+			PlayfabManager.mRunningOffline = wasOffline;
+		}
+	}
+}
