@@ -136,7 +136,8 @@ public static class Board
 			case GobPool.TYPES.TOY1_TILE: return TilePrefab<ToyTile>("Toy1Tile", parent).gameObject;
 			case GobPool.TYPES.BLOCKER_TILE:
 				var blocker = TilePrefab<BlockerTile>("BlockerTile", parent);
-				blocker.isBlocker = true;
+				blocker.isBlocker = true;   // it stays where it is put: no fall, so the falling checks skip it
+				blocker.GetComponent<Rigidbody2D>().isKinematic = true;
 				return blocker.gameObject;
 			case GobPool.TYPES.SOLID_TILE: return TilePrefab<SolidTile>("SolidTile", parent).gameObject;
 			case GobPool.TYPES.TESLA_TILE:

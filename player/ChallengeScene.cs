@@ -57,6 +57,14 @@ public static class ChallengeScene
 
 		var ui = B.Obj("Dialogs").transform;
 		var energy = GetEnergyDlg(ui);
+		// The shop, behind a Facebook connect in the energy dialog, as on the title.
+		game.mShopDlg = TitleScene.Shop(ui);
+		game.mNoShopDlg = TitleScene.Dialog("NoShopDlg", ui, "NoShopText", "THE SHOP IS NOT AVAILABLE");
+		game.mNeedFBConnectForShop = B.Obj("NeedFBConnectForShop", energy.transform);
+		B.Label("NeedFBConnectText", game.mNeedFBConnectForShop.transform, "CONNECT TO FACEBOOK FOR THE SHOP");
+		B.Button("ShopFBConnectBtn", game.mNeedFBConnectForShop.transform, game.ShopFBConnect);
+		game.mShopPleaseWait = B.Label("ShopPleaseWait", ui, "PLEASE WAIT...").gameObject;
+		game.mShopPleaseWait.SetActive(false);
 		game.mNameInputDlg = NameInput(ui);
 		game.mChampsDlg = Champs(ui);
 		game.mIntroBannerBlack = B.Add<Image>("IntroBlack", ui);

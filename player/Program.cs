@@ -147,8 +147,14 @@ public static class Program
 			Console.WriteLine("no board");
 			return;
 		}
-		var points = cells.Select(c => c.Split(',')).Select(c => (Vector2)Camera.main.WorldToScreenPoint(
-			Board.Cell(tops, int.Parse(c[0]), int.Parse(c[1])))).ToList();
+		var parsed = cells.Select(c => c.Split(',')).Select(c => c.Length == 2 && int.TryParse(c[0], out int col) && int.TryParse(c[1], out int row)
+			&& col >= 0 && col < 7 && row >= 0 && row < 7 ? (col, row) : (-1, -1)).ToList();
+		if (parsed.Any(c => c.Item1 < 0))
+		{
+			Console.WriteLine("cells are C,R with C and R from 0 to 6");
+			return;
+		}
+		var points = parsed.Select(c => (Vector2)Camera.main.WorldToScreenPoint(Board.Cell(tops, c.Item1, c.Item2))).ToList();
 		Engine.SetTouch(points[0], TouchPhase.Began);
 		Frame();
 		for (int i = 1; i < points.Count && !tap; i++)

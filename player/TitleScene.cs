@@ -80,7 +80,7 @@ public static class TitleScene
 	}
 
 	/// <summary>A hidden dialog: a "Dlg" box with its text and an OK button that closes it.</summary>
-	static GameObject Dialog(string name, Transform parent, string textName, string text)
+	public static GameObject Dialog(string name, Transform parent, string textName, string text)
 	{
 		var dlg = Make.Obj(name, parent, false);
 		var box = Make.Obj("Dlg", dlg.transform);
@@ -128,7 +128,7 @@ public static class TitleScene
 		return dlg.gameObject;
 	}
 
-	static GameObject Shop(Transform parent)
+	public static GameObject Shop(Transform parent)
 	{
 		var shop = Make.Add<ShopDlg>("ShopDlg", parent);
 		shop.gameObject.SetActive(false);

@@ -338,7 +338,7 @@ public class EndOfLevelDlg : MonoBehaviour
         {
             PlayfabManager.inst.FacebookConnect(true).Fail(()=>
             {
-                PlayfabManager.inst.LogEventParams("fbconnect", "result", "good");
+                PlayfabManager.inst.LogEventParams("fbconnect", "result", "failed");
                 mPleaseWait.SetActive(false);
             }).Done((object o) =>
             {

@@ -188,4 +188,14 @@ public class ChallengeTests
 		Assert.Equal(Draw(7).Skip(1), Draw(8).Take(19));
 		Assert.NotEqual(Draw(7), Draw(300));
 	}
+
+	[Fact]
+	public void ConnectingToFacebookFromTheEnergyDialogOpensTheShop()
+	{
+		string output = PlayerRun.Run(Play + "wait 45\nclick RetryBtn\nwait 1\nshow\nclick ShopFBConnectBtn\nwait 3\nshow\nquit\n", Player(saved: "Energy=1"));
+		Assert.Contains("NeedFBConnectText: CONNECT TO FACEBOOK FOR THE SHOP", output);
+		string after = After(output, "== ChallengeMode ==");
+		Assert.Contains("Item1: 10 GEMS", after);
+		Assert.DoesNotContain("[ShopFBConnectBtn]", after);
+	}
 }

@@ -74,19 +74,20 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void AWordScoresItsLettersTimesItsLengthTakesAMoveAndTheColumnsRefill()
+	public void AWordScoresItsLettersGoldTimesFourTimesItsLengthTakesAMoveAndTheColumnsRefill()
 	{
-		// XQZ is no word and CA too short; the last drag steps onto the T above and back, which takes that T off.
+		// & is a gold P. XQZ is no word and PA too short; the last drag steps onto the T above and back, which takes that T off.
+		string[] board = Words.Take(6).Append("&ATZZZZ").ToArray();
 		string output = PlayerRun.Run("wait 5\ndrag 0,2 1,2 2,2\ndrag 0,0 1,0\nshow\ndrag 0,0 1,0 2,0 2,1 2,0\nwait 3\nshow\nquit\n",
-			Level(10, "J1", Words));
+			Level(10, "J1", board));
 		string[] screens = Screens(output);
 		Assert.Contains("Moves: 10\nScore: 00000", screens[^2]);
-		Assert.Equal(Words, Board(screens[^2]).Select(r => r.Replace('I', '~')).ToArray());
-		Assert.Contains("Moves: 9\nScore: 00015", screens[^1]);   // (C 3 + A 1 + T 1) x 3
-		string[] board = Board(screens[^1]);
-		Assert.Equal("SITZZZZ", board[6]);
-		Assert.Equal("XQZZZZZ", board[5]);
-		Assert.Matches("^[A-Z]{7}$", board[0]);
+		Assert.Equal(board, Board(screens[^2]).Select(r => r.Replace('I', '~').Replace('P', '&')).ToArray());
+		Assert.Contains("Moves: 9\nScore: 00042", screens[^1]);   // (P 3 x 4 for gold + A 1 + T 1) x 3
+		string[] after = Board(screens[^1]);
+		Assert.Equal("SITZZZZ", after[6]);
+		Assert.Equal("XQZZZZZ", after[5]);
+		Assert.Matches("^[A-Z]{7}$", after[0]);
 	}
 
 	[Fact]
