@@ -24,7 +24,6 @@ namespace PlayFab.ClientModels
     public class PlayerLeaderboardEntry { public string PlayFabId; public string DisplayName; public int StatValue; public int Position; }
     public class GetLeaderboardAroundPlayerRequest { public string StatisticName; public int? MaxResultsCount; }
     public class GetLeaderboardAroundPlayerResult { public List<PlayerLeaderboardEntry> Leaderboard; }
-    public class GetLeaderboardRequest { public string StatisticName; public int StartPosition; public int? MaxResultsCount; }
     public class GetFriendLeaderboardRequest { public string StatisticName; public int? MaxResultsCount; public bool? IncludeFacebookFriends; }
     public class GetLeaderboardResult { public List<PlayerLeaderboardEntry> Leaderboard; }
 
@@ -46,7 +45,7 @@ namespace PlayFab.ClientModels
     public class LocationModel { public string CountryCode; }
     public class GetCatalogItemsRequest { }
     public class GetCatalogItemsResult { public List<CatalogItem> Catalog; }
-    public class CatalogItem { public string ItemId, DisplayName, Description; }
+    public class CatalogItem { public string ItemId, DisplayName; }
 
     public class WriteClientPlayerEventRequest { public string EventName; public Dictionary<string, object> Body; }
     public class WriteEventResponse { public string EventId; }

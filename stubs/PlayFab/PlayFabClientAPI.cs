@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Text.Json;
 using PlayFab.ClientModels;
 using UnityEngine;
@@ -27,8 +26,6 @@ namespace PlayFab
     {
         public PlayFabErrorCode Error;
         public string ErrorMessage;
-        internal string Api;
-        public string GenerateErrorReport() => "/Client/" + Api + ": " + ErrorMessage;
     }
 
     public delegate void ErrorCallback(PlayFabError error);
@@ -78,7 +75,7 @@ namespace PlayFab
             File.WriteAllText(statePath, JsonSerializer.Serialize(state, Opts));
         }
 
-        static (T, PlayFabError) Exec<T>(Func<T> work, bool needLogin, string api)
+        static (T, PlayFabError) Exec<T>(Func<T> work, bool needLogin)
         {
             try
             {
@@ -86,7 +83,7 @@ namespace PlayFab
                 if (needLogin && me == null) throw new Fail(PlayFabErrorCode.NotLoggedIn, "not logged in");
                 return (work(), null);
             }
-            catch (Fail f) { return (default(T), new PlayFabError { Error = f.Code, ErrorMessage = f.Message, Api = api }); }
+            catch (Fail f) { return (default(T), new PlayFabError { Error = f.Code, ErrorMessage = f.Message }); }
         }
 
         static void Deliver<T>(T r, PlayFabError e, Action<T> ok, Action<PlayFabError> err)
@@ -95,9 +92,9 @@ namespace PlayFab
         }
 
         // The work runs now; its result (or error) is delivered on the next frame.
-        static void Run<T>(Action<T> ok, Action<PlayFabError> err, Func<T> work, [CallerMemberName] string api = null)
+        static void Run<T>(Action<T> ok, Action<PlayFabError> err, Func<T> work)
         {
-            var (r, e) = Exec(work, true, api);
+            var (r, e) = Exec(work, true);
             Engine.NextFrame(() => Deliver(r, e, ok, err));
         }
 
@@ -146,7 +143,7 @@ namespace PlayFab
                     }
                     me = p;
                     return new LoginResult { PlayFabId = p.PlayFabId, NewlyCreated = created };
-                }, false, "LoginWithCustomID");
+                }, false);
                 Deliver(r, e, resultCallback, errorCallback);
             });
         }
@@ -185,12 +182,6 @@ namespace PlayFab
                 int n = request.MaxResultsCount ?? 10, i = all.FindIndex(x => x.PlayFabId == me.PlayFabId);
                 int start = i < 0 ? 0 : Math.Clamp(i - n / 2, 0, Math.Max(0, all.Count - n));
                 return new GetLeaderboardAroundPlayerResult { Leaderboard = all.Skip(start).Take(n).ToList() };
-            });
-
-        public static void GetLeaderboard(GetLeaderboardRequest request, Action<GetLeaderboardResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
-            Run(resultCallback, errorCallback, () => new GetLeaderboardResult
-            {
-                Leaderboard = Rank(state.Players, request.StatisticName).Skip(request.StartPosition).Take(request.MaxResultsCount ?? 10).ToList()
             });
 
         public static void GetFriendLeaderboard(GetFriendLeaderboardRequest request, Action<GetLeaderboardResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>

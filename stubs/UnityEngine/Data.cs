@@ -16,7 +16,6 @@ namespace UnityEngine
         class Store
         {
             public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
         static Store store;
@@ -36,17 +35,13 @@ namespace UnityEngine
                 return store ??= new Store();
             }
         }
-        static void Remove(string key) { S.ints.Remove(key); S.floats.Remove(key); S.strings.Remove(key); }
+        static void Remove(string key) { S.ints.Remove(key); S.strings.Remove(key); }
 
         public static int GetInt(string key, int defaultValue = 0) => S.ints.TryGetValue(key, out var v) ? v : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => S.floats.TryGetValue(key, out var v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => S.strings.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetInt(string key, int value) { Remove(key); S.ints[key] = value; }
-        public static void SetFloat(string key, float value) { Remove(key); S.floats[key] = value; }
         public static void SetString(string key, string value) { Remove(key); S.strings[key] = value ?? ""; }
-        public static bool HasKey(string key) => S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key);
-        public static void DeleteKey(string key) => Remove(key);
-        public static void DeleteAll() { S.ints.Clear(); S.floats.Clear(); S.strings.Clear(); }
+        public static void DeleteAll() { S.ints.Clear(); S.strings.Clear(); }
         public static void Save()
         {
             var p = FilePath;

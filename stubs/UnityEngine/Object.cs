@@ -192,7 +192,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public void StopCoroutine(IEnumerator routine) { if (routine != null) Engine.StopCoroutines(c => c.routine == routine); }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopAllCoroutines() => Engine.StopCoroutines(c => c.owner == this);
     }
 
     public class YieldInstruction { }

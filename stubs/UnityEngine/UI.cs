@@ -12,7 +12,6 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         protected readonly List<Delegate> listeners = new List<Delegate>();
-        public void RemoveAllListeners() => listeners.Clear();
 
         // A copy for Instantiate: listeners on objects inside the copied hierarchy point at the copies.
         internal UnityEventBase CloneFor(IDictionary<object, object> map)
