@@ -2,62 +2,62 @@
 // and its dialogs (level select, settings, energy, shop, quit, push reminder), hidden until opened.
 using UnityEngine;
 using UnityEngine.UI;
-using Make = Build;
+using B = Build;
 
 public static class TitleScene
 {
 	public static void Build()
 	{
-		var title = Make.Add<TitleLogic>("Title");
+		var title = B.Add<TitleLogic>("Title");
 		Transform root = title.transform;
-		var events = Make.Add<TitleEventLogic>("TitleEvents", root);
+		var events = B.Add<TitleEventLogic>("TitleEvents", root);
 
 		// What the title shows about the player.
-		Make.Label("Coins", root).gameObject.AddComponent<MonitorCredits>();
-		title.mLevelsComplete = Make.Label("LevelsComplete", root);
-		title.mLoadingCircle = Make.Obj("LoadingCircle", root);
-		title.mTrophyIcon = Make.Obj("TrophyIcon", root, false);
-		title.mRankName = Make.Label("RankName", root);
+		B.Label("Coins", root).gameObject.AddComponent<MonitorCredits>();
+		title.mLevelsComplete = B.Label("LevelsComplete", root);
+		title.mLoadingCircle = B.Obj("LoadingCircle", root);
+		title.mTrophyIcon = B.Obj("TrophyIcon", root, false);
+		title.mRankName = B.Label("RankName", root);
 		title.mRankName.gameObject.SetActive(false);
-		title.mPointyFinger = Make.Label("PointyFinger", root, "(finger pointing at PLAY)").gameObject;
+		title.mPointyFinger = B.Label("PointyFinger", root, "(finger pointing at PLAY)").gameObject;
 		title.mPointyFinger.SetActive(false);
 
 		// The buttons.
-		title.mButtons = Make.Obj("Buttons", root);
+		title.mButtons = B.Obj("Buttons", root);
 		Transform buttons = title.mButtons.transform;
-		Make.Button("PlayBtn", buttons, title.BigPlayPressed);
-		title.mLevelsBtn = Make.Button("LevelsBtn", buttons, () => events.DirectSetEvent("BTN_ID_TITLE_SELECT_LEVEL_BTN")).gameObject;
-		var energyBtn = Make.Button("EnergyBtn", buttons, title.ShowEnergyDlg);
+		B.Button("PlayBtn", buttons, title.BigPlayPressed);
+		title.mLevelsBtn = B.Button("LevelsBtn", buttons, () => events.DirectSetEvent("BTN_ID_TITLE_SELECT_LEVEL_BTN")).gameObject;
+		var energyBtn = B.Button("EnergyBtn", buttons, title.ShowEnergyDlg);
 		var energy = energyBtn.gameObject.AddComponent<EnergyMonitor>();
 		energy.slots = new GameObject[5];
 		for (int i = 0; i < 5; i++)
-			energy.slots[i] = Make.Label("Energy" + (i + 1), energyBtn.transform, "*").gameObject;
-		energy.mRefillEffect = Make.Obj("RefillEffect", energyBtn.transform, false);
+			energy.slots[i] = B.Label("Energy" + (i + 1), energyBtn.transform, "*").gameObject;
+		energy.mRefillEffect = B.Obj("RefillEffect", energyBtn.transform, false);
 		energy.mRefillEffect.AddComponent<ParticleSystem>();
-		title.mVIPChallengeBtn = Make.Button("VIPChallengeBtn", buttons, title.VIPChallenge).gameObject;
-		title.mVIPChallengeLocked = Make.Label("VIPChallengeLocked", title.mVIPChallengeBtn.transform, "LOCKED").gameObject;
-		Make.Button("ConfigBtn", buttons, title.ConfigBtnPressed);
-		title.mMobilePush = Make.Button("MobilePushBtn", buttons, title.OnMobilePushBtn).gameObject;
+		title.mVIPChallengeBtn = B.Button("VIPChallengeBtn", buttons, title.VIPChallenge).gameObject;
+		title.mVIPChallengeLocked = B.Label("VIPChallengeLocked", title.mVIPChallengeBtn.transform, "LOCKED").gameObject;
+		B.Button("ConfigBtn", buttons, title.ConfigBtnPressed);
+		title.mMobilePush = B.Button("MobilePushBtn", buttons, title.OnMobilePushBtn).gameObject;
 
 		// The Facebook panel waits below the screen until Start slides it up.
-		title.mFBConnectRoot = Make.Obj("FBConnectRoot", root);
-		var fbPanel = Make.Obj("FBConnectPanel", title.mFBConnectRoot.transform);
+		title.mFBConnectRoot = B.Obj("FBConnectRoot", root);
+		var fbPanel = B.Obj("FBConnectPanel", title.mFBConnectRoot.transform);
 		fbPanel.transform.localPosition = new Vector3(0f, -120f, 0f);
 		var slide = fbPanel.AddComponent<SlidingPanel>();
 		slide.hiddenY = -120f;
-		slide.content = Make.Button("FBConnectBtn", fbPanel.transform, title.OnTitleFBConnect).gameObject;
-		title.mConnectingScreen = Make.Label("ConnectingScreen", root, "CONNECTING TO FACEBOOK...").gameObject;
+		slide.content = B.Button("FBConnectBtn", fbPanel.transform, title.OnTitleFBConnect).gameObject;
+		title.mConnectingScreen = B.Label("ConnectingScreen", root, "CONNECTING TO FACEBOOK...").gameObject;
 		title.mConnectingScreen.SetActive(false);
 
 		// The friends' rank tray, five cards wide, with its arrows; its cards are templates it copies.
-		var tray = Make.Add<FBRankTray>("FBRankTray", root);
+		var tray = B.Add<FBRankTray>("FBRankTray", root);
 		tray.mRankItem = RankCard(tray.transform);
-		tray.mInviteItem = Make.Obj("InviteItem", tray.transform, false);
-		Make.Label("InviteText", tray.mInviteItem.transform, "INVITE");
-		Make.Button("InviteCardBtn", tray.mInviteItem.transform, title.InviteFriends);
-		Make.Button("TrayLeftBtn", tray.transform, tray.OnLeftBtnPressed);
-		Make.Button("TrayRightBtn", tray.transform, tray.OnRightBtnPressed);
-		Make.Label("TrayView", tray.transform).gameObject.AddComponent<TrayView>().tray = tray;
+		tray.mInviteItem = B.Obj("InviteItem", tray.transform, false);
+		B.Label("InviteText", tray.mInviteItem.transform, "INVITE");
+		B.Button("InviteCardBtn", tray.mInviteItem.transform, title.InviteFriends);
+		B.Button("TrayLeftBtn", tray.transform, tray.OnLeftBtnPressed);
+		B.Button("TrayRightBtn", tray.transform, tray.OnRightBtnPressed);
+		B.Label("TrayView", tray.transform).gameObject.AddComponent<TrayView>().tray = tray;
 		title.mFriendInviteDlg = InviteFriends(root, title.OnCloseInviteSent);
 
 		// Dialogs.
@@ -69,35 +69,35 @@ public static class TitleScene
 		levelSelect.mGetEnergyDlg = title.mRefillEnergyDlg = refill.gameObject;
 		refill.mShopDlg = title.mShopDlg = Shop(root);
 		refill.mNoShopDlg = title.mNoShopDlg = Dialog("NoShopDlg", root, "NoShopText", "THE SHOP IS NOT AVAILABLE");
-		title.mConfigBlocker = Make.Obj("ConfigBlocker", root, false);
+		title.mConfigBlocker = B.Obj("ConfigBlocker", root, false);
 		title.mConfigDlg = Settings(root);
 		Quit(root);
 		title.mMobilePushDlg = PushReminder(root);
 
-		Make.Fill(title);
-		Make.Fill(events);
-		Make.Fill(refill);
+		B.Fill(title);
+		B.Fill(events);
+		B.Fill(refill);
 	}
 
 	/// <summary>A hidden dialog: a "Dlg" box with its text and an OK button that closes it.</summary>
 	public static GameObject Dialog(string name, Transform parent, string textName, string text)
 	{
-		var dlg = Make.Obj(name, parent, false);
-		var box = Make.Obj("Dlg", dlg.transform);
-		Make.Label(textName, box.transform, text);
-		Make.Button(name.Replace("Dlg", "OkBtn"), box.transform, () => dlg.SetActive(false));
+		var dlg = B.Obj(name, parent, false);
+		var box = B.Obj("Dlg", dlg.transform);
+		B.Label(textName, box.transform, text);
+		B.Button(name.Replace("Dlg", "OkBtn"), box.transform, () => dlg.SetActive(false));
 		return dlg;
 	}
 
 	/// <summary>A friend's card in the rank tray: rank, name (Text, as FBRankItem reads it), score and picture.</summary>
 	static GameObject RankCard(Transform parent)
 	{
-		var card = Make.Add<FBRankItem>("RankItem", parent);
+		var card = B.Add<FBRankItem>("RankItem", parent);
 		card.gameObject.AddComponent<RectTransform>();
-		card.mPosition = Make.Label("FriendRank", card.transform);
-		card.mName = Make.Add<Text>("FriendName", card.transform);
-		card.mScore = Make.Label("FriendScore", card.transform);
-		card.mProfilePic = Make.Add<RawImage>("ProfilePic", card.transform);
+		card.mPosition = B.Label("FriendRank", card.transform);
+		card.mName = B.Add<Text>("FriendName", card.transform);
+		card.mScore = B.Label("FriendScore", card.transform);
+		card.mProfilePic = B.Add<RawImage>("ProfilePic", card.transform);
 		card.gameObject.SetActive(false);
 		return card.gameObject;
 	}
@@ -108,59 +108,59 @@ public static class TitleScene
 	/// </summary>
 	public static GameObject InviteFriends(Transform parent, UnityEngine.Events.UnityAction onCloseSent)
 	{
-		var dlg = Make.Add<InviteFriendsDlg>("InviteFriendsDlg", parent);
+		var dlg = B.Add<InviteFriendsDlg>("InviteFriendsDlg", parent);
 		dlg.gameObject.SetActive(false);
-		Make.Label("InviteFriendsTitle", dlg.transform, "INVITE YOUR FRIENDS");
-		dlg.mScrollArea = Make.Add<RectTransform>("ScrollArea", dlg.transform);
-		var item = Make.Add<InviteFriendsItem>("InviteRow", dlg.mScrollArea.transform);
+		B.Label("InviteFriendsTitle", dlg.transform, "INVITE YOUR FRIENDS");
+		dlg.mScrollArea = B.Add<RectTransform>("ScrollArea", dlg.transform);
+		var item = B.Add<InviteFriendsItem>("InviteRow", dlg.mScrollArea.transform);
 		item.gameObject.AddComponent<Button>().onClick.AddListener(item.OnBtnToggle);
-		item.mName = Make.Label("InviteName", item.transform);
-		item.mTickOn = Make.Label("TickOn", item.transform, "[x]").gameObject;
-		item.mTickOff = Make.Label("TickOff", item.transform, "[ ]").gameObject;
+		item.mName = B.Label("InviteName", item.transform);
+		item.mTickOn = B.Label("TickOn", item.transform, "[x]").gameObject;
+		item.mTickOff = B.Label("TickOff", item.transform, "[ ]").gameObject;
 		item.gameObject.SetActive(false);
 		dlg.mInviteItem = item.gameObject;
-		Make.Button("SendInvitesBtn", dlg.transform, dlg.OnInviteBtnPressed);
-		Make.Button("InviteCancelBtn", dlg.transform, dlg.CancelDlgPressed);
-		dlg.mInviteSentMsg = Make.Obj("InviteSentDlg", dlg.transform, false);
-		Make.Label("InviteSentText", dlg.mInviteSentMsg.transform, "YOUR INVITES ARE ON THEIR WAY!");
-		Make.Button("InviteSentOkBtn", dlg.mInviteSentMsg.transform, onCloseSent);
+		B.Button("SendInvitesBtn", dlg.transform, dlg.OnInviteBtnPressed);
+		B.Button("InviteCancelBtn", dlg.transform, dlg.CancelDlgPressed);
+		dlg.mInviteSentMsg = B.Obj("InviteSentDlg", dlg.transform, false);
+		B.Label("InviteSentText", dlg.mInviteSentMsg.transform, "YOUR INVITES ARE ON THEIR WAY!");
+		B.Button("InviteSentOkBtn", dlg.mInviteSentMsg.transform, onCloseSent);
 		dlg.mNoFriendsDlg = Dialog("NoFriendsDlg", dlg.transform, "NoFriendsText", "NO FRIENDS TO INVITE YET");
 		return dlg.gameObject;
 	}
 
 	public static GameObject Shop(Transform parent)
 	{
-		var shop = Make.Add<ShopDlg>("ShopDlg", parent);
+		var shop = B.Add<ShopDlg>("ShopDlg", parent);
 		shop.gameObject.SetActive(false);
 		shop.mItems = new GameObject[3];
 		for (int i = 0; i < shop.mItems.Length; i++)
 		{
 			int index = i;
-			shop.mItems[i] = Make.Label("Item" + (i + 1), shop.transform).gameObject;
-			Make.Button("BuyBtn" + (i + 1), shop.mItems[i].transform, () => shop.OnBuyBtn(index));
+			shop.mItems[i] = B.Label("Item" + (i + 1), shop.transform).gameObject;
+			B.Button("BuyBtn" + (i + 1), shop.mItems[i].transform, () => shop.OnBuyBtn(index));
 		}
-		Make.Button("ShopCloseBtn", shop.transform, shop.OnCloseBtn);
-		shop.mWaitScreen = Make.Label("ShopWaitScreen", shop.transform, "PLEASE WAIT...").gameObject;
+		B.Button("ShopCloseBtn", shop.transform, shop.OnCloseBtn);
+		shop.mWaitScreen = B.Label("ShopWaitScreen", shop.transform, "PLEASE WAIT...").gameObject;
 		shop.mFailedDlg = Dialog("PurchaseFailedDlg", shop.transform, "PurchaseFailedText", "THE PURCHASE DID NOT GO THROUGH");
 		return shop.gameObject;
 	}
 
 	static FillEnergyDlg RefillEnergy(Transform parent)
 	{
-		var fill = Make.Add<FillEnergyDlg>("RefillEnergyDlg", parent);
+		var fill = B.Add<FillEnergyDlg>("RefillEnergyDlg", parent);
 		fill.gameObject.SetActive(false);
-		Make.Label("RefillText", fill.transform, "OUT OF ENERGY? FILL IT UP!");
-		Make.Button("WatchMovieBtn", fill.transform, fill.OnWatchMovie);
-		Make.Button("PayGemsBtn", fill.transform, fill.OnUseGems);
-		Make.Button("RefillCloseBtn", fill.transform, () => fill.gameObject.SetActive(false));
-		fill.GemRoot = Make.Obj("GemRoot", fill.transform);
-		var credits = Make.Button("CreditsBtn", fill.GemRoot.transform, fill.OnOpenShopDlg);
-		Make.Label("Gems", credits.transform).gameObject.AddComponent<MonitorCredits>();
-		fill.mWaitScreen = Make.Label("WaitScreen", fill.transform, "PLEASE WAIT...").gameObject;
+		B.Label("RefillText", fill.transform, "OUT OF ENERGY? FILL IT UP!");
+		B.Button("WatchMovieBtn", fill.transform, fill.OnWatchMovie);
+		B.Button("PayGemsBtn", fill.transform, fill.OnUseGems);
+		B.Button("RefillCloseBtn", fill.transform, () => fill.gameObject.SetActive(false));
+		fill.GemRoot = B.Obj("GemRoot", fill.transform);
+		var credits = B.Button("CreditsBtn", fill.GemRoot.transform, fill.OnOpenShopDlg);
+		B.Label("Gems", credits.transform).gameObject.AddComponent<MonitorCredits>();
+		fill.mWaitScreen = B.Label("WaitScreen", fill.transform, "PLEASE WAIT...").gameObject;
 		fill.mWaitScreen.SetActive(false);
-		fill.mNeedFBConnectForShop = Make.Obj("NeedFBConnectForShop", fill.transform);
-		Make.Label("NeedFBConnectText", fill.mNeedFBConnectForShop.transform, "CONNECT TO FACEBOOK FOR THE SHOP");
-		Make.Button("ShopFBConnectBtn", fill.mNeedFBConnectForShop.transform, fill.ShopFBConnect);
+		fill.mNeedFBConnectForShop = B.Obj("NeedFBConnectForShop", fill.transform);
+		B.Label("NeedFBConnectText", fill.mNeedFBConnectForShop.transform, "CONNECT TO FACEBOOK FOR THE SHOP");
+		B.Button("ShopFBConnectBtn", fill.mNeedFBConnectForShop.transform, fill.ShopFBConnect);
 		return fill;
 	}
 
@@ -170,76 +170,76 @@ public static class TitleScene
 	/// </summary>
 	static LevelSelectDlg LevelSelect(Transform parent)
 	{
-		var panel = Make.Obj("SelectLevelPanel", parent, false);
+		var panel = B.Obj("SelectLevelPanel", parent, false);
 		panel.AddComponent<TitleSelectLevelDlg>();
 		var dlg = panel.AddComponent<LevelSelectDlg>();
-		dlg.mPageName = Make.Label("PageName", panel.transform);
+		dlg.mPageName = B.Label("PageName", panel.transform);
 		dlg.mLevelBtnPrefab = LevelButtonTemplate(panel.transform);
-		dlg.mLeftBtn = Make.Button("LeftBtn", panel.transform, dlg.OnPagePrev).gameObject;
-		dlg.mRightBtn = Make.Button("RightBtn", panel.transform, dlg.OnPageNext).gameObject;
-		Make.Button("CancelBtn", panel.transform, dlg.OnCancelBtn);
+		dlg.mLeftBtn = B.Button("LeftBtn", panel.transform, dlg.OnPagePrev).gameObject;
+		dlg.mRightBtn = B.Button("RightBtn", panel.transform, dlg.OnPageNext).gameObject;
+		B.Button("CancelBtn", panel.transform, dlg.OnCancelBtn);
 		dlg.mPages = new GameObject[0];
 		return dlg;
 	}
 
 	static GameObject LevelButtonTemplate(Transform parent)
 	{
-		var btn = Make.Obj("LevelBtn", parent, false);
+		var btn = B.Obj("LevelBtn", parent, false);
 		var level = btn.AddComponent<LevelButton>();
 		level.mButton = level.mButtonColor = btn.AddComponent<Image>();
 		btn.AddComponent<Button>().onClick.AddListener(level.OnButtonClicked);
-		level.mLevelNr = Make.Label("LevelNr", btn.transform);
+		level.mLevelNr = B.Label("LevelNr", btn.transform);
 		level.mStars = new Image[3];
 		for (int i = 0; i < 3; i++)
-			level.mStars[i] = Make.Label("Star" + (i + 1), btn.transform, "*").gameObject.AddComponent<Image>();
-		level.mLockedImage = Make.Label("Locked", btn.transform, "LOCKED").gameObject;
+			level.mStars[i] = B.Label("Star" + (i + 1), btn.transform, "*").gameObject.AddComponent<Image>();
+		level.mLockedImage = B.Label("Locked", btn.transform, "LOCKED").gameObject;
 		level.mLockedImage.SetActive(false);
-		level.mUnderContructionImage = Make.Label("UnderConstruction", btn.transform, "COMING SOON").gameObject;
+		level.mUnderContructionImage = B.Label("UnderConstruction", btn.transform, "COMING SOON").gameObject;
 		level.mUnderContructionImage.SetActive(false);
-		level.mRays = new[] { Make.Obj("Rays1", btn.transform, false), Make.Obj("Rays2", btn.transform, false) };
+		level.mRays = new[] { B.Obj("Rays1", btn.transform, false), B.Obj("Rays2", btn.transform, false) };
 		return btn;
 	}
 
 	/// <summary>The settings panel waits off the side of the screen; ConfigBtnPressed slides it in.</summary>
 	static GameObject Settings(Transform parent)
 	{
-		var settings = Make.Add<TitleSettingsDlg>("ConfigDlg", parent);
+		var settings = B.Add<TitleSettingsDlg>("ConfigDlg", parent);
 		settings.gameObject.SetActive(false);
 		settings.transform.localPosition = new Vector3(600f, 0f, 0f);
 		settings.SoundOnBtn = Toggle("SoundOnBtn", "Sound", settings.transform, settings.ToggleSound);
 		settings.MusicOnBtn = Toggle("MusicOnBtn", "Music", settings.transform, settings.ToggleMusic);
-		Make.Button("ConfigCloseBtn", settings.transform, settings.CloseDlg);
+		B.Button("ConfigCloseBtn", settings.transform, settings.CloseDlg);
 		return settings.gameObject;
 	}
 
 	static GameObject Toggle(string name, string label, Transform parent, UnityEngine.Events.UnityAction onClick)
 	{
-		var toggle = Make.Button(name, parent, onClick).gameObject;
+		var toggle = B.Button(name, parent, onClick).gameObject;
 		toggle.AddComponent<LabelBinder>();
-		var top = Make.Obj("Btn", toggle.transform);
-		Make.Add<Image>("Top", top.transform);
-		Make.Label(label, toggle.transform);
+		var top = B.Obj("Btn", toggle.transform);
+		B.Add<Image>("Top", top.transform);
+		B.Label(label, toggle.transform);
 		return toggle;
 	}
 
 	static void Quit(Transform parent)
 	{
-		var quit = Make.Add<TitleQuitConfirmDlg>("QuitDlg", parent);
+		var quit = B.Add<TitleQuitConfirmDlg>("QuitDlg", parent);
 		quit.gameObject.SetActive(false);
-		var box = Make.Obj("Dlg", quit.transform);
-		Make.Label("QuitText", box.transform, "QUIT THE GAME?");
-		Make.Button("QuitYesBtn", box.transform, quit.ConfirmQuit);
-		Make.Button("QuitNoBtn", box.transform, quit.CancelDlg);
+		var box = B.Obj("Dlg", quit.transform);
+		B.Label("QuitText", box.transform, "QUIT THE GAME?");
+		B.Button("QuitYesBtn", box.transform, quit.ConfirmQuit);
+		B.Button("QuitNoBtn", box.transform, quit.CancelDlg);
 	}
 
 	static GameObject PushReminder(Transform parent)
 	{
-		var push = Make.Add<PNReminder>("MobilePushDlg", parent);
+		var push = B.Add<PNReminder>("MobilePushDlg", parent);
 		push.gameObject.SetActive(false);
-		var box = Make.Obj("Dlg", push.transform);
-		Make.Label("PushText", box.transform, "TURN ON NOTIFICATIONS?");
-		Make.Button("PNYesBtn", box.transform, push.OnYesBtn);
-		Make.Button("PNNoBtn", box.transform, push.OnNoBtn);
+		var box = B.Obj("Dlg", push.transform);
+		B.Label("PushText", box.transform, "TURN ON NOTIFICATIONS?");
+		B.Button("PNYesBtn", box.transform, push.OnYesBtn);
+		B.Button("PNNoBtn", box.transform, push.OnNoBtn);
 		return push.gameObject;
 	}
 }
