@@ -183,7 +183,8 @@ public static class Board
 	/// <summary>
 	/// The board as text: 7 rows of 7 cells, top row first, each a letter, '.' for an empty cell or a
 	/// symbol for a special tile; beside each row the letter tiles' colours (b blue, g green, o gold,
-	/// p purple). A tile counts in the cell whose centre it sits within 0.3 world units of.
+	/// p purple; upper case for a jelly tile). A tile counts in the cell whose centre it sits within
+	/// 0.3 world units of.
 	/// </summary>
 	public static IEnumerable<string> Text(GameObject[] tops, IEnumerable<global::Tile> tiles)
 	{
@@ -196,7 +197,7 @@ public static class Board
 				Vector3 centre = Cell(tops, c, r);
 				var t = live.FirstOrDefault(x => Vector2.Distance(x.transform.position, centre) < 0.3f);
 				letters += t == null ? '.' : Symbol(t);
-				colours += t is LetterTile l && !t.IsSpecial() ? "bgop"[(int)l.mTileColor] : ' ';
+				colours += t is LetterTile l && !t.IsSpecial() ? (l.bJelly ? "BGOP" : "bgop")[(int)l.mTileColor] : ' ';
 			}
 			yield return letters + "  " + colours.TrimEnd();
 		}

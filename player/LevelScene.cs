@@ -19,6 +19,7 @@ public static class LevelScene
 		Hud(code);
 		BoardObjects(code);
 		Dialogs(code);
+		Tutorials(code, B.Obj("Tutorials").transform);
 		B.Fill(code);
 		B.Fill(game.GetComponent<ChallengeLUACode>());
 	}
@@ -192,6 +193,50 @@ public static class LevelScene
 		B.Label("VIPUnlockedText", B.Obj("Dlg", vip.transform).transform, "VIP CHALLENGE UNLOCKED!");
 		B.Button("OkBtn", vip.transform, () => vip.SetActive(false));
 		B.Add<GOBHelpers>("BlockerScreen", ui).gameObject.SetActive(false);
+	}
+
+	/// <summary>
+	/// The tutorials' help dialogs, each a Dlg box with its text (the steps wobble it). A step the
+	/// player closes has a TapWait (taps in its first second do nothing) and a NextBtn.
+	/// </summary>
+	static void Tutorials(ChallengeGameCode code, Transform parent)
+	{
+		GameObject Help(string name, string text, UnityEngine.Events.UnityAction next = null)
+		{
+			var help = B.Obj(name, parent, false);
+			B.Label(name + "Text", B.Obj("Dlg", help.transform).transform, text);
+			if (next != null)
+			{
+				var wait = help.AddComponent<TapWait>();
+				wait.mCircle = B.Add<Image>("Circle", help.transform);
+				wait.mMessage = B.Label("TapToContinue", help.transform, "TAP TO CONTINUE").gameObject;
+				B.Button("NextBtn", help.transform, next);
+			}
+			return help;
+		}
+		code.mHelpWithCAT = Help("HelpWithCAT", "DRAG ACROSS C-A-T TO MAKE A WORD");
+		code.mHelpWithReverseWord = Help("HelpWithReverseWord", "WORDS CAN GO ANY WAY: DRAG C-A-T FROM THE RIGHT", code.Word2HelpFinish);
+		code.mDisplayLastHelpScreen = Help("LastHelp", "MEET THE GOALS BEFORE YOUR MOVES RUN OUT", code.LastHelpFinish);
+		code.mLineWipeHelp = new[] { Help("LineWipeHelp", "A WORD OF 4 TILES MAKES A TESLA: DRAG F-O-O-T"), Help("TeslaHelp", "TAP THE TESLA TO BLAST ITS LINE") };
+		code.mBombHelp = Help("BombHelp", "5 TILES OR MORE MAKE A BOMB: DRAG J-U-I-C-Y, THEN TAP THE BOMB");
+		code.mBoostsHelp = new[] {
+			Help("BoostsHelp", "BOOSTERS HELP WHEN YOU ARE STUCK; EACH COSTS ENERGY", code.BoostsTutorial2),
+			Help("ShuffleHelp", "SHUFFLE MIXES THE LETTERS", code.BoostsTutorial3),
+			Help("HintHelp", "HINT FINDS THE BIGGEST WORD ON THE BOARD", code.BoostsTutorial4),
+			Help("WildHelp", "WILD TURNS THE NEXT TILE YOU TAP INTO A JOKER", code.BoostsTutorialComplete) };
+		code.mTimerHelp = Help("TimerHelp", "BEAT THE CLOCK: CLEAR THE LETTERS; BIG SCORES ADD TIME", code.TimerTutorialComplete);
+		code.mHelpJelly = Help("JellyHelp", "USE JELLY TILES IN WORDS TO COLLECT THEM: DRAG T-I-N");
+		code.mStoneHelp = new[] { Help("StoneHelp", "STONES CANNOT GO IN WORDS: BLAST THEM AWAY", code.StoneTutorial2), Help("StoneWordHelp", "DRAG S-T-O-N-E TO MAKE A BOMB") };
+		code.mJellyBombHelp = new[] { Help("JellyBombHelp", "A WORD BESIDE A JELLY BOMB LIGHTS IT: IT TURNS ITS NEIGHBOURS TO JELLY", code.JellyBombTutorial2), Help("JellyBombWordHelp", "DRAG H-O-T") };
+		code.mToyHelp = Help("ToyHelp", "BRING THE TOYS DOWN TO THE BOTTOM: DRAG P-O-T");
+		code.mIceHelp = new[] { Help("IceHelp", "FROZEN TILES THAW IN A BLAST BESIDE THEM", code.IceTutorial2), Help("IceWordHelp", "DRAG S-O-F-T, THEN TAP THE TESLA") };
+		code.mBlockersHelp = new[] { Help("BlockersHelp", "A WORD BESIDE A BLOCKER CLEARS IT", code.BlockersTutorial2), Help("BlockersWordHelp", "DRAG F-A-N") };
+		code.mWildcardOverlay = B.Obj("WildcardOverlay", parent, false);
+		B.Label("WildcardText", code.mWildcardOverlay.transform, "TAP A TILE TO MAKE IT A JOKER");
+		code.mWildcardHelp = B.Obj("WildcardHelp", parent, false);
+		B.Label("WildcardHelpText", code.mWildcardHelp.transform, "A JOKER STANDS FOR ANY LETTER");
+		code.mThinkingScreen = B.Obj("ThinkingScreen", parent, false);
+		B.Label("ThinkingText", code.mThinkingScreen.transform, "THINKING...");
 	}
 
 	/// <summary>An inactive dialog with a message and an OK button that closes it.</summary>

@@ -1940,7 +1940,7 @@ public class CoreLoopBase : MonoBehaviour {
             (a) => {
                 List<Vector3> hitList = new List<Vector3>();
                 for (int i = _tileList.Count - 1; i >= 0; i--) {
-                    Tile tile = _tileList[i];
+                    Tile tile = i < _tileList.Count ? _tileList[i] : null;
                     if (tile == null) continue;
                     // The bomb clears every tile within 125 local units of its centre, about two
                     // tiles in each direction.

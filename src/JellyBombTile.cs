@@ -16,6 +16,7 @@ public class JellyBombTile : Tile
         base.SetTile();
         LetterStr = "$";
         LetterValue = 0;
+        _fuseLit = false;
     }
 
     void Update()

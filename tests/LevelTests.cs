@@ -3,6 +3,7 @@ using System.Reflection;
 using System.Text.Json.Nodes;
 
 /// <summary>Playing a level (the LevelMode scene) as a player would, then the rules it rests on.</summary>
+[Collection("Game statics")]
 public class LevelTests
 {
 	/// <summary>
