@@ -164,21 +164,11 @@ public static class ChallengeScene
 		B.Button("ResumeBtn", box, pause.ResumeGame);
 		B.Button("RetryBtn", box, pause.RestartVIPGame);
 		B.Button("QuitBtn", box, pause.QuitGame);
-		pause.SoundOnBtn = Toggle("SoundOnBtn", box, pause.ToggleSound);
-		pause.MusicOnBtn = Toggle("MusicOnBtn", box, pause.ToggleMusic);
+		pause.SoundOnBtn = LevelScene.Toggle("SoundOnBtn", box, pause.ToggleSound);
+		pause.MusicOnBtn = LevelScene.Toggle("MusicOnBtn", box, pause.ToggleMusic);
 		pause.mLevelSelectDlg = B.Obj("LevelSelectDlg", pause.transform, false).AddComponent<LevelSelectDlg>();
 		pause.mGetEnergyDlg = energy;
 		return B.Fill(pause).gameObject;
-	}
-
-	/// <summary>A pause dialog's on/off switch: its label (LabelBinder) and the Btn/Top image it colours.</summary>
-	static GameObject Toggle(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
-	{
-		var btn = B.Button(name, parent, onClick).gameObject;
-		btn.AddComponent<LabelBinder>();
-		B.Add<Image>("Top", B.Obj("Btn", btn.transform).transform);
-		B.Label(name.Replace("Btn", "Label"), btn.transform);
-		return btn;
 	}
 
 	static GameObject GetEnergyDlg(Transform parent)

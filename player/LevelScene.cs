@@ -249,7 +249,7 @@ public static class LevelScene
 	}
 
 	/// <summary>A pause dialog's on/off switch: its label (LabelBinder) and the Btn/Top image it colours.</summary>
-	static GameObject Toggle(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
+	public static GameObject Toggle(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
 	{
 		var btn = B.Button(name, parent, onClick).gameObject;
 		btn.AddComponent<LabelBinder>();

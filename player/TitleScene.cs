@@ -206,20 +206,10 @@ public static class TitleScene
 		var settings = B.Add<TitleSettingsDlg>("ConfigDlg", parent);
 		settings.gameObject.SetActive(false);
 		settings.transform.localPosition = new Vector3(600f, 0f, 0f);
-		settings.SoundOnBtn = Toggle("SoundOnBtn", "Sound", settings.transform, settings.ToggleSound);
-		settings.MusicOnBtn = Toggle("MusicOnBtn", "Music", settings.transform, settings.ToggleMusic);
+		settings.SoundOnBtn = LevelScene.Toggle("SoundOnBtn", settings.transform, settings.ToggleSound);
+		settings.MusicOnBtn = LevelScene.Toggle("MusicOnBtn", settings.transform, settings.ToggleMusic);
 		B.Button("ConfigCloseBtn", settings.transform, settings.CloseDlg);
 		return settings.gameObject;
-	}
-
-	static GameObject Toggle(string name, string label, Transform parent, UnityEngine.Events.UnityAction onClick)
-	{
-		var toggle = B.Button(name, parent, onClick).gameObject;
-		toggle.AddComponent<LabelBinder>();
-		var top = B.Obj("Btn", toggle.transform);
-		B.Add<Image>("Top", top.transform);
-		B.Label(label, toggle.transform);
-		return toggle;
 	}
 
 	static void Quit(Transform parent)

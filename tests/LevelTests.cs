@@ -46,18 +46,6 @@ public class LevelTests
 		return lines.Skip(1).Take(7).Select(l => l.Substring(0, 7)).ToArray();
 	}
 
-	/// <summary>Asserts that the parts were printed in this order.</summary>
-	static void InOrder(string output, params string[] parts)
-	{
-		int at = 0;
-		foreach (string part in parts)
-		{
-			int found = output.IndexOf(part, at);
-			Assert.True(found >= 0, "not printed after the earlier parts: " + part + "\n" + output.Substring(at));
-			at = found + part.Length;
-		}
-	}
-
 	static JsonNode SavedLevels(string data) => JsonNode.Parse(JsonNode.Parse(File.ReadAllText(Path.Combine(data, "playfab.json")))
 		["Players"][0]["UserData"]["X__LEVELDATA"].GetValue<string>());
 
@@ -66,7 +54,7 @@ public class LevelTests
 	{
 		string data = PlayerRun.NewDataFolder();
 		string[] screens = Screens(PlayerRun.Run("wait 3\nshow\nwait 3\nshow\nquit\n", data));
-		InOrder(screens[^2], "CurrentLevel: LEVEL 1\nMoves: 10\nScore: 00000", "IntroLevel: Level 1", "BlueTiles: 4 BLUE");
+		PlayerRun.InOrder(screens[^2], "CurrentLevel: LEVEL 1\nMoves: 10\nScore: 00000", "IntroLevel: Level 1", "BlueTiles: 4 BLUE");
 		Assert.DoesNotContain("IntroLevel", screens[^1]);
 		Assert.Contains("BlueLeft: 4", screens[^1]);
 		Assert.All(Board(screens[^1]), row => Assert.Matches("^[A-Z]{7}$", row));
@@ -98,7 +86,7 @@ public class LevelTests
 		string output = PlayerRun.Run("wait 5\ndrag 0,1 1,1 2,1\nwait 18\nshow\nclick ContinueBtn\nwait 1\nshow\nquit\n", data);
 		string[] screens = Screens(output);
 		// SIT is (1 + 1 + 1) x 3 = 9, and the 9 moves left add 100 each: 909, two stars against 100/500/1000.
-		InOrder(screens[^2], "LevelValue: Level 1\nStar1: *\nStar2: *\nScoreLabel: SCORE\nScoreValue: 909",
+		PlayerRun.InOrder(screens[^2], "LevelValue: Level 1\nStar1: *\nStar2: *\nScoreLabel: SCORE\nScoreValue: 909",
 			"[ContinueBtn]\n[ReplayBtn]\n[LevelSelectBtn]", "JellyDone: DONE");
 		Assert.Contains("CurrentLevel: LEVEL 2", screens[^1]);
 		Assert.Equal(909, SavedLevels(data)["0"]["top_score"].GetValue<int>());
@@ -115,7 +103,7 @@ public class LevelTests
 			+ "click WatchMovieBtn\nwait 1\nclick ContinueBtn\n" + Cat2 + "wait 1\n" + Cat + Cat2 + "wait 2\nshow\nclick ContinueBtn\nshow\n"
 			+ "click CloseBtn\nclick QuitBtn\nwait 2\nshow\nclick RestartBtn\nwait 3\nshow\n"
 			+ "wait 2\n" + Cat + "wait 2\nclick QuitBtn\nwait 2\nshow\nclick QuitBtn\nwait 1\nquit\n", data);
-		InOrder(output, "Offer: +3 MOVES FOR 2 ENERGY", "Moves: 3",
+		PlayerRun.InOrder(output, "Offer: +3 MOVES FOR 2 ENERGY", "Moves: 3",
 			"Offer: +3 MOVES FOR 3 ENERGY", "GetEnergyText",   // 2 energy left
 			"Offer: +3 MOVES FOR 4 ENERGY", "GetEnergyText",   // the video refilled it to 5 and the continue took 3
 			"GameOverText: GAME OVER\n[RestartBtn]\n[QuitBtn]", "== LevelMode ==", "Moves: 1\n", "GAME OVER", "== TitleScene_mobile ==");
@@ -128,7 +116,7 @@ public class LevelTests
 		string output = PlayerRun.Run("wait 5\nclick PauseBtn\nshow\n" + Cat + "click SoundOnBtn\nclick MusicOnBtn\nshow\nclick ResumeBtn\nwait 0.5\n"
 			+ Cat + "wait 3\nshow\nkey escape\nclick RestartBtn\nwait 6\nshow\nkey escape\nclick LevelsBtn\nwait 1\nshow\nclick LevelBtn\nwait 6\nshow\n"
 			+ "click PauseBtn\nclick QuitBtn\nwait 1\nquit\n", Level(10, "J1", Words));
-		InOrder(output, "PauseTitle: PAUSED", "SoundOnLabel: ON", "MusicOnLabel: ON",
+		PlayerRun.InOrder(output, "PauseTitle: PAUSED", "SoundOnLabel: ON", "MusicOnLabel: ON",
 			"Score: 00000", "SoundOnLabel: OFF", "MusicOnLabel: OFF",   // a drag while paused does nothing
 			"Moves: 9\nScore: 00015",
 			"Moves: 10\nScore: 00000", "CATZZZZ",   // restarted
@@ -142,7 +130,7 @@ public class LevelTests
 		string data = Level(10, "J1", Words);
 		PlayerRun.Run("wait 5\ndrag 0,1 1,1 2,1\nwait 1\nquit\n", data);
 		string output = PlayerRun.Run("wait 4\nclick PlayBtn\nwait 5\nshow\nclick PauseBtn\nclick LevelsBtn\nwait 1\nshow\nquit\n", data);
-		InOrder(output, "== TitleScene_mobile ==", "CurrentLevel: LEVEL 2",
+		PlayerRun.InOrder(output, "== TitleScene_mobile ==", "CurrentLevel: LEVEL 2",
 			"LevelNr: 1\n[LevelBtn]\nStar1: *\nStar2: *\nLevelNr: 2\n[LevelBtn]\n[LevelBtn]\nUnderConstruction: COMING SOON");
 	}
 
@@ -151,7 +139,7 @@ public class LevelTests
 	{
 		string[] board = { "ZZZZZZZ", "ZZZZZZZ", "ZZZZZZZ", "ZZZZZZZ", "ZZTZZZT", "ZAZZZZA", "CZZZCZZ" };
 		string output = PlayerRun.Run("wait 5\ndrag 4,0 6,1 6,2\nshow\ndrag 0,0 1,1 2,2\nwait 3\nshow\nquit\n", Level(10, "J1", board));
-		InOrder(output, "Moves: 10\nScore: 00000", "Moves: 9\nScore: 00015");
+		PlayerRun.InOrder(output, "Moves: 10\nScore: 00000", "Moves: 9\nScore: 00015");
 	}
 
 	static WordChecker Checker()

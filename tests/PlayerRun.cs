@@ -36,6 +36,18 @@ public static class PlayerRun
 		return JsonSerializer.Deserialize<ObscuredInt>(resource[field].ToJsonString(), new JsonSerializerOptions { IncludeFields = true });
 	}
 
+	/// <summary>Asserts that the parts were printed in this order.</summary>
+	public static void InOrder(string output, params string[] parts)
+	{
+		int at = 0;
+		foreach (string part in parts)
+		{
+			int found = output.IndexOf(part, at);
+			Assert.True(found >= 0, "not printed after the earlier parts: " + part + "\n" + output.Substring(at));
+			at = found + part.Length;
+		}
+	}
+
 	public static string Run(string commands, string data = null, bool offline = false)
 	{
 		var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };

@@ -55,23 +55,12 @@ public class SocialTests
 	static string[] Lines(string screen, string kind) =>
 		screen.Split('\n').Where(l => l.StartsWith(kind)).Select(l => l.Substring(kind.Length)).ToArray();
 
-	static void InOrder(string output, params string[] parts)
-	{
-		int at = 0;
-		foreach (string part in parts)
-		{
-			int found = output.IndexOf(part, at);
-			Assert.True(found >= 0, "not printed after the earlier parts: " + part + "\n" + output.Substring(at));
-			at = found + part.Length;
-		}
-	}
-
 	[Fact]
 	public void ConnectingFromTheTitleLinksTheAccountAndShowsTheFriends()
 	{
 		string data = Player(false, 300, Invitable, Friends);
 		string output = PlayerRun.Run("wait 3\nshow\nclick FBConnectBtn\nshow\nwait 2\nshow\nquit\n", data);
-		InOrder(output, "[FBConnectBtn]", "ConnectingScreen: CONNECTING TO FACEBOOK...", "== ");
+		PlayerRun.InOrder(output, "[FBConnectBtn]", "ConnectingScreen: CONNECTING TO FACEBOOK...", "== ");
 		string screen = LastScreen(output);
 		Assert.DoesNotContain("FBConnectBtn", screen);
 		Assert.DoesNotContain("ConnectingScreen", screen);
@@ -90,7 +79,7 @@ public class SocialTests
 		state["Players"][0]["UserData"]["X__RESOURCE"] = resource.ToJsonString();
 		File.WriteAllText(Path.Combine(data, "playfab.json"), state.ToJsonString());
 		string output = PlayerRun.Run("wait 3\nclick EnergyBtn\nclick ShopFBConnectBtn\nshow\nwait 1\nshow\nquit\n", data);
-		InOrder(output, "WaitScreen: PLEASE WAIT...", "== ", "NeedFBConnectText: CONNECT TO FACEBOOK FOR THE SHOP\n[ShopFBConnectBtn]");
+		PlayerRun.InOrder(output, "WaitScreen: PLEASE WAIT...", "== ", "NeedFBConnectText: CONNECT TO FACEBOOK FOR THE SHOP\n[ShopFBConnectBtn]");
 		string screen = LastScreen(output);
 		Assert.DoesNotContain("PLEASE WAIT", screen);
 		Assert.DoesNotContain("ShopCloseBtn", screen);
@@ -149,8 +138,8 @@ public class SocialTests
 		string output = PlayerRun.Run("wait 4\nclick InviteCardBtn\nwait 1\nshow\nclick InviteRow 2\nclick SendInvitesBtn\nwait 0.1\nshow\n"
 			+ "click InviteSentOkBtn\nwait 0.1\nshow\nquit\n", data);
 		string[] screens = output.Split("== ");
-		InOrder(screens[^3], "[InviteRow]\nInviteName: Carol\nTickOff: [ ]", "[InviteRow]\nInviteName: Dave\nTickOff: [ ]");
-		InOrder(screens[^2], "InviteSentText: YOUR INVITES ARE ON THEIR WAY!", "InviteName: Dave\nTickOn: [x]");
+		PlayerRun.InOrder(screens[^3], "[InviteRow]\nInviteName: Carol\nTickOff: [ ]", "[InviteRow]\nInviteName: Dave\nTickOff: [ ]");
+		PlayerRun.InOrder(screens[^2], "InviteSentText: YOUR INVITES ARE ON THEIR WAY!", "InviteName: Dave\nTickOn: [x]");
 		Assert.DoesNotContain("InviteFriendsTitle", screens[^1]);
 		Assert.Equal("[\"302\"]", Facebook(data)["invites"].ToJsonString());
 		Assert.Equal(1, PlayerRun.SavedResource(data, "FriendInvites"));
@@ -188,7 +177,7 @@ public class SocialTests
 		string output = PlayerRun.Run("wait 4\nclick TrayLeftBtn\nwait 1\nshow\n" + string.Concat(Enumerable.Repeat("click TrayRightBtn\n", 4))
 			+ "wait 1\nshow\nclick TrayLeftBtn\nwait 1\nshow\nquit\n", Player(true, 50, Invitable, friends));
 		// 7 ranked cards and one invite card: the window of 5 moves up to cards 4-8.
-		InOrder(output, "TrayView: cards 1-5 of 8", "TrayView: cards 4-8 of 8", "TrayView: cards 3-7 of 8");
+		PlayerRun.InOrder(output, "TrayView: cards 1-5 of 8", "TrayView: cards 4-8 of 8", "TrayView: cards 3-7 of 8");
 	}
 
 	[Fact]

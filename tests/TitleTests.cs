@@ -97,8 +97,8 @@ public class TitleTests
 		string data = Player(gems: 0);
 		string output = PlayerRun.Run("wait 3\nclick ConfigBtn\nshow\nclick SoundOnBtn\nshow\nclick ConfigCloseBtn\nwait 0.5\nshow\nquit\n", data);
 		string[] screens = output.Split("== TitleScene_mobile ==");
-		Assert.Contains("Sound: ON", screens[^3]);
-		Assert.Contains("Sound: OFF\n[MusicOnBtn]\nMusic: ON", screens[^2]);
+		Assert.Contains("SoundOnLabel: ON", screens[^3]);
+		Assert.Contains("SoundOnLabel: OFF\n[MusicOnBtn]\nMusicOnLabel: ON", screens[^2]);
 		Assert.DoesNotContain("SoundOnBtn", screens[^1]);
 		Assert.Equal(0, PlayerRun.SavedResource(data, "SFXOn"));
 	}
