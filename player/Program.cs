@@ -55,11 +55,13 @@ public static class Program
 				var button = Active<UnityEngine.UI.Button>(w[1], w.Length > 2 ? int.Parse(w[2]) : 1);
 				if (button == null)
 					Console.WriteLine("no button " + w[1]);
+				else if (!button.interactable || !button.enabled)
+					Console.WriteLine("button " + w[1] + " is not interactable");
 				else
 				{
-					// A press selects the button, as Unity's event system does.
+					// A press selects the button, as Unity's event system does, which logs a listener's exception and goes on.
 					UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject = button.gameObject;
-					button.onClick.Invoke();
+					try { button.onClick.Invoke(); } catch (Exception e) { Debug.LogException(e); }
 					Frame();
 				}
 				break;

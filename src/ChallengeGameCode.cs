@@ -344,10 +344,6 @@ public class ChallengeGameCode : CoreLoopBase {
         if (!_ready) return;
         if (!_startPlay) return;
 
-        // The score is captured before the timed-mode checks below so that a bonus crossing can be
-        // found within the frame.
-        _oldScore = (int)_score;
-
         _autoFindTimer -= TimeKeeper.deltaTime;
         // Auto-find starts only after the base tiles have dropped, when no search is running and
         // no hint is stored. hintTiles[0] == null means there is no hint.
@@ -390,6 +386,9 @@ public class ChallengeGameCode : CoreLoopBase {
                 _wordsLeft += 30;
                 bonusIndex++;
             }
+            // Stored after the bonus check: CountUpScore moves the score after Update, so the next
+            // frame compares against this frame's score.
+            _oldScore = (int)_score;
 
             // Each alert fires only on the frame the countdown crosses a whole second. Comparing
             // with last frame's value keeps a sound from repeating every frame at 6, 5, 4, 3, 2

@@ -64,6 +64,25 @@ public class GobPool
 			go = MakeCopy(mTemplates[type]);
 			pool.Add(go);
 		}
+		else
+		{
+			// A used copy comes back as its template is: its children shown or hidden as there, a tile frozen as there.
+			GameObject template = mTemplates[type];
+			for (int i = 0; i < template.transform.childCount; i++)
+			{
+				Transform child = template.transform.GetChild(i);
+				Transform copy = go.transform.Find(child.name);
+				if (copy != null)
+				{
+					copy.gameObject.SetActive(child.gameObject.activeSelf);
+				}
+			}
+			Tile tile = go.GetComponent<Tile>();
+			if (tile != null)
+			{
+				tile.bFrozen = template.GetComponent<Tile>().bFrozen;
+			}
+		}
 		go.SetActive(true);
 		return go;
 	}

@@ -30,6 +30,7 @@ public class LetterTile : Tile
 	public override void		SetTile()                                           // SET THE TILE UP
 	{
 		base.SetTile();
+		_gold = false;										// a reused tile is not gold until set so
 
 		// Drawing a letter consumes one from the shared pool.
 		LetterGenerator.Letter 		letter = LetterGenerator.inst.GetNextLetter();
@@ -60,7 +61,7 @@ public class LetterTile : Tile
 		}
 		else
 		{
-			// Timed levels keep tiles blue and leave the gold flag unchanged.
+			// Timed levels keep tiles blue.
 			if (DBM.mLevelData.timed > 0)							// Always use blue in timed
 			{
 				mTileColor 	= NeedManager.NeedTypes.BLUE_TILE;

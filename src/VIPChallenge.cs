@@ -405,8 +405,6 @@ public class VIPChallenge : MonoBehaviour
 		if (!_ready)
 			return;
 
-		_oldScore = (int)_score;
-
 		// Monitor timer
 		_timeLeft -= TimeKeeper.deltaTime;
 		// Running out clears _ready, so the end-of-level path runs from here only once.
@@ -418,8 +416,8 @@ public class VIPChallenge : MonoBehaviour
 		}
 
 		// When the score crosses the next milestone in bonusSlots, 30 seconds are added and the
-		// index moves on. At most one milestone is awarded per frame. _oldScore is read before
-		// CountUpScore changes _score this frame.
+		// index moves on. At most one milestone is awarded per frame. _oldScore is last frame's
+		// score: CountUpScore changes _score after Update, and _oldScore is stored after this check.
 		if (_oldScore < (int)bonusSlots[bonusIndex] && (int)_score >= (int)bonusSlots[bonusIndex])
 		{
 			// Bonus!
@@ -428,6 +426,7 @@ public class VIPChallenge : MonoBehaviour
 			_timeLeft += 30f;
 			bonusIndex += 1;
 		}
+		_oldScore = (int)_score;
 
 		// Do time run out sound
 		if ((float)_oldTimeLeft > 6f && (float)_timeLeft <= 6f)

@@ -178,6 +178,15 @@ public class FeatureTests
 	}
 
 	[Fact]
+	public void AWordThatTakesATimedLevelsScorePastTheNextBonusSlotAddsThirtySeconds()
+	{
+		string[] s = Screens(Play(Unlocked(8), "click NextBtn\nwait 1\ndrag 0,0 1,0 2,0\nwait 0.5\ndrag 0,0 1,0 2,0\nwait 0.5\ndrag 0,0 1,0 2,0\nwait 2\nshow\n"
+			+ "drag 0,2 1,2 2,2 3,2\nwait 2\nshow\n"));
+		Assert.Contains("TimeLeft: 0:25\nBonusScore: 00159", s[1]);
+		Assert.Contains("TimeLeft: 0:53", s[2]);   // QUAD passes 200: 2 seconds on, 30 added
+	}
+
+	[Fact]
 	public void LevelFourteenAsksOnceForARatingAndFromLevelTenVIPIsUnlocked()
 	{
 		string data = Unlocked(13);
@@ -222,6 +231,23 @@ public class FeatureRuleTests
 		var go = new GameObject(name);
 		go.transform.SetParent(parent, false);
 		return go.AddComponent<T>();
+	}
+
+	[Fact]
+	public void AFrozenTileWhoseIceBrokeComesBackFromThePoolFrozen()
+	{
+		var pool = new GobPool();
+		pool.InitPool(GobPool.TYPES.FROZEN_TILE, global::Board.LetterTilePrefab("FrozenTile", new GameObject("Tiles").transform, frozen: true).gameObject, 1);
+		GameObject used = pool.Spawn(GobPool.TYPES.FROZEN_TILE);
+		// A blast breaks its ice as LetterTile.Pop does; then a word takes it.
+		used.transform.Find("SelectZone").gameObject.SetActive(true);
+		used.GetComponent<LetterTile>().UnFreeze();
+		used.SetActive(false);
+		GameObject again = pool.Spawn(GobPool.TYPES.FROZEN_TILE);
+		Assert.Same(used, again);
+		Assert.True(again.GetComponent<LetterTile>().bFrozen);
+		Assert.True(again.transform.Find("FrozenOverlay").gameObject.activeSelf);
+		Assert.False(again.transform.Find("SelectZone").gameObject.activeSelf);
 	}
 
 	[Fact]

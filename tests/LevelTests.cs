@@ -199,6 +199,19 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void ALetterTileSetUpAgainFromThePoolIsNoLongerGold()
+	{
+		LetterGenerator.inst = new LetterGenerator();
+		LetterGenerator.inst.BuildLetterPool();
+		CoreLoopBase.inst = ChallengeGameCode.gameCodeInst = new ChallengeGameCode();
+		DBM.mLevelData = new CD_LevelData.Data();
+		LetterTile tile = global::Board.LetterTilePrefab("Tile", new UnityEngine.GameObject("Tiles").transform);
+		tile.SetToGold(true);   // a level string's &
+		tile.SetTile();         // the copy back as an ordinary letter
+		Assert.Equal(0, tile.GetGold());
+	}
+
+	[Fact]
 	public void StarsAreCountedAgainstInclusiveThresholds()
 	{
 		var stars = new StarBonusController();

@@ -72,9 +72,18 @@ public class TitleTests
 	{
 		string output = PlayerRun.Run("wait 3\nclick LevelsBtn\nwait 0.5\nclick LevelBtn 4\nwait 1\nshow\nclick LevelBtn 2\nwait 1\nshow\nquit\n", Player(gems: 0, energy: 0));
 		Assert.DoesNotContain("LevelMode", output);
+		Assert.Contains("button LevelBtn is not interactable", output);
 		string[] screens = output.Split("== TitleScene_mobile ==");
 		Assert.DoesNotContain("RefillText", screens[^2]);
 		Assert.Contains("RefillText: OUT OF ENERGY? FILL IT UP!", screens[^1]);
+	}
+
+	[Fact]
+	public void AButtonListenersExceptionIsLoggedAndTheGameGoesOn()
+	{
+		// Offline with an empty cache the level select has no pages to turn to: its right arrow throws.
+		string output = PlayerRun.Run("wait 3\nclick LevelsBtn\nwait 0.5\nclick RightBtn\nwait 0.5\nshow\nquit\n", offline: true);
+		Assert.Contains("[LeftBtn]\n[RightBtn]", output.Split("== TitleScene_mobile ==")[^1]);
 	}
 
 	[Fact]
