@@ -142,7 +142,10 @@ public class CD_BannerData
 	public void Load(string jsonData)
 	{		
 		items.Clear();
-		if (string.IsNullOrEmpty(jsonData)) return;
+		if (string.IsNullOrEmpty(jsonData))
+		{
+			return;
+		}
 		
 		Hashtable table = JSON.JsonDecode(jsonData) as Hashtable;			
 		
@@ -223,7 +226,10 @@ public class CD_ConfigData
 	public void Load(string jsonData)
 	{		
 		items.Clear();
-		if (string.IsNullOrEmpty(jsonData)) return;
+		if (string.IsNullOrEmpty(jsonData))
+		{
+			return;
+		}
 		
 		Hashtable table = JSON.JsonDecode(jsonData) as Hashtable;			
 		

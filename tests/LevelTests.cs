@@ -50,19 +50,6 @@ public class LevelTests
 		["Players"][0]["UserData"]["X__LEVELDATA"].GetValue<string>());
 
 	[Fact]
-	public void ANewPlayerStartsTheFirstLevelWithItsGoalsAndABoardOfLetters()
-	{
-		string data = PlayerRun.NewDataFolder();
-		string[] screens = Screens(PlayerRun.Run("wait 3\nshow\nwait 3\nshow\nquit\n", data));
-		PlayerRun.InOrder(screens[^2], "CurrentLevel: LEVEL 1\nMoves: 10\nScore: 00000", "IntroLevel: Level 1", "BlueTiles: 4 BLUE");
-		Assert.DoesNotContain("IntroLevel", screens[^1]);
-		Assert.Contains("BlueLeft: 4", screens[^1]);
-		Assert.All(Board(screens[^1]), row => Assert.Matches("^[A-Z]{7}$", row));
-		Assert.Equal(4, PlayerRun.SavedResource(data, "Energy"));
-		Assert.Equal(1, PlayerRun.SavedResource(data, "GamesPlayed"));
-	}
-
-	[Fact]
 	public void AWordScoresItsLettersGoldTimesFourTimesItsLengthTakesAMoveAndTheColumnsRefill()
 	{
 		// & is a gold P. XQZ is no word and PA too short; the last drag steps onto the T above and back, which takes that T off.

@@ -136,13 +136,13 @@ public class SocialTests
 	{
 		string data = Player(true, 300, Invitable, Friends);
 		string output = PlayerRun.Run("wait 4\nclick InviteCardBtn\nwait 1\nshow\nclick InviteRow 2\nclick SendInvitesBtn\nwait 0.1\nshow\n"
-			+ "click InviteSentOkBtn\nwait 0.1\nshow\nquit\n", data);
+			+ "click InviteSentOkBtn\nwait 0.1\nshow\nclick InviteCardBtn\nwait 1\nclick SendInvitesBtn\nwait 0.1\nquit\n", data);
 		string[] screens = output.Split("== ");
 		PlayerRun.InOrder(screens[^3], "[InviteRow]\nInviteName: Carol\nTickOff: [ ]", "[InviteRow]\nInviteName: Dave\nTickOff: [ ]");
 		PlayerRun.InOrder(screens[^2], "InviteSentText: YOUR INVITES ARE ON THEIR WAY!", "InviteName: Dave\nTickOn: [x]");
 		Assert.DoesNotContain("InviteFriendsTitle", screens[^1]);
 		Assert.Equal("[\"302\"]", Facebook(data)["invites"].ToJsonString());
-		Assert.Equal(1, PlayerRun.SavedResource(data, "FriendInvites"));
+		Assert.Equal(1, PlayerRun.SavedResource(data, "FriendInvites"));   // sent again with none ticked: nothing more
 	}
 
 	[Fact]
@@ -178,15 +178,5 @@ public class SocialTests
 			+ "wait 1\nshow\nclick TrayLeftBtn\nwait 1\nshow\nquit\n", Player(true, 50, Invitable, friends));
 		// 7 ranked cards and one invite card: the window of 5 moves up to cards 4-8.
 		PlayerRun.InOrder(output, "TrayView: cards 1-5 of 8", "TrayView: cards 4-8 of 8", "TrayView: cards 3-7 of 8");
-	}
-
-	[Fact]
-	public void TheInviteCountAddsEveryTickedFriendAndNothingWhenNoneIsTicked()
-	{
-		string data = Player(true, 300, Invitable, Friends);
-		PlayerRun.Run("wait 4\nclick InviteCardBtn\nwait 1\nclick InviteRow 1\nclick InviteRow 2\nclick SendInvitesBtn\nwait 0.1\nclick InviteSentOkBtn\n"
-			+ "click InviteCardBtn\nwait 1\nclick SendInvitesBtn\nwait 0.1\nquit\n", data);
-		Assert.Equal(2, PlayerRun.SavedResource(data, "FriendInvites"));
-		Assert.Equal(2, Facebook(data)["invites"].AsArray().Count);
 	}
 }

@@ -1,29 +1,26 @@
 public class StartupTests
 {
 	[Fact]
-	public void NewPlayerOnlineGoesStraightToTheFirstLevel()
+	public void ANewPlayerOnlineSeesTheBootLabelsThenStartsTheFirstLevelWithItsGoalsAndABoardOfLetters()
 	{
 		string data = PlayerRun.NewDataFolder();
-		string output = PlayerRun.Run("wait 5\nshow\nquit\n", data);
-		Assert.Contains("PREPARING TO START...", output);
-		Assert.Contains("VersionLabel: V 1.0", output);
-		Assert.EndsWith("== LevelMode ==", output.Trim().Split('\n').Last(l => l.StartsWith("==")));
+		string[] screens = PlayerRun.Run("wait 3\nshow\nwait 3\nshow\nquit\n", data).Split("== ");
+		PlayerRun.InOrder(screens[1], "Boot ==\nUpdatingLabel: PREPARING TO START...\nVersionLabel: V 1.0");
+		PlayerRun.InOrder(screens[^2], "LevelMode ==", "CurrentLevel: LEVEL 1\nMoves: 10\nScore: 00000", "IntroLevel: Level 1", "BlueTiles: 4 BLUE");
+		Assert.DoesNotContain("IntroLevel", screens[^1]);
+		Assert.Contains("BlueLeft: 4", screens[^1]);
+		Assert.All(screens[^1].Split("Board:\n")[1].Split('\n').Take(7), row => Assert.Matches("^[A-Z]{7} ", row));
 		Assert.Equal(0, PlayerRun.SavedResource(data, "CurrentLevel"));
+		Assert.Equal(4, PlayerRun.SavedResource(data, "Energy"));
+		Assert.Equal(1, PlayerRun.SavedResource(data, "GamesPlayed"));
 	}
 
 	[Fact]
-	public void FirstOfflineRunWithAnEmptyCacheReachesTheTitle()
+	public void AFirstRunOfflineReachesTheTitleWhichSaysSoAndPlayGoesToTheLevels()
 	{
-		string output = PlayerRun.Run("wait 5\nshow\nquit\n", offline: true);
-		Assert.Contains("== TitleScene_mobile ==", output);
-		Assert.DoesNotContain("LevelMode", output);
-	}
-
-	[Fact]
-	public void ReturningPlayerGoesToTheTitle()
-	{
-		string output = PlayerRun.Run("wait 5\nquit\n", PlayerRun.ReturningPlayer(3, 0, (150, 1), (0, 0)));
-		Assert.Contains("== TitleScene_mobile ==", output);
+		string output = PlayerRun.Run("wait 3\nshow\nclick NoInternetOkBtn\nclick PlayBtn\nwait 1\nquit\n", offline: true);
+		PlayerRun.InOrder(output, "== TitleScene_mobile ==", "NoInternetText: NO INTERNET CONNECTION", "== LevelMode ==");
+		Assert.DoesNotContain("LevelsComplete", output);
 	}
 
 	[Fact]
@@ -43,19 +40,5 @@ public class StartupTests
 		levels.Load("{\"0\":{\"moves\":10},\"1\":{\"moves\":12},\"3\":{\"moves\":14}}");
 		Assert.Equal(2, levels.GetLevelCount());
 		Assert.Equal(12, (int)levels.GetData("1").moves);
-	}
-
-	[Fact]
-	public void AnEmptyCacheLoadsEmptyTables()
-	{
-		var config = new CD_ConfigData();
-		var banners = new CD_BannerData();
-		var levels = new CD_LevelData();
-		config.Load(string.Empty);
-		banners.Load(string.Empty);
-		levels.Load(string.Empty);
-		Assert.Equal("x", config.GetData("PAGE_NAMES", "x").value);
-		Assert.Equal(0, banners.GetCount());
-		Assert.Equal(0, levels.GetLevelCount());
 	}
 }

@@ -38,15 +38,6 @@ public class TitleTests
 	}
 
 	[Fact]
-	public void OfflineTheTitleSaysSoAndPlayGoesToTheLevels()
-	{
-		string output = PlayerRun.Run("wait 3\nshow\nclick NoInternetOkBtn\nclick PlayBtn\nwait 1\nquit\n", offline: true);
-		Assert.Contains("NoInternetText: NO INTERNET CONNECTION", output);
-		Assert.DoesNotContain("LevelsComplete", output);
-		Assert.EndsWith("== LevelMode ==", output.Trim().Split('\n').Last(l => l.StartsWith("==")));
-	}
-
-	[Fact]
 	public void PlayStartsTheLastUnlockedLevel()
 	{
 		string data = Player(gems: 0);

@@ -34,15 +34,8 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public long hiddenValue;
 
 		public ObscuredLong(long value) { currentCryptoKey = Random.Shared.NextInt64(1, long.MaxValue); hiddenValue = value ^ currentCryptoKey; }
-		long Get() { return hiddenValue ^ currentCryptoKey; }
 
 		public static implicit operator ObscuredLong(long v) { return new ObscuredLong(v); }
-		public static implicit operator long(ObscuredLong v) { return v.Get(); }
-		public static ObscuredLong operator ++(ObscuredLong v) { return new ObscuredLong(v.Get() + 1); }
-		public static ObscuredLong operator --(ObscuredLong v) { return new ObscuredLong(v.Get() - 1); }
-		public override string ToString() { return Get().ToString(); }
-		public override bool Equals(object o) { return o is ObscuredLong x && x.Get() == Get(); }
-		public override int GetHashCode() { return Get().GetHashCode(); }
 	}
 
 	[Serializable]

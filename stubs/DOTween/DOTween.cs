@@ -10,14 +10,14 @@ namespace DG.Tweening
 
 	public enum Ease { Linear, InOutSine, OutQuad, OutCubic, OutBack, OutElastic, OutBounce }
 
-	public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+	public enum RotateMode { Fast }
 
 	public class Tween
 	{
 		internal float delay, duration, elapsed;
 		internal Ease ease = Ease.OutQuad;	// DOTween's default ease
 		internal TweenCallback onStart, onComplete;
-		internal bool started, killed, snap, shortAngles;
+		internal bool started, killed, shortAngles;
 		readonly UnityEngine.Object target;
 		readonly bool hasTarget;
 		readonly Func<Vector3> get;
@@ -46,9 +46,7 @@ namespace DG.Tweening
 
 		internal void Apply(float k)
 		{
-			Vector3 v = k >= 1f ? end : start + delta * k;
-			if (snap) v = new Vector3(MathF.Round(v.x), MathF.Round(v.y), MathF.Round(v.z));
-			set(v);
+			set(k >= 1f ? end : start + delta * k);
 		}
 	}
 
@@ -98,14 +96,6 @@ namespace DG.Tweening
 			Tween[] all = tweens.ToArray();
 			tweens.Clear();
 			foreach (Tween t in all) t.killed = true;
-			if (complete)
-				foreach (Tween t in all)
-				{
-					if (t.TargetGone) continue;
-					if (!t.started) t.Begin();
-					t.Apply(1f);
-					t.onComplete?.Invoke();
-				}
 			return all.Length;
 		}
 
@@ -153,11 +143,9 @@ namespace DG.Tweening
 
 	public static class ShortcutExtensions
 	{
-		static Tweener To(Transform t, Func<Vector3> get, Action<Vector3> set, Vector3 end, float duration, bool snap = false)
+		static Tweener To(Transform t, Func<Vector3> get, Action<Vector3> set, Vector3 end, float duration)
 		{
-			Tweener tw = new Tweener(t, get, set, end, duration);
-			tw.snap = snap;
-			return tw;
+			return new Tweener(t, get, set, end, duration);
 		}
 
 		// Setters that change one axis only, leaving the others as they are at that moment.
@@ -182,36 +170,36 @@ namespace DG.Tweening
 
 		public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
 		{
-			return To(target, () => target.position, v => target.position = v, endValue, duration, snapping);
+			return To(target, () => target.position, v => target.position = v, endValue, duration);
 		}
 
 		public static Tweener DOMoveY(this Transform target, float endValue, float duration, bool snapping = false)
 		{
 			Func<Vector3> g = () => target.position;
-			return To(target, g, Y(g, v => target.position = v), new Vector3(0f, endValue, 0f), duration, snapping);
+			return To(target, g, Y(g, v => target.position = v), new Vector3(0f, endValue, 0f), duration);
 		}
 
 		public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
 		{
-			return To(target, () => target.localPosition, v => target.localPosition = v, endValue, duration, snapping);
+			return To(target, () => target.localPosition, v => target.localPosition = v, endValue, duration);
 		}
 
 		public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
 		{
 			Func<Vector3> g = () => target.localPosition;
-			return To(target, g, X(g, v => target.localPosition = v), new Vector3(endValue, 0f, 0f), duration, snapping);
+			return To(target, g, X(g, v => target.localPosition = v), new Vector3(endValue, 0f, 0f), duration);
 		}
 
 		public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false)
 		{
 			Func<Vector3> g = () => target.localPosition;
-			return To(target, g, Y(g, v => target.localPosition = v), new Vector3(0f, endValue, 0f), duration, snapping);
+			return To(target, g, Y(g, v => target.localPosition = v), new Vector3(0f, endValue, 0f), duration);
 		}
 
 		public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
 		{
 			Tweener tw = To(target, () => target.eulerAngles, v => target.eulerAngles = v, endValue, duration);
-			tw.shortAngles = mode == RotateMode.Fast;
+			tw.shortAngles = true;
 			return tw;
 		}
 	}

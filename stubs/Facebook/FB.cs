@@ -11,8 +11,7 @@ namespace Facebook.Unity
 {
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
     public delegate void InitDelegate();
-    public delegate void HideUnityDelegate(bool isUnityShown);
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 
     public interface IResult
     {
@@ -53,7 +52,6 @@ namespace Facebook.Unity
     public class FacebookUser
     {
         public string id, name;
-        public string picture;   // optional picture URL (invitable friends)
     }
 
     internal class FacebookState
@@ -64,7 +62,7 @@ namespace Facebook.Unity
         public bool loggedIn;
         public string token;
         public List<string> invites = new List<string>();
-        public bool loginFails, loginCancels;   // set by a test to make the next logins fail / be cancelled
+        public bool loginCancels;   // set by a test to make the next logins be cancelled
     }
 
     /// <summary>The local Facebook account (facebook.json in the data folder), read by the PlayFab stand-in.</summary>
@@ -94,7 +92,6 @@ namespace Facebook.Unity
             File.WriteAllText(statePath, JsonSerializer.Serialize(state, Opts));
         }
 
-        public static FacebookUser Me => S.me;
         public static IReadOnlyList<FacebookUser> Friends => S.friends;
     }
 
@@ -105,7 +102,7 @@ namespace Facebook.Unity
         public static bool IsInitialized => initializedFor != null && initializedFor == LocalFacebook.FilePath;
         public static bool IsLoggedIn => IsInitialized && LocalFacebook.S.loggedIn && LocalFacebook.S.token != null;
 
-        public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null)
+        public static void Init(InitDelegate onInitComplete = null)
         {
             Engine.NextFrame(() =>
             {
@@ -123,8 +120,7 @@ namespace Facebook.Unity
             {
                 var s = LocalFacebook.S;
                 FbResult r;
-                if (s.loginFails) r = new FbResult(null, "login failed");
-                else if (s.loginCancels) r = new FbResult(null, null, true);
+                if (s.loginCancels) r = new FbResult(null, null, true);
                 else
                 {
                     s.loggedIn = true;
@@ -144,16 +140,11 @@ namespace Facebook.Unity
             LocalFacebook.Save();
         }
 
-        static Dictionary<string, object> User(FacebookUser u)
-        {
-            var d = new Dictionary<string, object> { ["id"] = u.id, ["name"] = u.name };
-            if (u.picture != null) d["picture"] = new Dictionary<string, object> { ["data"] = new Dictionary<string, object> { ["url"] = u.picture } };
-            return d;
-        }
+        static Dictionary<string, object> User(FacebookUser u) => new Dictionary<string, object> { ["id"] = u.id, ["name"] = u.name };
 
         static Dictionary<string, object> Data(List<FacebookUser> users) => new Dictionary<string, object> { ["data"] = users.Select(User).ToList() };
 
-        /// <summary>Answers "me" (id, name, first_name, last_name), "me/friends" and "me/invitable_friends"; anything else fails.</summary>
+        /// <summary>Answers "me" (id, name, first_name, last_name) and "me/invitable_friends"; anything else fails.</summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
             var s = LocalFacebook.S;
@@ -169,7 +160,6 @@ namespace Facebook.Unity
                 d["last_name"] = sp < 0 ? "" : name.Substring(sp + 1);
                 r = new FbResult(d);
             }
-            else if (path == "me/friends") r = new FbResult(Data(s.friends));
             else if (path == "me/invitable_friends") r = new FbResult(Data(s.invitable_friends));
             else r = new FbResult(null, "unsupported");
             Engine.NextFrame(() => callback?.Invoke(r));

@@ -20,13 +20,7 @@ namespace PlayFab
         public static string CatalogFile;
     }
 
-    public enum PlayFabErrorCode { Unknown, NotLoggedIn, AccountNotFound, InvalidParams, InsufficientFunds, InvalidFacebookToken }
-
-    public class PlayFabError
-    {
-        public PlayFabErrorCode Error;
-        public string ErrorMessage;
-    }
+    public class PlayFabError { }
 
     public delegate void ErrorCallback(PlayFabError error);
 
@@ -56,8 +50,7 @@ namespace PlayFab
 
         class Fail : Exception
         {
-            public PlayFabErrorCode Code;
-            public Fail(PlayFabErrorCode code, string msg) : base(msg) { Code = code; }
+            public Fail(string msg) : base(msg) { }
         }
 
         static void Load()
@@ -80,10 +73,10 @@ namespace PlayFab
             try
             {
                 Load();
-                if (needLogin && me == null) throw new Fail(PlayFabErrorCode.NotLoggedIn, "not logged in");
+                if (needLogin && me == null) throw new Fail("not logged in");
                 return (work(), null);
             }
-            catch (Fail f) { return (default(T), new PlayFabError { Error = f.Code, ErrorMessage = f.Message }); }
+            catch (Fail) { return (default(T), new PlayFabError()); }
         }
 
         static void Deliver<T>(T r, PlayFabError e, Action<T> ok, Action<PlayFabError> err)
@@ -101,7 +94,7 @@ namespace PlayFab
         static T Changed<T>(T result) { Save(); return result; }
 
         static PlayerState Find(string playFabId) =>
-            playFabId == null ? me : state.Players.Find(p => p.PlayFabId == playFabId) ?? throw new Fail(PlayFabErrorCode.AccountNotFound, "unknown player " + playFabId);
+            playFabId == null ? me : state.Players.Find(p => p.PlayFabId == playFabId) ?? throw new Fail("unknown player " + playFabId);
 
         static Dictionary<string, V> Pick<V>(Dictionary<string, string> src, List<string> keys, Func<string, V> f) =>
             src.Where(kv => keys == null || keys.Contains(kv.Key)).ToDictionary(kv => kv.Key, kv => f(kv.Value));
@@ -132,17 +125,16 @@ namespace PlayFab
                 var (r, e) = Exec(() =>
                 {
                     var p = state.Players.Find(x => x.CustomId == request.CustomId && request.CustomId != null);
-                    bool created = p == null;
-                    if (created)
+                    if (p == null)
                     {
                         if (string.IsNullOrEmpty(request.CustomId) || request.CreateAccount != true)
-                            throw new Fail(PlayFabErrorCode.AccountNotFound, "User not found");
+                            throw new Fail("User not found");
                         p = new PlayerState { PlayFabId = Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant(), CustomId = request.CustomId };
                         state.Players.Add(p);
                         Save();
                     }
                     me = p;
-                    return new LoginResult { PlayFabId = p.PlayFabId, NewlyCreated = created };
+                    return new LoginResult { PlayFabId = p.PlayFabId };
                 }, false);
                 Deliver(r, e, resultCallback, errorCallback);
             });
@@ -152,10 +144,10 @@ namespace PlayFab
             Run(resultCallback, errorCallback, () => new GetTitleDataResult { Data = Pick(TitleData(), request.Keys, v => v) });
 
         public static void GetUserData(GetUserDataRequest request, Action<GetUserDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
-            Run(resultCallback, errorCallback, () => new GetUserDataResult { Data = Pick(Find(request.PlayFabId).UserData, request.Keys, v => new UserDataRecord { Value = v, LastUpdated = DateTime.UtcNow }) });
+            Run(resultCallback, errorCallback, () => new GetUserDataResult { Data = Pick(Find(request.PlayFabId).UserData, request.Keys, v => new UserDataRecord { Value = v }) });
 
         public static void GetUserReadOnlyData(GetUserDataRequest request, Action<GetUserDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
-            Run(resultCallback, errorCallback, () => new GetUserDataResult { Data = Pick(Find(request.PlayFabId).ReadOnlyData, request.Keys, v => new UserDataRecord { Value = v, LastUpdated = DateTime.UtcNow }) });
+            Run(resultCallback, errorCallback, () => new GetUserDataResult { Data = Pick(Find(request.PlayFabId).ReadOnlyData, request.Keys, v => new UserDataRecord { Value = v }) });
 
         public static void UpdateUserData(UpdateUserDataRequest request, Action<UpdateUserDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
             Run(resultCallback, errorCallback, () =>
@@ -196,9 +188,9 @@ namespace PlayFab
             Run(resultCallback, errorCallback, () =>
             {
                 if (string.IsNullOrEmpty(request.DisplayName) || request.DisplayName.Length > 25)
-                    throw new Fail(PlayFabErrorCode.InvalidParams, "DisplayName must be 1 to 25 characters");
+                    throw new Fail("DisplayName must be 1 to 25 characters");
                 me.DisplayName = request.DisplayName;
-                return Changed(new UpdateUserTitleDisplayNameResult { DisplayName = me.DisplayName });
+                return Changed(new UpdateUserTitleDisplayNameResult());
             });
 
         public static void LinkFacebookAccount(LinkFacebookAccountRequest request, Action<LinkFacebookAccountResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
@@ -206,7 +198,7 @@ namespace PlayFab
             {
                 var token = Facebook.Unity.AccessToken.CurrentAccessToken;
                 if (token == null || request.AccessToken != token.TokenString)
-                    throw new Fail(PlayFabErrorCode.InvalidFacebookToken, "invalid Facebook access token");
+                    throw new Fail("invalid Facebook access token");
                 me.FacebookId = token.UserId;
                 return Changed(new LinkFacebookAccountResult());
             });
@@ -218,9 +210,9 @@ namespace PlayFab
             Run(resultCallback, errorCallback, () =>
             {
                 me.VirtualCurrency.TryGetValue(request.VirtualCurrency ?? "", out int balance);
-                if (balance < request.Amount) throw new Fail(PlayFabErrorCode.InsufficientFunds, "insufficient funds");
+                if (balance < request.Amount) throw new Fail("insufficient funds");
                 me.VirtualCurrency[request.VirtualCurrency] = balance - request.Amount;
-                return Changed(new ModifyUserVirtualCurrencyResult { VirtualCurrency = request.VirtualCurrency, Balance = balance - request.Amount });
+                return Changed(new ModifyUserVirtualCurrencyResult());
             });
 
         public static void AddUserVirtualCurrency(AddUserVirtualCurrencyRequest request, Action<ModifyUserVirtualCurrencyResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
@@ -228,14 +220,13 @@ namespace PlayFab
             {
                 me.VirtualCurrency.TryGetValue(request.VirtualCurrency ?? "", out int balance);
                 me.VirtualCurrency[request.VirtualCurrency] = balance + request.Amount;
-                return Changed(new ModifyUserVirtualCurrencyResult { VirtualCurrency = request.VirtualCurrency, Balance = balance + request.Amount });
+                return Changed(new ModifyUserVirtualCurrencyResult());
             });
 
         // The player's country is known only where the state names one.
         public static void GetPlayerProfile(GetPlayerProfileRequest request, Action<GetPlayerProfileResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
             Run(resultCallback, errorCallback, () => new GetPlayerProfileResult { PlayerProfile = new PlayerProfileModel
             {
-                PlayerId = me.PlayFabId, DisplayName = me.DisplayName,
                 Locations = me.CountryCode == null ? new List<LocationModel>() : new List<LocationModel> { new LocationModel { CountryCode = me.CountryCode } }
             } });
 
@@ -251,7 +242,7 @@ namespace PlayFab
             {
                 var body = (request.Body ?? new Dictionary<string, object>()).ToDictionary(kv => kv.Key, kv => kv.Value as string ?? JsonSerializer.Serialize(kv.Value));
                 me.Events.Add(new PlayerEvent { EventName = request.EventName, Body = body });
-                return Changed(new WriteEventResponse { EventId = Guid.NewGuid().ToString("N") });
+                return Changed(new WriteEventResponse());
             });
     }
 }

@@ -1,11 +1,8 @@
-// Stand-in for the UniRate rating prompt plug-in: records that a rating was asked for.
+// Stand-in for the UniRate rating prompt plug-in: no store page opens.
 public class UniRate
 {
 	static UniRate instance;
 	public static UniRate Instance => instance ??= new UniRate();
 
-	/// <summary>True once RateIfNetworkAvailable has been called.</summary>
-	public bool ratePrompted;
-
-	public void RateIfNetworkAvailable() { ratePrompted = true; }
+	public void RateIfNetworkAvailable() { }
 }

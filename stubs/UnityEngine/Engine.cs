@@ -12,7 +12,6 @@ namespace UnityEngine
         public static string DataFolder;
         public static string ActiveScene { get; private set; }
         public static bool QuitRequested { get; internal set; }
-        public static string LastOpenedURL { get; internal set; }   // set by Application.OpenURL
         public static event Action OnFrame;
         public static IEnumerable<GameObject> Objects => objects.Where(o => !o.destroyed).ToArray();
 
@@ -91,7 +90,7 @@ namespace UnityEngine
             foreach (var mb in behaviours.ToArray()) if (!mb.destroyed && mb.awoken) Send(mb, "OnApplicationFocus", focused);
         }
 
-        public static void SetTouch(Vector2 screenPosition, TouchPhase phase) => Input.touch = new Touch { position = screenPosition, phase = phase, fingerId = 0 };
+        public static void SetTouch(Vector2 screenPosition, TouchPhase phase) => Input.touch = new Touch { position = screenPosition, phase = phase };
         public static void ClearTouch() => Input.touch = null;
         public static void SetKey(KeyCode key, bool held) { if (held) Input.keys.Add(key); else Input.keys.Remove(key); }
 

@@ -32,14 +32,13 @@ namespace UnityEngine
         }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32 }
+    public enum TouchPhase { Began, Moved, Ended }
+    public enum KeyCode { Escape = 27 }
 
     public struct Touch
     {
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
-        public int fingerId { get; set; }
     }
 
     public static class Input
@@ -55,7 +54,7 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => keys.Contains(key);
     }
 
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
+    public enum ScreenOrientation { Portrait = 1, AutoRotation = 5 }
 
     public static class Screen
     {
@@ -69,13 +68,13 @@ namespace UnityEngine
         public static bool autorotateToPortraitUpsideDown { get; set; }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, WebGLPlayer = 17 }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, WebGLPlayer = 17 }
 
     public static class Application
     {
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static string dataPath => Path.Combine(AppContext.BaseDirectory, "Data");
-        public static void OpenURL(string url) => Engine.LastOpenedURL = url;
+        public static void OpenURL(string url) { }
         public static void Quit() => Engine.QuitRequested = true;
     }
 
@@ -150,7 +149,7 @@ namespace UnityEngine
     public class Animator : Behaviour { }
     public class CanvasGroup : Component { public float alpha { get; set; } = 1f; }
 
-    public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
+    public enum TextureFormat { ARGB32 = 5, RGB24 = 3 }
     public class Texture : Object
     {
         public virtual int width { get; set; }

@@ -9,7 +9,7 @@ namespace UnityEngine
     {
         public static int NameToLayer(string layerName) => layerName switch
         {
-            "Default" => 0, "TransparentFX" => 1, "Ignore Raycast" => 2, "Water" => 4, "UI" => 5, "SELECT" => 8, "MASK" => 9, _ => -1
+            "SELECT" => 8, "MASK" => 9, _ => -1
         };
     }
 
@@ -25,7 +25,6 @@ namespace UnityEngine
 
     public abstract class Collider2D : Behaviour
     {
-        public Vector2 offset { get; set; }
         public Rigidbody2D attachedRigidbody
         {
             get { for (var t = transform; t != null; t = t.parent) { var rb = t.GetComponent<Rigidbody2D>(); if (rb != null) return rb; } return null; }
@@ -40,7 +39,7 @@ namespace UnityEngine
         public Vector2 size { get; set; } = new Vector2(1, 1);
         internal override void Bounds(out Vector2 min, out Vector2 max)
         {
-            Vector2 c = transform.TransformPoint(offset);
+            Vector2 c = transform.position;
             var s = transform.lossyScale;
             var half = new Vector2(Math.Abs(size.x * s.x) / 2, Math.Abs(size.y * s.y) / 2);
             min = c - half;
@@ -51,14 +50,11 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public static class Physics2D
@@ -118,38 +114,15 @@ namespace UnityEngine
 
         static void Collide(Collider2D mine, Collider2D other)
         {
-            foreach (var mb in mine.gameObject.GetComponents<MonoBehaviour>()) Engine.Send(mb, "OnCollisionEnter2D", new Collision2D { collider = other, otherCollider = mine });
-            foreach (var mb in other.gameObject.GetComponents<MonoBehaviour>()) Engine.Send(mb, "OnCollisionEnter2D", new Collision2D { collider = mine, otherCollider = other });
+            foreach (var mb in mine.gameObject.GetComponents<MonoBehaviour>()) Engine.Send(mb, "OnCollisionEnter2D", new Collision2D { collider = other });
+            foreach (var mb in other.gameObject.GetComponents<MonoBehaviour>()) Engine.Send(mb, "OnCollisionEnter2D", new Collision2D { collider = mine });
         }
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
             => RaycastAll(origin, direction, distance, layerMask).FirstOrDefault();
 
-        // A zero direction tests the point; otherwise the ray meets each box (a ray starting inside one hits it at 0).
+        // The scripts cast with a zero direction only: the hits are the boxes that hold the point.
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            var hits = new List<RaycastHit2D>();
-            var dir = direction.normalized;
-            foreach (var c in Colliders())
-            {
-                if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
-                if (dir == Vector2.zero) { if (c.Contains(origin)) hits.Add(new RaycastHit2D { collider = c, point = origin }); continue; }
-                c.Bounds(out var mn, out var mx);
-                float t0 = 0, t1 = distance;
-                if (!Slab(origin.x, dir.x, mn.x, mx.x, ref t0, ref t1) || !Slab(origin.y, dir.y, mn.y, mx.y, ref t0, ref t1)) continue;
-                hits.Add(new RaycastHit2D { collider = c, point = origin + dir * t0, distance = t0 });
-            }
-            return hits.OrderBy(h => h.distance).ToArray();
-        }
-
-        static bool Slab(float o, float d, float min, float max, ref float t0, ref float t1)
-        {
-            if (Math.Abs(d) < 1e-9f) return o >= min && o <= max;
-            float a = (min - o) / d, b = (max - o) / d;
-            if (a > b) (a, b) = (b, a);
-            t0 = Math.Max(t0, a);
-            t1 = Math.Min(t1, b);
-            return t0 <= t1;
-        }
+            => Colliders().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0 && c.Contains(origin)).Select(c => new RaycastHit2D { collider = c }).ToArray();
     }
 }
