@@ -28,8 +28,6 @@ public class FeatureTests
 	/// <summary>The level's screens that show commands printed, in order (each with its HUD and board).</summary>
 	static string[] Screens(string output) => output.Split("== ").Where(s => s.StartsWith("LevelMode") && s.Contains("CurrentLevel:")).ToArray();
 
-	static string[] Board(string screen) => screen.Substring(screen.IndexOf("Board:")).Split('\n').Skip(1).Take(7).Select(l => l.Substring(0, 7)).ToArray();
-
 	static char Cell(string[] board, int column, int row) => board[6 - row][column];
 
 	static string Column(string[] board, int column) => string.Concat(Enumerable.Range(0, 7).Select(r => Cell(board, column, r)));
@@ -45,7 +43,7 @@ public class FeatureTests
 	{
 		string[] s = Screens(Play(Unlocked(2), "show\ndrag 3,0 3,1 3,2 3,3\nwait 2\nshow\ntap 3,0\nwait 3\nshow\n"
 			+ "drag 5,0 5,1 5,2 5,3\nwait 2\nshow\ntap 5,0\nwait 3\nshow\n"));
-		string[] start = Board(s[1]), tesla = Board(s[2]), row = Board(s[3]), tesla2 = Board(s[4]), column = Board(s[5]);
+		string[] start = PlayerRun.Board(s[1]), tesla = PlayerRun.Board(s[2]), row = PlayerRun.Board(s[3]), tesla2 = PlayerRun.Board(s[4]), column = PlayerRun.Board(s[5]);
 		Assert.Equal(Rows(2, "FOOT"), start);
 		Assert.Contains("LineWipeHelpText", s[1]);
 		// FOOT goes up column 3; its Tesla drops to the bottom under the letters above.
@@ -68,7 +66,7 @@ public class FeatureTests
 	public void AFiveTileWordLeavesABombWhoseTapClearsTheTilesAroundIt()
 	{
 		string[] s = Screens(Play(Unlocked(3), "show\ndrag 3,0 3,1 3,2 3,3 3,4\nwait 3\nshow\ntap 3,0\nwait 3\nshow\n"));
-		string[] start = Board(s[1]), bomb = Board(s[2]), after = Board(s[3]);
+		string[] start = PlayerRun.Board(s[1]), bomb = PlayerRun.Board(s[2]), after = PlayerRun.Board(s[3]);
 		Assert.Equal(Rows(3, "JUICY"), start);
 		Assert.Equal('[', Cell(bomb, 3, 0));
 		Assert.Contains("Score: 00085", s[2]);
@@ -85,7 +83,7 @@ public class FeatureTests
 	public void BlockersHoldToysUpUntilAWordBesideThemAndToysAtTheBottomAreCollectedWhileTheSolidStays()
 	{
 		string[] s = Screens(Play(Unlocked(15), "show\ndrag 1,0 1,1 1,2\nwait 2\nshow\ndrag 5,0 5,1 5,2\nwait 2\nshow\n"));
-		string[] start = Board(s[1]), one = Board(s[2]), two = Board(s[3]);
+		string[] start = PlayerRun.Board(s[1]), one = PlayerRun.Board(s[2]), two = PlayerRun.Board(s[3]);
 		Assert.Equal("!CK@ID!", start[6]);
 		Assert.Equal("\"AMRRO\"", start[5]);
 		Assert.Contains("ToyLeft: 2", s[1]);
@@ -129,7 +127,7 @@ public class FeatureTests
 		Assert.Contains("BoostsHelpText", s[1]);
 		Assert.Contains("BigHintWord: PWNS", s[2]);   // P (3,2), W (2,1), N (3,1), S (3,0)
 		Assert.Contains("WildcardText: TAP A TILE TO MAKE IT A JOKER", s[3]);
-		string[] joker = Board(s[4]), shuffled = Board(s[5]);
+		string[] joker = PlayerRun.Board(s[4]), shuffled = PlayerRun.Board(s[5]);
 		Assert.Equal("*ELSAKE", joker[6]);
 		Assert.Equal(string.Concat(joker.SelectMany(r => r).Order()), string.Concat(shuffled.SelectMany(r => r).Order()));
 		Assert.NotEqual(joker, shuffled);
@@ -145,7 +143,7 @@ public class FeatureTests
 		string output = Play(data, "show\ndrag 1,1 2,1 3,1\nwait 0.5\nshow\ndrag 0,0 1,0 2,0\nwait 1.5\nshow\ndrag 6,0 5,0 4,0\nwait 2\nshow\n"
 			+ "click NextBtn\nwait 0.5\nshow\nclick PauseBtn\nclick RestartBtn\nwait 7\nshow\ndrag 1,1 2,1 3,1\nwait 0.5\nshow\n");
 		string[] s = Screens(output);
-		Assert.Equal(Rows(1, "CAT"), Board(s[1]));
+		Assert.Equal(Rows(1, "CAT"), PlayerRun.Board(s[1]));
 		Assert.Contains("HelpWithCATText", s[1]);
 		Assert.Contains("Moves: 12", s[2]);   // EGO is not a step: its tiles are dark
 		Assert.Contains("Moves: 11", s[3]);
@@ -155,7 +153,7 @@ public class FeatureTests
 		Assert.DoesNotContain("HelpText", s[5]);
 		Assert.Contains("1,", Resource(data)["tutorialsFinished"].GetValue<string>());
 		// Restarted, the level plays on the same board without the tutorial, and EGO is a word.
-		Assert.Equal(Rows(1, "CAT"), Board(s[6]));
+		Assert.Equal(Rows(1, "CAT"), PlayerRun.Board(s[6]));
 		Assert.DoesNotContain("HelpWith", s[6]);
 		Assert.Contains("Moves: 11", s[7]);
 	}
@@ -169,8 +167,8 @@ public class FeatureTests
 		Assert.Contains("TimeLeft: 0:28", s[2]);
 		// JAB 12 x 3 and FEZ 15 x 3 fill the bonus bar past x2, so WAX scores 13 x 3 x 2.
 		Assert.Contains("BonusScore: 00159", s[3]);
-		string[] board = Board(s[3]);
-		Assert.Equal(Rows(8), Board(s[1]));
+		string[] board = PlayerRun.Board(s[3]);
+		Assert.Equal(Rows(8), PlayerRun.Board(s[1]));
 		Assert.All(board.Take(3), row => Assert.StartsWith("...", row));
 		Assert.Equal(Rows(8).Select(r => r.Substring(3)), board.Select(r => r.Substring(3)));
 		Assert.Contains("TimeLeft: 0:00", s[4]);
@@ -206,7 +204,7 @@ public class FeatureTests
 	[Fact]
 	public void TheLevelStringAndHelpLevelAreReadBackwardsSevenCellsToARowFromTheBottomLeft()
 	{
-		string[] board = Board(Screens(Play(Unlocked(15), "show\n"))[1]);
+		string[] board = PlayerRun.Board(Screens(Play(Unlocked(15), "show\n"))[1]);
 		string level = Reverse(Level(15)["level"].GetValue<string>()), help = Reverse(Level(15)["helplevel"].GetValue<string>());
 		// Each column holds its level-string tiles where they were put, then its help tiles in order on top.
 		for (int c = 0; c < 7; c++)

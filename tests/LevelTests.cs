@@ -39,13 +39,6 @@ public class LevelTests
 	/// <summary>The screens printed, in order (each from its "== scene ==" line).</summary>
 	static string[] Screens(string output) => output.Split("== ").Skip(1).ToArray();
 
-	/// <summary>The last board printed: 7 rows of 7 cells, top row first.</summary>
-	static string[] Board(string output)
-	{
-		string[] lines = output.Substring(output.LastIndexOf("Board:")).Split('\n');
-		return lines.Skip(1).Take(7).Select(l => l.Substring(0, 7)).ToArray();
-	}
-
 	static JsonNode SavedLevels(string data) => JsonNode.Parse(JsonNode.Parse(File.ReadAllText(Path.Combine(data, "playfab.json")))
 		["Players"][0]["UserData"]["X__LEVELDATA"].GetValue<string>());
 
@@ -58,9 +51,9 @@ public class LevelTests
 			Level(10, "J1", board));
 		string[] screens = Screens(output);
 		Assert.Contains("Moves: 10\nScore: 00000", screens[^2]);
-		Assert.Equal(board, Board(screens[^2]).Select(r => r.Replace('I', '~').Replace('P', '&')).ToArray());
+		Assert.Equal(board, PlayerRun.Board(screens[^2]).Select(r => r.Replace('I', '~').Replace('P', '&')).ToArray());
 		Assert.Contains("Moves: 9\nScore: 00042", screens[^1]);   // (P 3 x 4 for gold + A 1 + T 1) x 3
-		string[] after = Board(screens[^1]);
+		string[] after = PlayerRun.Board(screens[^1]);
 		Assert.Equal("SITZZZZ", after[6]);
 		Assert.Equal("XQZZZZZ", after[5]);
 		Assert.Matches("^[A-Z]{7}$", after[0]);

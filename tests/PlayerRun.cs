@@ -36,6 +36,13 @@ public static class PlayerRun
 		return JsonSerializer.Deserialize<ObscuredInt>(resource[field].ToJsonString(), new JsonSerializerOptions { IncludeFields = true });
 	}
 
+	/// <summary>The last board printed: 7 rows of 7 cells, top row first.</summary>
+	public static string[] Board(string output)
+	{
+		string[] lines = output.Substring(output.LastIndexOf("Board:")).Split('\n');
+		return lines.Skip(1).Take(7).Select(l => l.Substring(0, 7)).ToArray();
+	}
+
 	/// <summary>Asserts that the parts were printed in this order.</summary>
 	public static void InOrder(string output, params string[] parts)
 	{

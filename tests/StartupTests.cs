@@ -9,7 +9,7 @@ public class StartupTests
 		PlayerRun.InOrder(screens[^2], "LevelMode ==", "CurrentLevel: LEVEL 1\nMoves: 10\nScore: 00000", "IntroLevel: Level 1", "BlueTiles: 4 BLUE");
 		Assert.DoesNotContain("IntroLevel", screens[^1]);
 		Assert.Contains("BlueLeft: 4", screens[^1]);
-		Assert.All(screens[^1].Split("Board:\n")[1].Split('\n').Take(7), row => Assert.Matches("^[A-Z]{7} ", row));
+		Assert.All(PlayerRun.Board(screens[^1]), row => Assert.Matches("^[A-Z]{7}$", row));
 		Assert.Equal(0, PlayerRun.SavedResource(data, "CurrentLevel"));
 		Assert.Equal(4, PlayerRun.SavedResource(data, "Energy"));
 		Assert.Equal(1, PlayerRun.SavedResource(data, "GamesPlayed"));
