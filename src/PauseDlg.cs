@@ -52,13 +52,13 @@ public class PauseDlg : MonoBehaviour {
 
     /// <summary>
     /// Sound is muted or unmuted from the state before the toggle, then the stored flag flips, so
-    /// the button colour and label read the new state.
+    /// the button colour and label read the new state. Music stays muted while it is off.
     /// </summary>
     public void ToggleSound() {
         SoundManager.inst.PlaySfx( "NormalClick" );
 
         if ( DBM.res.SoundOn ) SoundManager.inst.MuteAllSound();
-        else                   SoundManager.inst.UnMuteSound();
+        else if ( DBM.res.MusicOn ) SoundManager.inst.UnMuteSound();
         DBM.res.ToggleSound();
 
         Color OnColor = DRANORIX.Utils.GetColorFromHex( 0xAAF532 );
@@ -70,10 +70,9 @@ public class PauseDlg : MonoBehaviour {
     public void ToggleMusic() {
         SoundManager.inst.PlaySfx( "NormalClick" );
 
-        // The music toggle calls the same mute and unmute calls as the sound toggle. Only the
-        // stored flag it flips differs.
+        // Music plays only while sound is on too, as PlayMusic sets it.
         if ( DBM.res.MusicOn )  SoundManager.inst.MuteAllSound();
-        else                    SoundManager.inst.UnMuteSound();
+        else if ( DBM.res.SoundOn ) SoundManager.inst.UnMuteSound();
         DBM.res.ToggleMusic();
 
         Color OnColor = DRANORIX.Utils.GetColorFromHex( 0xAAF532 );

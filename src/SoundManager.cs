@@ -107,8 +107,6 @@ public class SoundManager : MonoBehaviour {
 	}
     public void PlayLoopSpecial(AudioClip clip)
     {
-        // When sound is off, StopSpecial also returns early, so a special loop started before
-        // sound was turned off keeps playing.
         if (DBM.res.SoundOn == false)
             return;
 
@@ -120,9 +118,6 @@ public class SoundManager : MonoBehaviour {
 
     public void StopSpecial()
     {
-        if (DBM.res.SoundOn == false)
-            return;
-
         loop2.Stop();
     }
 
@@ -196,8 +191,7 @@ public class SoundManager : MonoBehaviour {
             Debug.LogWarning( "Music clip not found!" );
 			return;
 		}
-		// A second request for the same clip name is ignored, even after StopMusic, because
-		// mCurrentMusic is never cleared.
+		// A second request for the current clip name is ignored; StopMusic clears it.
 		if( mCurrentMusic == clip.name ) {
 			return;
 		}
@@ -261,6 +255,11 @@ public class SoundManager : MonoBehaviour {
 	}
 
 	public void StopMusic() {
+		if( null != _IR ) {
+			StopCoroutine( _IR );
+			_IR = null;
+		}
+		mCurrentMusic = string.Empty;
 		_musicSrc.Stop();
 	}
 

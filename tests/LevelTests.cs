@@ -192,6 +192,35 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void StoppedMusicStaysStoppedAndThePauseTogglesKeepItMutedWhileSoundOrMusicIsOff()
+	{
+		(DBM dbm, SoundManager sound) = (DBM.inst, SoundManager.inst);
+		try
+		{
+			DBM.inst = new DBM();
+			var manager = new UnityEngine.GameObject("SoundManager");
+			new UnityEngine.GameObject("SFXSources").transform.SetParent(manager.transform, false);
+			SoundManager.inst = manager.AddComponent<SoundManager>();
+			SoundManager.inst.sfx = new UnityEngine.AudioClip[0];
+			UnityEngine.AudioSource music = SoundManager.inst._musicSrc;
+			SoundManager.inst.PlayMusicQuick(new UnityEngine.AudioClip { name = "Title" });
+			SoundManager.inst.StopMusic();
+			typeof(SoundManager).GetMethod("Update", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(SoundManager.inst, null);
+			Assert.False(music.isPlaying);
+			var pause = new UnityEngine.GameObject("PauseDlg").AddComponent<PauseDlg>();
+			pause.SoundOnBtn = LevelScene.Toggle("SoundOnBtn", pause.transform, pause.ToggleSound);
+			pause.MusicOnBtn = LevelScene.Toggle("MusicOnBtn", pause.transform, pause.ToggleMusic);
+			// Sound off, music off, music on, music off, sound on, music on.
+			Action[] toggles = { pause.ToggleSound, pause.ToggleMusic, pause.ToggleMusic, pause.ToggleMusic, pause.ToggleSound, pause.ToggleMusic };
+			Assert.Equal(new[] { true, true, true, true, true, false }, toggles.Select(toggle => { toggle(); return music.mute; }));
+		}
+		finally
+		{
+			(DBM.inst, SoundManager.inst) = (dbm, sound);
+		}
+	}
+
+	[Fact]
 	public void StarsAreCountedAgainstInclusiveThresholds()
 	{
 		var stars = new StarBonusController();
