@@ -73,9 +73,9 @@ public class TitleLogic : MonoBehaviour
 			mPointyFinger.SetActive(true);
 		}
 
-		// Unlocked once the level count minus one reaches 10, or if the saved flag is set;
-		// VIPChallenge checks against 9 instead.
-		bool bVIPUnlocked = DBM.res.GetLevelCount() - 1 >= 10;
+		// Unlocked once the last level reached is index 9 (level 10), or if the saved flag is set;
+		// the VIP button's tap checks the same.
+		bool bVIPUnlocked = DBM.res.GetLevelCount() - 1 >= 9;
 
 		bVIPUnlocked |= DBM.res.VIPUnlocked;
 
@@ -306,7 +306,7 @@ public class TitleLogic : MonoBehaviour
 			return;
 		}
 
-		bool bVIPUnlocked = DBM.res.GetLevelCount() - 1 >= 9;
+		bool bVIPUnlocked = DBM.res.GetLevelCount() - 1 >= 9 || DBM.res.VIPUnlocked;
 
 		if (bVIPUnlocked) {
 			VIPCheckCredits();

@@ -60,6 +60,17 @@ public class ChallengeTests
 	}
 
 	[Fact]
+	public void AtTheUnlockLevelOrWithTheSavedUnlockTheVIPButtonShowsOpenAndEntersTheChallenge()
+	{
+		foreach (string data in new[] { Player(levels: 10), Player(levels: 5, saved: "VIPUnlocked=1") })
+		{
+			string[] screens = PlayerRun.Run("wait 4\nshow\nclick VIPChallengeBtn\nwait 3\nquit\n", data).Split("== ");
+			Assert.DoesNotContain("VIPChallengeLocked", screens[3]);
+			Assert.StartsWith("ChallengeMode", screens[4]);
+		}
+	}
+
+	[Fact]
 	public void TheFirstChallengeAsksForANameOfferingTheFacebookOne()
 	{
 		string data = Player();
