@@ -86,8 +86,9 @@ public class AdvancedFrameAnimator : MonoBehaviour
 				_currentFrameIndex = mClipDuration;
 		}
 
-		// Maps elapsed time onto a slot. With a duration of 1 and 5 slots, time 0.5 gives slot 2.
-		_currentFrame = (int)DRANORIX.Utils.GraphLerp(0, mClipDuration, 0, _expandedFrameCount, _currentFrameIndex);
+		// Maps elapsed time onto a slot. With a duration of 1 and 5 slots, time 0.5 gives slot 2,
+		// and time 1 the last slot.
+		_currentFrame = Mathf.Min((int)DRANORIX.Utils.GraphLerp(0, mClipDuration, 0, _expandedFrameCount, _currentFrameIndex), _expandedFrameCount - 1);
 		// Negative entries, the "*" slots, hide the image.
 		if (_currentFrame < 0 || (_currentFrame < _expandedFrames.Length && _expandedFrames[_currentFrame] < 0))
 		{

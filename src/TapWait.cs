@@ -23,6 +23,7 @@ public class TapWait : MonoBehaviour
     void OnEnable() {
         _enabled = true;
         mMessage.SetActive(false);
+        mCircle.gameObject.SetActive(true);
         mWaitCounter = 0f;
         mCircle.fillAmount = 0f;
     }

@@ -218,7 +218,7 @@ public class FeatureTests
 
 /// <summary>
 /// The rules beneath the features, run here: the collect column, GetLevelTile's choice by mode and
-/// chance, and the boosters' price. They set the game's statics that LevelTests' own checks set too,
+/// chance, the boosters' price, a help's tap wait and a frame animation. They set the game's statics that LevelTests' own checks set too,
 /// so both are in one collection and never run side by side.
 /// </summary>
 [Collection("Game statics")]
@@ -246,6 +246,37 @@ public class FeatureRuleTests
 		Assert.True(again.GetComponent<LetterTile>().bFrozen);
 		Assert.True(again.transform.Find("FrozenOverlay").gameObject.activeSelf);
 		Assert.False(again.transform.Find("SelectZone").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void AHelpsTapWaitFillsItsCircleAgainWhenItIsShownAgain()
+	{
+		var help = new GameObject("Help");
+		help.SetActive(false);
+		var wait = help.AddComponent<TapWait>();
+		wait.mCircle = Child<Image>("Circle", help.transform);
+		wait.mMessage = Child<TMPro.TextMeshProUGUI>("TapToContinue", help.transform).gameObject;
+		help.SetActive(true);
+		for (int i = 0; i < 70; i++)
+			Engine.RunFrame();
+		Assert.True(wait.mMessage.activeSelf);
+		help.SetActive(false);
+		help.SetActive(true);
+		Engine.RunFrame();
+		Assert.True(wait.mCircle.gameObject.activeSelf && wait.mCircle.fillAmount > 0);
+		Assert.False(wait.mMessage.activeSelf);
+	}
+
+	[Fact]
+	public void AOneShotFrameAnimationEndsOnItsLastFrame()
+	{
+		var anim = new GameObject("Anim").AddComponent<AdvancedFrameAnimator>();
+		anim.mTargetSprite = Child<Image>("Image", anim.transform);
+		anim.mSprites = new[] { new Sprite(), new Sprite(), new Sprite() };
+		(anim.mAnimationList, anim.mLoop) = ("0-2", false);
+		for (int i = 0; i < 70; i++)
+			Engine.RunFrame();
+		Assert.Same(anim.mSprites[2], anim.mTargetSprite.sprite);
 	}
 
 	[Fact]
