@@ -82,10 +82,10 @@ public class NewHighScoreDlg : MonoBehaviour {
 		newBoom.transform.localPosition = origin + new Vector3(Utils.RndRange(-130, 130), Utils.RndRange(-130, 130), 0);
 		newBoom.SetActive(true);
 		
-		// Each firework copy is destroyed after 3 seconds, even if the fireworks coroutine is
-		// stopped.
-		yield return new WaitForSeconds(3);
-		Destroy(newBoom);
+		// Each firework copy is destroyed after 3 seconds on the utility runner, even if the
+		// fireworks coroutine is stopped or the dialog closes and ends this one.
+		Utils.WaitFor(3, (obj) => Destroy(newBoom));
+		yield break;
 	}
 
 	public void 	OnCloseBtn()
@@ -147,6 +147,7 @@ public class NewHighScoreDlg : MonoBehaviour {
 			RenderTexture.active = null;
 
 			mHighScoreCamera.SetActive(false);
+			Destroy(tex);
 		});
 	}
 

@@ -38,7 +38,7 @@ public class VIPTimeUp : MonoBehaviour
     public GameObject mEnergyMeter;
     public GameObject mGetEnergyDlg;
 
-    int _rankPosition = 0;
+    int _rankPosition = int.MaxValue;
     #endregion
 
     #region Methods
