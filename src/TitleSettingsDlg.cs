@@ -29,7 +29,7 @@ public class TitleSettingsDlg : MonoBehaviour
 	{
 		SoundManager.inst.PlaySfx("NormalClick");
 		if (DBM.res.SoundOn) SoundManager.inst.MuteAllSound();
-		else                 SoundManager.inst.UnMuteSound();
+		else if (DBM.res.MusicOn) SoundManager.inst.UnMuteSound();
 		DBM.res.ToggleSound();
 		ShowToggles();
 	}
@@ -38,7 +38,7 @@ public class TitleSettingsDlg : MonoBehaviour
 	{
 		SoundManager.inst.PlaySfx("NormalClick");
 		if (DBM.res.MusicOn) SoundManager.inst.MuteAllSound();
-		else                 SoundManager.inst.UnMuteSound();
+		else if (DBM.res.SoundOn) SoundManager.inst.UnMuteSound();
 		DBM.res.ToggleMusic();
 		ShowToggles();
 	}
