@@ -435,20 +435,22 @@ public class CD_LevelData
 			float		fValue	= 0.0f;
 			string		sValue	= string.Empty;
 
+			// The scratch values are cleared before each read, so a missing key gives 0 or an empty
+			// string rather than the previous key's value.
 			RBG.Utils.GetSafe(B, "stringid", ref newData.string_id);
 			RBG.Utils.GetSafe(B, "moves", ref iValue); 				newData.moves = iValue;
-			RBG.Utils.GetSafe(B, "star1", ref iValue); 				newData.star1 = iValue;
-			RBG.Utils.GetSafe(B, "star2", ref iValue); 				newData.star2 = iValue;
-			RBG.Utils.GetSafe(B, "star3", ref iValue); 				newData.star3 = iValue;
-			RBG.Utils.GetSafe(B, "mode", ref iValue); 				newData.mode = iValue;
-			RBG.Utils.GetSafe(B, "timed", ref iValue); 				newData.timed = iValue;
-			RBG.Utils.GetSafe(B, "chance", ref iValue); 			newData.chance = iValue;
+			iValue = 0;	RBG.Utils.GetSafe(B, "star1", ref iValue); 		newData.star1 = iValue;
+			iValue = 0;	RBG.Utils.GetSafe(B, "star2", ref iValue); 		newData.star2 = iValue;
+			iValue = 0;	RBG.Utils.GetSafe(B, "star3", ref iValue); 		newData.star3 = iValue;
+			iValue = 0;	RBG.Utils.GetSafe(B, "mode", ref iValue); 		newData.mode = iValue;
+			iValue = 0;	RBG.Utils.GetSafe(B, "timed", ref iValue); 		newData.timed = iValue;
+			iValue = 0;	RBG.Utils.GetSafe(B, "chance", ref iValue); 		newData.chance = iValue;
 
 			RBG.Utils.GetSafe(B, "collect", ref sValue);			newData.collect = sValue;
-			RBG.Utils.GetSafe(B, "level", ref sValue);				newData.level = sValue;
+			sValue = string.Empty;	RBG.Utils.GetSafe(B, "level", ref sValue);	newData.level = sValue;
 
-			RBG.Utils.GetSafe(B, "helplevel", ref sValue);			newData.helpLevel = sValue;
-			RBG.Utils.GetSafe(B, "help", ref iValue); 				newData.help = iValue;
+			sValue = string.Empty;	RBG.Utils.GetSafe(B, "helplevel", ref sValue);	newData.helpLevel = sValue;
+			iValue = 0;	RBG.Utils.GetSafe(B, "help", ref iValue); 		newData.help = iValue;
 
 			items.Add(count.ToString(), newData);						
 			
@@ -518,13 +520,14 @@ public class CD_AdFreqData
 
 			Hashtable B = pair.Value as Hashtable;
 							
-			// One scratch int receives each value before it is converted to ObscuredInt.
+			// One scratch int receives each value before it is converted to ObscuredInt. It is
+			// cleared before each read, so a missing key gives 0.
 			int			iValue	= 0;
 			RBG.Utils.GetSafe(B, "stringid", ref newData.string_id);
 			RBG.Utils.GetSafe(B, "waitcount", ref iValue); 					newData.waitCount = iValue;
-			RBG.Utils.GetSafe(B, "modulo", ref iValue); 					newData.modulo = iValue;
-			RBG.Utils.GetSafe(B, "friendchance", ref iValue); 				newData.friendChance = iValue;
-			RBG.Utils.GetSafe(B, "introbanners", ref iValue);				newData.introAdmob = iValue;
+			iValue = 0;	RBG.Utils.GetSafe(B, "modulo", ref iValue); 			newData.modulo = iValue;
+			iValue = 0;	RBG.Utils.GetSafe(B, "friendchance", ref iValue); 		newData.friendChance = iValue;
+			iValue = 0;	RBG.Utils.GetSafe(B, "introbanners", ref iValue);		newData.introAdmob = iValue;
 
 			items.Add(pair.Key, newData);			
 		}	

@@ -34,11 +34,14 @@ public class StartupTests
 	}
 
 	[Fact]
-	public void LevelsLoadOnlyUpToTheFirstMissingKey()
+	public void LevelsLoadOnlyUpToTheFirstMissingKeyAndAFieldALevelLacksIsEmpty()
 	{
 		var levels = new CD_LevelData();
-		levels.Load("{\"0\":{\"moves\":10},\"1\":{\"moves\":12},\"3\":{\"moves\":14}}");
+		levels.Load("{\"0\":{\"moves\":10},\"1\":{\"moves\":12,\"star1\":100,\"level\":\"CAT\"},\"3\":{\"moves\":14}}");
 		Assert.Equal(2, levels.GetLevelCount());
 		Assert.Equal(12, (int)levels.GetData("1").moves);
+		// A key the entry lacks reads as 0 or empty, not as the key read before it.
+		Assert.Equal(0, (int)levels.GetData("1").star2);
+		Assert.Equal("", (string)levels.GetData("1").helpLevel);
 	}
 }
