@@ -93,9 +93,10 @@ public class DBM : MonoBehaviour
             LoadUnits();
             mDone = true;
 		}, delegate(PlayFabError error){
+            // If the load fails, what the server holds is unknown, so the game runs offline: the
+            // local values are kept here and not sent over the player's saved data.
+            PlayfabManager.mRunningOffline = true;
             LoadUnits();
-            // If the load fails, every current userData key is missing from lastData, so all of
-            // them are sent, unless the game is running offline.
             PurgeDBM(false);
             mDone = true;
 		});
@@ -129,8 +130,8 @@ public class DBM : MonoBehaviour
 			string k = enumerator.Key.ToString();
 			string v = enumerator.Value.ToString();
 			
-			// lastData is updated before the request and is not rolled back when the request
-			// fails. A failed change is therefore not retried until its value changes again.
+			// lastData is updated before the request. A failed request takes its keys out of
+			// lastData again, so they are sent on the next save.
 			if (!lastData.ContainsKey(k))
 			{
 				dbChanges.Add(k,v);
@@ -152,7 +153,10 @@ public class DBM : MonoBehaviour
 			null,
 			delegate (PlayFabError error)
 			{
-				return;
+				foreach (string k in dbChanges.Keys)
+				{
+					lastData.Remove(k);
+				}
 			});
 		}
 	}

@@ -584,8 +584,8 @@ public class DB_Resources
         // single run. The value read just before it is not used.
         info.GlobalHS = CumulateScores(null);
 
-		// The promise resolves only after both the high score upload and the friend ranking fetch
-		// finish. If UpdateHighScore never completes, the promise never resolves.
+		// The promise resolves after both the high score upload and the friend ranking fetch
+		// finish, or once the upload fails.
 		PlayfabManager.inst.UpdateHighScore(info.GlobalHS).Done(() =>
 		{
             PlayfabManager.inst.GetMyFriendRankings()
@@ -595,6 +595,9 @@ public class DB_Resources
                 .Done(() => {
                     def.Resolve();
                 });
+		}).Fail(() =>
+		{
+            def.Resolve();
 		});
 
 		return def.Promise;

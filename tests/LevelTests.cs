@@ -204,6 +204,7 @@ public class LevelTests
 	public void SavingALevelKeepsTheBestScoreAndStarsAndUnlocksTheNextLevelButNoneAfterTheLast()
 	{
 		bool wasOffline = PlayfabManager.mRunningOffline;
+		string folder = UnityEngine.Engine.DataFolder;
 		PlayfabManager.mRunningOffline = true;
 		try
 		{
@@ -222,10 +223,62 @@ public class LevelTests
 			res.SetLevelInfo(1, 200, 1);
 			Assert.Equal(2, res.GetLevelCount());
 			Assert.Equal(700, res.globalHS);
+			// Online, the save also finishes when the high score upload fails (a data folder whose
+			// server is not logged in to refuses requests, as one that cannot be reached would).
+			PlayfabManager.mRunningOffline = false;
+			UnityEngine.Engine.DataFolder = PlayerRun.NewDataFolder();
+			saved = false;
+			res.SetLevelInfo(1, 300, 2).Done(() => saved = true);
+			UnityEngine.Engine.RunFrame();
+			Assert.True(saved);
 		}
 		finally
 		{
 			PlayfabManager.mRunningOffline = wasOffline;
+			UnityEngine.Engine.DataFolder = folder;
+		}
+	}
+
+	[Fact]
+	public void AFailedLoadSendsNothingOverTheSavedDataAndAFailedSaveIsSentAgain()
+	{
+		bool wasOffline = PlayfabManager.mRunningOffline;
+		string folder = UnityEngine.Engine.DataFolder;
+		DBM dbm = DBM.inst;
+		void LogIn(string id)
+		{
+			PlayFab.PlayFabClientAPI.LoginWithCustomID(new PlayFab.ClientModels.LoginWithCustomIDRequest { CustomId = id, CreateAccount = true }, null, null);
+			UnityEngine.Engine.RunFrame();
+		}
+		try
+		{
+			PlayfabManager.inst = new PlayfabManager();
+			DBM.inst = new DBM();
+			DBM.userData.Clear();
+			// Requests sent before the login fail, as they would with the server out of reach.
+			PlayfabManager.mRunningOffline = false;
+			string data = UnityEngine.Engine.DataFolder = PlayerRun.ReturningPlayer(7);
+			DBM.inst.LoadDatabases();
+			UnityEngine.Engine.RunFrame();
+			LogIn("returning");
+			DBM.inst.PurgeDBM();
+			Assert.Equal(7, PlayerRun.SavedResource(data, "GamesPlayed"));
+
+			PlayfabManager.mRunningOffline = false;
+			data = UnityEngine.Engine.DataFolder = PlayerRun.NewDataFolder();
+			DBM.res.IncGamesPlayed();
+			DBM.inst.PurgeDBM();
+			UnityEngine.Engine.RunFrame();
+			LogIn("new");
+			DBM.inst.PurgeDBM();
+			Assert.Equal(1, PlayerRun.SavedResource(data, "GamesPlayed"));
+		}
+		finally
+		{
+			PlayfabManager.mRunningOffline = wasOffline;
+			UnityEngine.Engine.DataFolder = folder;
+			DBM.inst = dbm;
+			DBM.userData.Clear();
 		}
 	}
 }
