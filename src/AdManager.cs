@@ -124,7 +124,7 @@ public class AdManager : MonoBehaviour
 
     public bool IsInterLevelAdReady()
     {
-        return Advertisement.IsReady("video");
+        return Advertisement.IsReady("inter");
     }
     public IEnumerator ShowInterlevelAd()
     {
