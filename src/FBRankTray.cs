@@ -103,12 +103,13 @@ public class FBRankTray : MonoBehaviour
     }
 
     /// <summary>
-    /// Moves the tray off screen and starts a refresh without storing it in _CR, so Show may start
-    /// a second one.
+    /// Moves the tray off screen and stops a refresh still waiting, whose Init would slide the tray
+    /// back up; Show starts the refresh again.
     /// </summary>
     public void Hide() {
         DRANORIX.Utils.SetLY(gameObject, -140f);
-        StartCoroutine( WaitForFriends() );
+        if (_CR != null) StopCoroutine( _CR );
+        _CR = null;
     }
 
     public void Show() {

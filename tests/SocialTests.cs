@@ -180,3 +180,43 @@ public class SocialTests
 		PlayerRun.InOrder(output, "TrayView: cards 1-5 of 8", "TrayView: cards 4-8 of 8", "TrayView: cards 3-7 of 8");
 	}
 }
+
+/// <summary>The rank tray's rules, on the game's own class.</summary>
+[Collection("Game statics")]
+public class SocialRuleTests
+{
+	[Fact]
+	public void AHiddenTrayStaysDownWithTheRankingsLoadedUntilItIsShownAgain()
+	{
+		string folder = UnityEngine.Engine.DataFolder;
+		void Wait() { for (int i = 0; i < 60; i++) UnityEngine.Engine.RunFrame(); }
+		try
+		{
+			UnityEngine.Engine.DataFolder = PlayerRun.NewDataFolder();
+			File.WriteAllText(Path.Combine(UnityEngine.Engine.DataFolder, "facebook.json"), "{\"loggedIn\":true,\"token\":\"EAAx\"}");
+			Facebook.Unity.FB.Init();
+			PlayfabManager.inst = new PlayfabManager();
+			PlayfabManager.inst.mRankings[0] = new PlayfabManager.FriendData { name = "Bob", lastScore = 3000 };
+			PlayfabManager.inst.mRankings[1] = new PlayfabManager.FriendData { name = "Alice", lastScore = 900 };
+			var tray = new UnityEngine.GameObject("FBRankTray").AddComponent<FBRankTray>();
+			tray.mRankItem = (UnityEngine.GameObject)typeof(TitleScene).GetMethod("RankCard", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+				.Invoke(null, new object[] { tray.transform });
+			tray.mInviteItem = new UnityEngine.GameObject("InviteItem");
+			tray.mInviteItem.SetActive(false);
+			Wait();
+			tray.Init();
+			Wait();
+			Assert.Equal(28.8f, tray.transform.localPosition.y, 3);
+			tray.Hide();
+			Wait();
+			Assert.Equal(-140f, tray.transform.localPosition.y, 3);
+			tray.Show();
+			Wait();
+			Assert.Equal(28.8f, tray.transform.localPosition.y, 3);
+		}
+		finally
+		{
+			UnityEngine.Engine.DataFolder = folder;
+		}
+	}
+}
