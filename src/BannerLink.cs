@@ -14,6 +14,7 @@ public class BannerLink : MonoBehaviour
 
     private string linkStr = string.Empty;
     private string _urlStr = string.Empty;
+    IEnumerator _picCR;
 
     IEnumerator GetPic (string urlStr)
     {
@@ -24,6 +25,9 @@ public class BannerLink : MonoBehaviour
         Texture2D picTexture = new Texture2D(800, 165, TextureFormat.ARGB32, false);
 
         yield return url;
+
+        // A failed download leaves the banner hidden.
+        if (!string.IsNullOrEmpty(url.error)) yield break;
 
         url.LoadImageIntoTexture(picTexture);
 
@@ -55,11 +59,13 @@ public class BannerLink : MonoBehaviour
         linkStr = GetLinkURL(bannerData);
 
         if (!DBM.res.IsBannerClicked(linkStr))
-            StartCoroutine(GetPic(bannerData.picURL));
+            StartCoroutine(_picCR = GetPic(bannerData.picURL));
     }
 
     public void HideFriendBanner()
     {
+		// A picture still downloading is stopped, so it cannot show the hidden banner again.
+		if (_picCR != null) StopCoroutine(_picCR);
 		mBannerPic.raycastTarget = false;
         mBannerPic.color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
     }
