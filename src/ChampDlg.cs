@@ -39,6 +39,9 @@ public class ChampDlg : MonoBehaviour
         },
         failure =>
         {
+            // With no reply, the rows are filled from the days already known.
+            if (mWaiting.IsDestroyed() == false)
+                FillInChamps();
         }
         );
     }
@@ -50,6 +53,12 @@ public class ChampDlg : MonoBehaviour
     void FillInChamps()
     {
         mWaiting.SetActive(false);
+
+        // Rows from an earlier opening are removed, so they do not pile up under the new ones.
+        foreach (ChampBox old in ChampBox.transform.parent.GetComponentsInChildren<ChampBox>())
+        {
+            if (old.gameObject != ChampBox) Destroy(old.gameObject);
+        }
 
         System.DateTime now = System.DateTime.UtcNow.Date;
         int today = now.Day;
