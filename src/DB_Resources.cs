@@ -492,9 +492,8 @@ public class DB_Resources
 
     public bool IsNotificationRead(string id)
     {
-        // This matches on the id followed by a comma, so "2," is found inside "12,". Ids that end
-        // in another id can read as already seen.
-        return info.notificationIDs.IndexOf(id + ",", System.StringComparison.InvariantCulture) > -1;
+        // This matches on the id with a comma before and after it, so "2" is not found inside "12,".
+        return ("," + info.notificationIDs).IndexOf("," + id + ",", System.StringComparison.InvariantCulture) > -1;
     }
 
     public void AddClickedBanner(string id)
@@ -504,24 +503,25 @@ public class DB_Resources
 
     public bool IsBannerClicked(string id)
     {
-        return info.bannersClicked.IndexOf(id + ",", System.StringComparison.InvariantCulture) > -1;
+        return ("," + info.bannersClicked).IndexOf("," + id + ",", System.StringComparison.InvariantCulture) > -1;
     }
 
     public bool LevelHasTutorial(int? levelCheck = null)
     {
-        // The chosen level only decides which tutorial is looked up. Whether the level has help at
-        // all is always checked against CurrentLevel, even when levelCheck is given.
+        // The chosen level, or CurrentLevel when none is given, decides both whether the level has
+        // help and which tutorial is looked up.
         string level = info.CurrentLevel + ",";
         if (levelCheck != null)
         {
             level = levelCheck + ",";
         }
-        var leveldata = CDM.inst.mLevels.GetData(info.CurrentLevel.ToString());
+        var leveldata = CDM.inst.mLevels.GetData((levelCheck ?? info.CurrentLevel).ToString());
         if (leveldata.help == 0)
         {
             return false;
         }
-        return info.tutorialsFinished.IndexOf(level, System.StringComparison.InvariantCulture) < 0;
+        // A comma before the level keeps "1," from being found inside "11,".
+        return ("," + info.tutorialsFinished).IndexOf("," + level, System.StringComparison.InvariantCulture) < 0;
     }
 
     public void FinishedLevelTutorial()
@@ -908,16 +908,16 @@ public class DB_Resources
             info.MadePurchase = true;
         }
 
-        // The merge keeps true for firstWildcard and firstNextLevel, the same as for the earned
-        // flags. A player who saw either intro in only one copy will get it again after the merge.
-        if (_backupVitals.firstWildcard)
+        // firstWildcard and firstNextLevel are true until their intro is seen, so the merge keeps
+        // false: an intro seen in either copy is not shown again.
+        if (!_backupVitals.firstWildcard)
         {
-            info.firstWildcard = true;
+            info.firstWildcard = false;
         }
 
-        if (_backupVitals.firstNextLevel)
+        if (!_backupVitals.firstNextLevel)
         {
-            info.firstNextLevel = true;
+            info.firstNextLevel = false;
         }
 
         if(_backupVitals.VIPUnlocked)
@@ -925,15 +925,13 @@ public class DB_Resources
             info.VIPUnlocked = true;
         }
 
-        // The stored list ends in a comma, so Split gives a trailing empty entry. That entry
-        // becomes ",", and it is appended if the current list does not already contain one.
+        // The stored list ends in a comma, so Split gives a trailing empty entry, which is skipped.
         // Example: "3,5," splits into "3", "5" and "".
         var split = _backupVitals.tutorialsFinished.Split(',');
         foreach(var s in split)
         {
-            // This is a plain substring test, so "1," counts as present when "11," is in the list.
-            // A finished tutorial for level 1 can therefore be skipped in the merge.
-            if (!info.tutorialsFinished.Contains(s + ","))
+            // A comma before the level keeps "1," from counting as present when "11," is in the list.
+            if (s != string.Empty && !("," + info.tutorialsFinished).Contains("," + s + ","))
             {
                 info.tutorialsFinished += s + ",";
             }
