@@ -165,14 +165,14 @@ public class AdManager : MonoBehaviour
 
                     _interAdFinished = false;
 
-                    SoundManager.inst.MuteAllSound();
+                    SoundManager.inst.AdMute();
 
                     ShowOptions options = new ShowOptions();
                     options.resultCallback = HandleShowResult;
                     Advertisement.Show("inter", options);
                     while (!_interAdFinished) yield return null;
 
-                    SoundManager.inst.UnMuteSound();
+                    SoundManager.inst.AdUnmute();
 
                     ob.gameObject.SetActive(false);
                     break;

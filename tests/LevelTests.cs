@@ -192,9 +192,9 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void StoppedMusicStaysStoppedAndThePauseTogglesKeepItMutedWhileSoundOrMusicIsOff()
+	public void StoppedMusicStaysStoppedAndThePauseTogglesAndAnInterlevelAdKeepItMutedWhileSoundOrMusicIsOff()
 	{
-		(DBM dbm, SoundManager sound) = (DBM.inst, SoundManager.inst);
+		(DBM dbm, SoundManager sound, CDM cdm) = (DBM.inst, SoundManager.inst, CDM.inst);
 		try
 		{
 			DBM.inst = new DBM();
@@ -213,10 +213,19 @@ public class LevelTests
 			// Sound off, music off, music on, music off, sound on, music on.
 			Action[] toggles = { pause.ToggleSound, pause.ToggleMusic, pause.ToggleMusic, pause.ToggleMusic, pause.ToggleSound, pause.ToggleMusic };
 			Assert.Equal(new[] { true, true, true, true, true, false }, toggles.Select(toggle => { toggle(); return music.mute; }));
+			// With music off, an interlevel ad leaves it muted when it ends.
+			pause.ToggleMusic();
+			CDM.inst = new CDM();
+			CDM.inst.mAdFreq.Load("{\"ALL\":{\"modulo\":1}}");
+			new UnityEngine.GameObject("BlockerScreen").AddComponent<GOBHelpers>();
+			var ads = new UnityEngine.GameObject("AdManager").AddComponent<AdManager>();
+			ads.StartCoroutine(ads.ShowInterlevelAd());
+			for (int i = 0; i < 5; i++) UnityEngine.Engine.RunFrame();
+			Assert.True(music.mute);
 		}
 		finally
 		{
-			(DBM.inst, SoundManager.inst) = (dbm, sound);
+			(DBM.inst, SoundManager.inst, CDM.inst) = (dbm, sound, cdm);
 		}
 	}
 
