@@ -708,6 +708,8 @@ public class ChallengeGameCode : CoreLoopBase {
                 if (masterCount > 50) break;
 
                 yield return null;
+                // A word submitted during the wait shrinks the list, so the count is read again.
+                tileCount = tiles.Count;
                 rnd1 = DRANORIX.Utils.RndRange(0, tileCount);
                 rnd2 = DRANORIX.Utils.RndRange(0, tileCount);
                 int checkCount = 0;
@@ -979,25 +981,21 @@ public class ChallengeGameCode : CoreLoopBase {
             Vector2 testLoc = testTile.transform.localPosition;
             Vector2 lastLoc = letters[letterIndex - 1].transform.localPosition;
 
-            // letterIndex and currWord are changed in the loop and not restored. After one branch
-            // returns, later siblings in this same loop extend the longer chain instead of the
-            // original prefix.
             if (Vector2.Distance(testLoc, lastLoc) < 100f)
             {
                 letters[letterIndex] = testTile;
-                letterIndex++;
-                currWord += testTile.GetLetter();
+                string nextWord = currWord + testTile.GetLetter();
 
-                if (currWord.Length > bestWord.Count)
+                if (nextWord.Length > bestWord.Count)
                 {
                     bestWord.Clear();
-                    for (int i = 0; i < letterIndex; i++)
+                    for (int i = 0; i <= letterIndex; i++)
                     {
                         bestWord.Add(letters[i].mSerial);
                     }
                 }
 
-                RecurseForWord(letters, letterIndex, currWord, bestWord);
+                RecurseForWord(letters, letterIndex + 1, nextWord, bestWord);
             }
         }
     }

@@ -1335,7 +1335,8 @@ public class CoreLoopBase : MonoBehaviour {
     }
 
     IEnumerator MoveTo(GameObject gob, Vector3 newpos, int column) {
-        Vector3 startPos = gob.transform.position;
+        // newpos is the column's local position, so the slide runs in local space.
+        Vector3 startPos = gob.transform.localPosition;
         float startX = startPos.x;
         float endPos = newpos.x;
         float t = 0;
@@ -1348,7 +1349,7 @@ public class CoreLoopBase : MonoBehaviour {
                 bDone = true;
             }
             startPos.x = Mathf.Lerp(startX, endPos, t);
-            gob.transform.position = startPos;
+            gob.transform.localPosition = startPos;
             if (bDone) break;
             yield return null;
             t += TimeKeeper.deltaTime * 8f;
@@ -2135,8 +2136,12 @@ public class CoreLoopBase : MonoBehaviour {
         }));
         bool bWaiting = true;
         // The final score adds 100 for each untriggered bomb, 50 for each tesla and 100 for each
-        // word left.
+        // word left, and on a timed level cleared of tiles the bonus that _DoClearedLevelAnim
+        // counts up.
         int finalScore = _finalScore + CompileExtraScores() + ((int)_wordsLeft * 100);
+        if (DBM.mLevelData.timed > 0 && _tileList.Count == 0) {
+            finalScore += (Mathf.Max((int)_wordsLeft, 1) + 1) * 1000;
+        }
         int stars = StarBonusController.inst.GetStars(finalScore);
         PlayfabManager.inst.LogEventParams("missionCompleted", 
             "missionID", ("M" + DBM.res.currentLevel.ToString().PadLeft(4, '0')),

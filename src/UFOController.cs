@@ -51,7 +51,12 @@ public class UFOController : MonoBehaviour {
 			candd.Add(t);
 		}
 
-		// Throws when no tile qualifies.
+		// With no tile to freeze, the UFO stays away and the event ends at once.
+		if(candd.Count == 0) {
+			GateKeeper.inst.TriggerEvent("UFO_EXIT");
+			onDone();
+			return;
+		}
 		Tile rt = candd[Utils.RndRange(0, candd.Count)];
 		int ci=0;
 		// If no column lies within 20 units, ci ends at 7 and colPos[ci] is out of range.

@@ -124,6 +124,8 @@ public class WordChecker : MonoBehaviour {
 		}
 		
 		public string FindRndWord(int letters) {
+			// Splits on demand, as IsValid does, when asked before Start has split this list.
+			if(!bOptimized) Optimize();
 			if(Words == null) return null;
 
 			// Scans forward from a random index only, so words before it are skipped; a null

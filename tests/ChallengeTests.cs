@@ -108,6 +108,16 @@ public class ChallengeTests
 	}
 
 	[Fact]
+	public void AWordThatTakesTheScorePastTheNextBonusSlotAddsThirtySeconds()
+	{
+		// After ZAP, QUIP (Q gold) scores 180: 312 passes 200, so 18 seconds for the word and 30 for the slot.
+		string output = PlayerRun.Run(Play + Zap + "drag 2,3 1,2 1,3 0,4\nwait 2.5\nshow\n", Player());
+		Assert.Contains("Score: 00312", output);
+		int[] times = TimesLeft(output);
+		Assert.InRange(times[2] - times[1], 44, 47);   // 48 added over the 2.5 seconds that pass
+	}
+
+	[Fact]
 	public void TimeUpPostsTheScoreShowsTheRankAndRetryReloadsTheChallenge()
 	{
 		string data = Player();

@@ -125,7 +125,7 @@ public class FeatureTests
 			+ "click HintBooster\nwait 2\nshow\nclick WildBooster\nwait 1\nshow\ntap 0,0\nwait 1\nshow\nclick ShuffleBooster\nwait 2\nshow\n"));
 		Assert.Contains("[ShuffleBooster]\n[HintBooster]\n[WildBooster]", s[1]);
 		Assert.Contains("BoostsHelpText", s[1]);
-		Assert.Contains("BigHintWord: PWNS", s[2]);   // P (3,2), W (2,1), N (3,1), S (3,0)
+		Assert.Contains("BigHintWord: PANELS", s[2]);   // P (3,2), A (2,2), N (3,1), E (4,2), L (4,1), S (3,0)
 		Assert.Contains("WildcardText: TAP A TILE TO MAKE IT A JOKER", s[3]);
 		string[] joker = PlayerRun.Board(s[4]), shuffled = PlayerRun.Board(s[5]);
 		Assert.Equal("*ELSAKE", joker[6]);
@@ -218,8 +218,9 @@ public class FeatureTests
 
 /// <summary>
 /// The rules beneath the features, run here: the collect column, GetLevelTile's choice by mode and
-/// chance, and the boosters' price. They set the game's statics that LevelTests' own checks set too,
-/// so both are in one collection and never run side by side.
+/// chance, the boosters' price, the timed-mode slide, the auto-hint search and the UFO's pick. They
+/// set the game's statics that LevelTests' own checks set too, so both are in one collection and
+/// never run side by side.
 /// </summary>
 [Collection("Game statics")]
 public class FeatureRuleTests
@@ -332,5 +333,54 @@ public class FeatureRuleTests
 			PlayfabManager.mRunningOffline = wasOffline;
 			DBM.inst = dbm;
 		}
+	}
+
+	[Fact]
+	public void ATimedModeTileSlidesStraightToItsNewColumn()
+	{
+		var frame = global::Board.Columns(new GameObject("Board").transform, new GameObject("Template"));
+		var game = new ChallengeGameCode { StartPositions = frame.starts };
+		var tile = Child<LetterTile>("Tile", frame.root.transform);
+		tile.transform.localPosition = new Vector3(global::Board.ColumnX(1), global::Board.RowY(3), 0);
+		tile.UnlockX();
+		float from = tile.transform.position.x, to = frame.starts[2].transform.position.x;
+		// As MonitorTimedMode moves it: to the new column's local position.
+		var slide = (System.Collections.IEnumerator)typeof(CoreLoopBase).GetMethod("MoveTo", BindingFlags.NonPublic | BindingFlags.Instance)
+			.Invoke(game, new object[] { tile.gameObject, frame.starts[2].transform.localPosition, 2 });
+		while (slide.MoveNext())
+		{
+			Assert.InRange(tile.transform.position.x, from - 0.01f, to + 0.01f);
+			Engine.RunFrame();
+		}
+		Assert.Equal(to, tile.transform.position.x, 3);
+	}
+
+	[Fact]
+	public void TheAutoHintSearchGoesOnWhenAWordShrinksTheBoardWhileItWaits()
+	{
+		var game = new ChallengeGameCode();
+		for (int i = 0; i < 9; i++)
+		{
+			var tile = new GameObject("Tile").AddComponent<LetterTile>();
+			tile.transform.position = new Vector3(2f * i, 0, 0);   // none within reach of another: the search keeps drawing
+			game._tileList.Add(tile);
+		}
+		var search = (System.Collections.IEnumerator)typeof(ChallengeGameCode).GetMethod("AutoFindHints", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(game, null);
+		search.MoveNext();
+		search.MoveNext();   // a round has counted 9 tiles and waits a frame
+		game._tileList.RemoveRange(3, 6);
+		for (int i = 0; i < 200; i++)
+			search.MoveNext();
+	}
+
+	[Fact]
+	public void AUFOWithNoLowSettledLetterToFreezeEndsItsEventAtOnce()
+	{
+		GateKeeper.inst = new GateKeeper();
+		var ufo = new GameObject("UFO");
+		ufo.SetActive(false);
+		bool done = false;
+		ufo.AddComponent<UFOController>().BlastATile(new GameObject[7], () => done = true);
+		Assert.True(done);
 	}
 }

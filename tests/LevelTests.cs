@@ -9,13 +9,13 @@ public class LevelTests
 	/// <summary>
 	/// A new player's data folder whose server holds a first level with a fixed board (rows top
 	/// first; ~ is a jelly I), 100/500/1000 for the stars, a plain second level, and an interstitial
-	/// ad before every game.
+	/// ad before every game. A timed first level has moves seconds.
 	/// </summary>
-	static string Level(int moves, string collect, params string[] rows)
+	static string Level(int moves, string collect, string[] rows, int timed = 0)
 	{
 		var first = new JsonObject
 		{
-			["stringid"] = "L1", ["moves"] = moves, ["star1"] = 100, ["star2"] = 500, ["star3"] = 1000, ["mode"] = 0, ["timed"] = 0,
+			["stringid"] = "L1", ["moves"] = moves, ["star1"] = 100, ["star2"] = 500, ["star3"] = 1000, ["mode"] = 0, ["timed"] = timed,
 			["chance"] = 0, ["collect"] = collect, ["level"] = "", ["help"] = 0,
 			// The level string is read backwards from the last cell: each row is written right to left.
 			["helplevel"] = string.Concat(rows.Select(r => new string(r.Reverse().ToArray())))
@@ -72,6 +72,16 @@ public class LevelTests
 		Assert.Equal(909, SavedLevels(data)["0"]["top_score"].GetValue<int>());
 		Assert.Equal(2, SavedLevels(data)["0"]["stars"].GetValue<int>());
 		Assert.NotNull(SavedLevels(data)["1"]);
+	}
+
+	[Fact]
+	public void ATimedLevelClearedOfTilesKeepsTheClearedBonusInItsScore()
+	{
+		string data = Level(30, "", new[] { "CAT" }, timed: 1);
+		// The three tiles slide to columns 1-3. CAT 15, 28 seconds left at 100 each, and 1000 for each second and one more.
+		string output = PlayerRun.Run("wait 5\ndrag 1,0 2,0 3,0\nwait 16\nshow\nquit\n", data);
+		PlayerRun.InOrder(output, "BonusScore: 31815", "ClearedBonus: 29,000 / BONUS!", "ScoreValue: 31,815");
+		Assert.Equal(31815, SavedLevels(data)["0"]["top_score"].GetValue<int>());
 	}
 
 	[Fact]
@@ -144,6 +154,12 @@ public class LevelTests
 		Assert.Equal("CAT", checker.ExpandWildCard("C*T"));   // the first letter from A that makes a word
 		Assert.Equal("Q*X", checker.ExpandWildCard("Q*X"));
 		Assert.False(checker.IsValidWord("Q*X"));
+		// A random word asked for before Start has split its list still comes from it.
+		var unsplit = new WordChecker();
+		((Hashtable)typeof(WordChecker).GetField("TreePairs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(unsplit)).Add("BA", new WordChecker.PairGroup("BAT,BAD"));
+		var word = Task.Run(() => unsplit.GetLetterWord(3));
+		Assert.True(word.Wait(5000), "no word");
+		Assert.Contains(word.Result, new[] { "BAT", "BAD" });
 	}
 
 	[Fact]
