@@ -382,7 +382,6 @@ public class ChallengeGameCode : CoreLoopBase {
             if (_oldScore < bonusSlots[bonusIndex] && (int)_score >= bonusSlots[bonusIndex])
             {
                 SoundManager.inst.PlaySfx("VO_TimeExtended", 0.7f);
-                SoundManager.inst.PlaySfx("VO_TimeExtended", 0.7f);
                 _wordsLeft += 30;
                 bonusIndex++;
             }

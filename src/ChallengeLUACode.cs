@@ -92,15 +92,15 @@ public class ChallengeLUACode : LUALogicBase
                     // change nothing here.
                     if (tutorialLevel == 1)
                     {
+                        // The step is raised before the wait so a second word during the half
+                        // second cannot run step 1 again.
+                        tutorialLevel = 2;
                         SendLogicMessage("RestoreTiles");
                         // The wait lets the restored tiles settle before the next help message is
                         // shown.
                         yield return new WaitForSeconds(0.5f);
                         SendLogicMessage("L1_Tutorial_P2");
                         PlayfabManager.inst.LogFUE("intro_first_word");
-                        // This case sets the step only after the wait, so a word submitted within
-                        // that half second re-enters step 1.
-                        tutorialLevel = 2;
                     }
                     else if (tutorialLevel == 2)
                     {

@@ -1178,7 +1178,7 @@ public class CoreLoopBase : MonoBehaviour {
         int endScore = _finalScore;
         float t = 0;
         while (t < 0.75f) {
-            _score = (int)Mathf.Lerp(startScore, endScore, t);
+            _score = (int)Mathf.Lerp(startScore, endScore, t / 0.75f);
             UpdateScoreText();
             yield return null;
             t += TimeKeeper.deltaTime;
@@ -1380,7 +1380,8 @@ public class CoreLoopBase : MonoBehaviour {
                 }
             }
             #endregion
-            if (bStillFalling) continue;
+            // Feeding is off during a tutorial and once the level has ended.
+            if (bStillFalling || !_feedTiles) continue;
             int lmask = ~(1 << LayerMask.NameToLayer("SELECT"));
             bool bAddedTile = false;
             // Each column is refilled from the top. Ray k probes k rows down, and the loop stops
@@ -2117,11 +2118,13 @@ public class CoreLoopBase : MonoBehaviour {
                 _tileList[i].GetComponent<Bomb1Tile>().TriggerBomb(false);
                 yield return TimeKeeper.Wait(0.5f);
                 i = 0;
+                continue;
             } else if (_tileList[i].isTesla) {
                 LineBlast(_tileList[i].transform.localPosition, DRANORIX.Utils.Chance(50) ? 2 : 3, 100f);
                 _tileList[i].gameObject.SetActive(false);
                 yield return TimeKeeper.Wait(1f);
                 i = 0;
+                continue;
             }
             ++i;
         }

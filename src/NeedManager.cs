@@ -164,7 +164,7 @@ public class NeedManager : MonoBehaviour
 				{
 					if (need.needType == NeedTypes.TOY)
 					{
-						need.UpdateCount(1, theTile.transform.localPosition, delay);
+						need.UpdateCount(1, theTile.transform.position, delay);
 						delay += 0.2f;
 					}
 				}

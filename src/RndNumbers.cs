@@ -24,9 +24,8 @@ public class RndNumbers : MonoBehaviour
     }
 
     void Start() {
-        // Splits on newline only, and each piece goes through int.Parse, so a trailing empty line
-        // fails to parse.
-        string[] numArr = nums.text.Split('\n');
+        // Splits on newline; empty pieces, such as after a trailing newline, are skipped.
+        string[] numArr = nums.text.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
         for( int i = 0; i < numArr.Length; ++i )
             iNums[i] = int.Parse(numArr[i]);

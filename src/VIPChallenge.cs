@@ -273,7 +273,7 @@ public class VIPChallenge : MonoBehaviour
 		while (mNameInputDlg.gameObject.activeSelf)
 			yield return null;
 
-		StartCoroutine(ShowIntroBanner());
+		yield return StartCoroutine(ShowIntroBanner());
 	}
 
 	IEnumerator ShowIntroBanner()
@@ -421,7 +421,6 @@ public class VIPChallenge : MonoBehaviour
 		if (_oldScore < (int)bonusSlots[bonusIndex] && (int)_score >= (int)bonusSlots[bonusIndex])
 		{
 			// Bonus!
-			SoundManager.inst.PlaySfx("VO_TimeExtended", .7f);
 			SoundManager.inst.PlaySfx("VO_TimeExtended", .7f);
 			_timeLeft += 30f;
 			bonusIndex += 1;
@@ -1193,7 +1192,7 @@ public class VIPChallenge : MonoBehaviour
         // already include this word, so it is added before DisplayWordScore.
         while (t < 0.75f)
         {
-            _score = (int)Mathf.Lerp(startScore, endScore, t);
+            _score = (int)Mathf.Lerp(startScore, endScore, t / 0.75f);
             UpdateScoreText();
             yield return null;
             t += TimeKeeper.deltaTime;

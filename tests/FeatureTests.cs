@@ -50,8 +50,9 @@ public class FeatureTests
 		Assert.Equal('{', Cell(tesla, 3, 0));
 		Assert.StartsWith(Column(start, 3).Substring(4, 3), Column(tesla, 3).Substring(1));
 		Assert.Contains("Moves: 11\nScore: 00028", s[2]);
-		// The first blast takes the whole bottom row (7 tiles) and nothing above it: every row drops by one.
-		Assert.Equal(tesla.Take(6), row.Skip(1));
+		// The first blast takes the whole bottom row (7 tiles) and nothing above it: every column drops by one
+		// (column 3, not fed during the tutorial, fills up once it ends).
+		Assert.All(Enumerable.Range(0, 7), c => Assert.StartsWith(Column(tesla, c).Substring(1).TrimEnd('.'), Column(row, c)));
 		Assert.Contains("Score: 00078", s[3]);
 		Assert.DoesNotContain("HelpText", s[3]);
 		// WORD then stands in column 5; the next blast takes that column only.
