@@ -1178,7 +1178,7 @@ public class CoreLoopBase : MonoBehaviour {
         int endScore = _finalScore;
         float t = 0;
         while (t < 0.75f) {
-            _score = (int)Mathf.Lerp(startScore, endScore, t);
+            _score = (int)Mathf.Lerp(startScore, endScore, t / 0.75f);
             UpdateScoreText();
             yield return null;
             t += TimeKeeper.deltaTime;
@@ -1335,7 +1335,8 @@ public class CoreLoopBase : MonoBehaviour {
     }
 
     IEnumerator MoveTo(GameObject gob, Vector3 newpos, int column) {
-        Vector3 startPos = gob.transform.position;
+        // newpos is the column's local position, so the slide runs in local space.
+        Vector3 startPos = gob.transform.localPosition;
         float startX = startPos.x;
         float endPos = newpos.x;
         float t = 0;
@@ -1348,7 +1349,7 @@ public class CoreLoopBase : MonoBehaviour {
                 bDone = true;
             }
             startPos.x = Mathf.Lerp(startX, endPos, t);
-            gob.transform.position = startPos;
+            gob.transform.localPosition = startPos;
             if (bDone) break;
             yield return null;
             t += TimeKeeper.deltaTime * 8f;
@@ -1379,7 +1380,8 @@ public class CoreLoopBase : MonoBehaviour {
                 }
             }
             #endregion
-            if (bStillFalling) continue;
+            // Feeding is off during a tutorial and once the level has ended.
+            if (bStillFalling || !_feedTiles) continue;
             int lmask = ~(1 << LayerMask.NameToLayer("SELECT"));
             bool bAddedTile = false;
             // Each column is refilled from the top. Ray k probes k rows down, and the loop stops
@@ -2116,11 +2118,13 @@ public class CoreLoopBase : MonoBehaviour {
                 _tileList[i].GetComponent<Bomb1Tile>().TriggerBomb(false);
                 yield return TimeKeeper.Wait(0.5f);
                 i = 0;
+                continue;
             } else if (_tileList[i].isTesla) {
                 LineBlast(_tileList[i].transform.localPosition, DRANORIX.Utils.Chance(50) ? 2 : 3, 100f);
                 _tileList[i].gameObject.SetActive(false);
                 yield return TimeKeeper.Wait(1f);
                 i = 0;
+                continue;
             }
             ++i;
         }
@@ -2135,8 +2139,12 @@ public class CoreLoopBase : MonoBehaviour {
         }));
         bool bWaiting = true;
         // The final score adds 100 for each untriggered bomb, 50 for each tesla and 100 for each
-        // word left.
+        // word left, and on a timed level cleared of tiles the bonus that _DoClearedLevelAnim
+        // counts up.
         int finalScore = _finalScore + CompileExtraScores() + ((int)_wordsLeft * 100);
+        if (DBM.mLevelData.timed > 0 && _tileList.Count == 0) {
+            finalScore += (Mathf.Max((int)_wordsLeft, 1) + 1) * 1000;
+        }
         int stars = StarBonusController.inst.GetStars(finalScore);
         PlayfabManager.inst.LogEventParams("missionCompleted", 
             "missionID", ("M" + DBM.res.currentLevel.ToString().PadLeft(4, '0')),

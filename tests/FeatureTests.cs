@@ -50,8 +50,9 @@ public class FeatureTests
 		Assert.Equal('{', Cell(tesla, 3, 0));
 		Assert.StartsWith(Column(start, 3).Substring(4, 3), Column(tesla, 3).Substring(1));
 		Assert.Contains("Moves: 11\nScore: 00028", s[2]);
-		// The first blast takes the whole bottom row (7 tiles) and nothing above it: every row drops by one.
-		Assert.Equal(tesla.Take(6), row.Skip(1));
+		// The first blast takes the whole bottom row (7 tiles) and nothing above it: every column drops by one
+		// (column 3, not fed during the tutorial, fills up once it ends).
+		Assert.All(Enumerable.Range(0, 7), c => Assert.StartsWith(Column(tesla, c).Substring(1).TrimEnd('.'), Column(row, c)));
 		Assert.Contains("Score: 00078", s[3]);
 		Assert.DoesNotContain("HelpText", s[3]);
 		// WORD then stands in column 5; the next blast takes that column only.
@@ -125,7 +126,7 @@ public class FeatureTests
 			+ "click HintBooster\nwait 2\nshow\nclick WildBooster\nwait 1\nshow\ntap 0,0\nwait 1\nshow\nclick ShuffleBooster\nwait 2\nshow\n"));
 		Assert.Contains("[ShuffleBooster]\n[HintBooster]\n[WildBooster]", s[1]);
 		Assert.Contains("BoostsHelpText", s[1]);
-		Assert.Contains("BigHintWord: PWNS", s[2]);   // P (3,2), W (2,1), N (3,1), S (3,0)
+		Assert.Contains("BigHintWord: PANELS", s[2]);   // P (3,2), A (2,2), N (3,1), E (4,2), L (4,1), S (3,0)
 		Assert.Contains("WildcardText: TAP A TILE TO MAKE IT A JOKER", s[3]);
 		string[] joker = PlayerRun.Board(s[4]), shuffled = PlayerRun.Board(s[5]);
 		Assert.Equal("*ELSAKE", joker[6]);
@@ -218,8 +219,9 @@ public class FeatureTests
 
 /// <summary>
 /// The rules beneath the features, run here: the collect column, GetLevelTile's choice by mode and
-/// chance, the boosters' price, a help's tap wait and a frame animation. They set the game's statics that LevelTests' own checks set too,
-/// so both are in one collection and never run side by side.
+/// chance, the boosters' price, a help's tap wait, a frame animation, the timed-mode slide, the
+/// auto-hint search and the UFO's pick. They set the game's statics that LevelTests' own checks set
+/// too, so both are in one collection and never run side by side.
 /// </summary>
 [Collection("Game statics")]
 public class FeatureRuleTests
@@ -363,5 +365,54 @@ public class FeatureRuleTests
 			PlayfabManager.mRunningOffline = wasOffline;
 			DBM.inst = dbm;
 		}
+	}
+
+	[Fact]
+	public void ATimedModeTileSlidesStraightToItsNewColumn()
+	{
+		var frame = global::Board.Columns(new GameObject("Board").transform, new GameObject("Template"));
+		var game = new ChallengeGameCode { StartPositions = frame.starts };
+		var tile = Child<LetterTile>("Tile", frame.root.transform);
+		tile.transform.localPosition = new Vector3(global::Board.ColumnX(1), global::Board.RowY(3), 0);
+		tile.UnlockX();
+		float from = tile.transform.position.x, to = frame.starts[2].transform.position.x;
+		// As MonitorTimedMode moves it: to the new column's local position.
+		var slide = (System.Collections.IEnumerator)typeof(CoreLoopBase).GetMethod("MoveTo", BindingFlags.NonPublic | BindingFlags.Instance)
+			.Invoke(game, new object[] { tile.gameObject, frame.starts[2].transform.localPosition, 2 });
+		while (slide.MoveNext())
+		{
+			Assert.InRange(tile.transform.position.x, from - 0.01f, to + 0.01f);
+			Engine.RunFrame();
+		}
+		Assert.Equal(to, tile.transform.position.x, 3);
+	}
+
+	[Fact]
+	public void TheAutoHintSearchGoesOnWhenAWordShrinksTheBoardWhileItWaits()
+	{
+		var game = new ChallengeGameCode();
+		for (int i = 0; i < 9; i++)
+		{
+			var tile = new GameObject("Tile").AddComponent<LetterTile>();
+			tile.transform.position = new Vector3(2f * i, 0, 0);   // none within reach of another: the search keeps drawing
+			game._tileList.Add(tile);
+		}
+		var search = (System.Collections.IEnumerator)typeof(ChallengeGameCode).GetMethod("AutoFindHints", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(game, null);
+		search.MoveNext();
+		search.MoveNext();   // a round has counted 9 tiles and waits a frame
+		game._tileList.RemoveRange(3, 6);
+		for (int i = 0; i < 200; i++)
+			search.MoveNext();
+	}
+
+	[Fact]
+	public void AUFOWithNoLowSettledLetterToFreezeEndsItsEventAtOnce()
+	{
+		GateKeeper.inst = new GateKeeper();
+		var ufo = new GameObject("UFO");
+		ufo.SetActive(false);
+		bool done = false;
+		ufo.AddComponent<UFOController>().BlastATile(new GameObject[7], () => done = true);
+		Assert.True(done);
 	}
 }
