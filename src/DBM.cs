@@ -15,8 +15,8 @@ using UnityEngine;
 public class DBM : MonoBehaviour
 {
     private const float UPDATE_CHECK_INTERVAL = 60;
-    public const string A = "A";
-    public const string B = "B";
+    public const string WORD_KEY = "A";
+    public const string SCORE_KEY = "B";
 
     public DB_Resources dbResources = new DB_Resources();
     private bool bSaved = false;

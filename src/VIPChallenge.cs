@@ -453,8 +453,8 @@ public class VIPChallenge : MonoBehaviour
 			this.mTimeLeft.transform.DOScale(Vector3.one, .25f).SetEase(Ease.OutBounce);
 		}
 
-		string currentWord = wordData[DBM.A].ToString();
-		int wordScore = int.Parse(wordData[DBM.B].ToString());
+		string currentWord = wordData[DBM.WORD_KEY].ToString();
+		int wordScore = int.Parse(wordData[DBM.SCORE_KEY].ToString());
 
 		// Only a strictly higher word score replaces the stored record.
 		if (DBM.res.highestWordScore < wordScore)
@@ -1618,7 +1618,7 @@ public class VIPChallenge : MonoBehaviour
                                 longestWordThisGame = CurrentWordStr;
                             }
                             Hashtable wordData = new Hashtable();
-                            wordData.Add(DBM.A, CurrentWordStr);
+                            wordData.Add(DBM.WORD_KEY, CurrentWordStr);
                             int letterIndex = 0;
                             Vector3 powLoc = Vector3.zero;
                             int effectCount = 0;
@@ -1650,7 +1650,7 @@ public class VIPChallenge : MonoBehaviour
                             // four tiles worth 2 each give 8 × 4 = 32 points.
                             miniScore *= effectCount;
                             powLoc /= _selectedTiles.Count;
-                            wordData.Add(DBM.B, miniScore);
+                            wordData.Add(DBM.SCORE_KEY, miniScore);
 
                             _finalScore += miniScore;
                             DisplayWordScore(miniScore, tilePosList);
