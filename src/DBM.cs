@@ -25,7 +25,7 @@ public class DBM : MonoBehaviour
     /// Starts at the full interval, so the first automatic save comes one interval after loading
     /// finishes.
     /// </summary>
-    private float _lastECheck = UPDATE_CHECK_INTERVAL;
+    private float _saveTimer = UPDATE_CHECK_INTERVAL;
     private string _userDataBackup = string.Empty;
 
     //dialogs
@@ -169,10 +169,10 @@ public class DBM : MonoBehaviour
 
 
         // Auto update Database
-        _lastECheck -= Time.deltaTime;
+        _saveTimer -= Time.deltaTime;
         // Saves at most once every UPDATE_CHECK_INTERVAL seconds, and only after loading is done.
-        if (_lastECheck < 0)
-            _lastECheck = UPDATE_CHECK_INTERVAL;
+        if (_saveTimer < 0)
+            _saveTimer = UPDATE_CHECK_INTERVAL;
         else
             return;
 
@@ -193,13 +193,13 @@ public class DBM : MonoBehaviour
         PurgeDBM();
     }
 
-    void OnApplicationFocus(bool paused)
+    void OnApplicationFocus(bool hasFocus)
     {
         if (!mDone) return;
 
-        // Unity passes true when focus is gained, so a save happens on gaining focus. Losing focus
+        // Unity passes false when focus is lost, so a save happens on losing focus. Gaining focus
         // only clears bSaved.
-        if (!paused)
+        if (!hasFocus)
         {
             PurgeDBM();
 
