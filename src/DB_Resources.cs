@@ -235,7 +235,7 @@ public class DB_Resources
         }
         if (DBM.userData.ContainsKey(LEVELDATA_KEY))
         {
-            ReJunkLevels(DBM.userData[LEVELDATA_KEY].ToString());
+            DecodeLevels(DBM.userData[LEVELDATA_KEY].ToString());
         }
         else
         {
@@ -261,17 +261,17 @@ public class DB_Resources
         }
         if (DBM.userData.ContainsKey(LEVELDATA_KEY))
         {
-            DBM.userData[LEVELDATA_KEY] = DeJunkLevels();
+            DBM.userData[LEVELDATA_KEY] = EncodeLevels();
         }
         else
         {
-            DBM.userData.Add(LEVELDATA_KEY, DeJunkLevels());
+            DBM.userData.Add(LEVELDATA_KEY, EncodeLevels());
         }
     }
 
-    string DeJunkLevels()
+    string EncodeLevels()
     {
-        Hashtable levelsJunk = new Hashtable();
+        Hashtable levelsTable = new Hashtable();
         // Levels are written as consecutive string keys starting at "0". The loop stops at the
         // first gap, so any entry after a missing index is dropped when saving.
         for (int i = 0; i < _levelData.Count; i++)
@@ -281,26 +281,26 @@ public class DB_Resources
                 break;
             }
             DBLevelData dld = _levelData[i.ToString()] as DBLevelData;
-            levelsJunk.Add(i.ToString(), DRANORIX.Utils.Hash(
+            levelsTable.Add(i.ToString(), DRANORIX.Utils.Hash(
                 "top_score", dld.topScore,
                 "stars", dld.stars));
         }
-        return JSON.JsonEncode(levelsJunk);
+        return JSON.JsonEncode(levelsTable);
     }
 
-    void ReJunkLevels(string json)
+    void DecodeLevels(string json)
     {
         _levelData.Clear();
-        Hashtable levelsJunk = JSON.JsonDecode(json) as Hashtable;
+        Hashtable levelsTable = JSON.JsonDecode(json) as Hashtable;
         // Levels are read as consecutive keys, up to 1000 of them, and reading stops at the first
         // missing index. Levels from 1000 on are never loaded.
         for (int i = 0; i < 1000; i++)
         {
-            if (!levelsJunk.ContainsKey(i.ToString()))
+            if (!levelsTable.ContainsKey(i.ToString()))
             {
                 break;
             }
-            Hashtable dld = levelsJunk[i.ToString()] as Hashtable;
+            Hashtable dld = levelsTable[i.ToString()] as Hashtable;
             _levelData.Add(
                 i.ToString(),
                 new DBLevelData(i, int.Parse(dld["top_score"].ToString()), int.Parse(dld["stars"].ToString())));
@@ -348,9 +348,9 @@ public class DB_Resources
 
             if (good.Data.ContainsKey("VIPWins"))
             {
-                int vipWins = (int)info.VIPWins;
-                // If the server value does not parse, TryParse sets vipWins to 0, and line 342
-                // then resets the local count to 0.
+                int vipWins = info.VIPWins;
+                // If the server value does not parse, TryParse sets vipWins to 0, and the assignment
+                // below then resets the local count to 0.
                 int.TryParse(good.Data["VIPWins"].Value, out vipWins);
                 // A higher count on the server means a win was recorded while this copy did not
                 // know about it. DBM.WonVIP marks that win for the rest of the game.
