@@ -31,16 +31,16 @@ public class CD_SpaceMarinesData
 		
 		foreach(DictionaryEntry pair in table)
 		{
-			Data A = new Data();
+			Data newData = new Data();
 			
-			Hashtable B = pair.Value as Hashtable;
+			Hashtable row = pair.Value as Hashtable;
 			
-			RBG.Utils.GetSafe(B, "stringid", ref A.string_id);
-			RBG.Utils.GetSafe(B, "task", ref A.task);
-			RBG.Utils.GetSafe(B, "count", ref A.count);
-			RBG.Utils.GetSafe(B, "xlat", ref A.xlatID);
+			RBG.Utils.GetSafe(row, "stringid", ref newData.string_id);
+			RBG.Utils.GetSafe(row, "task", ref newData.task);
+			RBG.Utils.GetSafe(row, "count", ref newData.count);
+			RBG.Utils.GetSafe(row, "xlat", ref newData.xlatID);
 									
-			items.Add(pair.Key, A);			
+			items.Add(pair.Key, newData);			
 		}
 	}
 
@@ -89,24 +89,24 @@ public class CD_BuildingsData
 		
 		foreach(DictionaryEntry pair in table)
 		{
-			Data A = new Data();
+			Data newData = new Data();
 			
-			Hashtable B = pair.Value as Hashtable;
+			Hashtable row = pair.Value as Hashtable;
 
-			RBG.Utils.GetSafe(B, "stringid", ref A.string_id);			
+			RBG.Utils.GetSafe(row, "stringid", ref newData.string_id);			
 					
-			RBG.Utils.GetSafe(B, "reqitem1", ref A.req_item_1);
-			RBG.Utils.GetSafe(B, "item1count", ref A.req_item_1_count);
+			RBG.Utils.GetSafe(row, "reqitem1", ref newData.req_item_1);
+			RBG.Utils.GetSafe(row, "item1count", ref newData.req_item_1_count);
 			
-			RBG.Utils.GetSafe(B, "reqitem2", ref A.req_item_2);
-			RBG.Utils.GetSafe(B, "item2count", ref A.req_item_2_count);
+			RBG.Utils.GetSafe(row, "reqitem2", ref newData.req_item_2);
+			RBG.Utils.GetSafe(row, "item2count", ref newData.req_item_2_count);
 
-			RBG.Utils.GetSafe(B, "reqitem3", ref A.req_item_3);
-			RBG.Utils.GetSafe(B, "item3count", ref A.req_item_3_count);
+			RBG.Utils.GetSafe(row, "reqitem3", ref newData.req_item_3);
+			RBG.Utils.GetSafe(row, "item3count", ref newData.req_item_3_count);
 
-			RBG.Utils.GetSafe(B, "reqgold", ref A.req_gold_count);
+			RBG.Utils.GetSafe(row, "reqgold", ref newData.req_gold_count);
 
-			items.Add(pair.Key, A);			
+			items.Add(pair.Key, newData);			
 		}
 	}
 	
@@ -151,16 +151,16 @@ public class CD_BannerData
 		
 		foreach(DictionaryEntry pair in table)
 		{
-			Data A = new Data();
+			Data newData = new Data();
 			
-			Hashtable B = pair.Value as Hashtable;
+			Hashtable row = pair.Value as Hashtable;
 			
-			RBG.Utils.GetSafe(B, "stringid", ref A.string_id);
-			RBG.Utils.GetSafe(B, "pic", ref A.picURL);
-			RBG.Utils.GetSafe(B, "android", ref A.AndroidURL);
-			RBG.Utils.GetSafe(B, "ios", ref A.IOSURL);			
+			RBG.Utils.GetSafe(row, "stringid", ref newData.string_id);
+			RBG.Utils.GetSafe(row, "pic", ref newData.picURL);
+			RBG.Utils.GetSafe(row, "android", ref newData.AndroidURL);
+			RBG.Utils.GetSafe(row, "ios", ref newData.IOSURL);			
 			
-			items.Add(pair.Key, A);			
+			items.Add(pair.Key, newData);			
 		}
 	}
 	
@@ -214,10 +214,10 @@ public class CD_ConfigData
 		
 		public string	value = string.Empty;		
 		
-		public Data(string A, string B)
+		public Data(string id, string val)
 		{
-			string_id = A;
-			value = B;
+			string_id = id;
+			value = val;
 		}
 	}
 	
@@ -235,14 +235,14 @@ public class CD_ConfigData
 		
 		foreach(DictionaryEntry pair in table)
 		{
-			Data A = new Data(string.Empty, string.Empty);
+			Data newData = new Data(string.Empty, string.Empty);
 			
-			Hashtable B = pair.Value as Hashtable;
+			Hashtable row = pair.Value as Hashtable;
 			
-			RBG.Utils.GetSafe(B, "stringid", ref A.string_id);
-			RBG.Utils.GetSafe(B, "value", ref A.value);	
+			RBG.Utils.GetSafe(row, "stringid", ref newData.string_id);
+			RBG.Utils.GetSafe(row, "value", ref newData.value);	
 									
-			items.Add(pair.Key, A);			
+			items.Add(pair.Key, newData);			
 		}
 	}
 	
@@ -296,25 +296,25 @@ public class CD_MonsterData
 		
 		foreach(DictionaryEntry pair in table)
 		{
-			Data A = new Data();
+			Data newData = new Data();
 			
-			Hashtable B = pair.Value as Hashtable;
+			Hashtable row = pair.Value as Hashtable;
 
-			RBG.Utils.GetSafe(B, "stringid", ref A.string_id);			
+			RBG.Utils.GetSafe(row, "stringid", ref newData.string_id);			
 					
-			RBG.Utils.GetSafe(B, "drop1", ref A.drop_1);
-			RBG.Utils.GetSafe(B, "drop1per", ref A.drop_1_per);
+			RBG.Utils.GetSafe(row, "drop1", ref newData.drop_1);
+			RBG.Utils.GetSafe(row, "drop1per", ref newData.drop_1_per);
 			
-			RBG.Utils.GetSafe(B, "drop2", ref A.drop_2);
-			RBG.Utils.GetSafe(B, "drop2per", ref A.drop_2_per);
+			RBG.Utils.GetSafe(row, "drop2", ref newData.drop_2);
+			RBG.Utils.GetSafe(row, "drop2per", ref newData.drop_2_per);
 
-			RBG.Utils.GetSafe(B, "drop3", ref A.drop_3);
-			RBG.Utils.GetSafe(B, "drop3per", ref A.drop_3_per);
+			RBG.Utils.GetSafe(row, "drop3", ref newData.drop_3);
+			RBG.Utils.GetSafe(row, "drop3per", ref newData.drop_3_per);
 
-			RBG.Utils.GetSafe(B, "mingold", ref A.min_gold);
-			RBG.Utils.GetSafe(B, "maxgold", ref A.max_gold);
+			RBG.Utils.GetSafe(row, "mingold", ref newData.min_gold);
+			RBG.Utils.GetSafe(row, "maxgold", ref newData.max_gold);
 
-			items.Add(pair.Key, A);			
+			items.Add(pair.Key, newData);			
 		}
 	}
 	
@@ -354,14 +354,14 @@ public class CD_TileData
 		
 		foreach(DictionaryEntry pair in table)
 		{
-			Data A = new Data();
+			Data newData = new Data();
 			
-			Hashtable B = pair.Value as Hashtable;			
+			Hashtable row = pair.Value as Hashtable;			
 			
-			RBG.Utils.GetSafe(B, "stringid", ref A.string_id);
-			RBG.Utils.GetSafe(B, "monster", ref A.monster);
+			RBG.Utils.GetSafe(row, "stringid", ref newData.string_id);
+			RBG.Utils.GetSafe(row, "monster", ref newData.monster);
 			
-			items.Add(pair.Key, A);			
+			items.Add(pair.Key, newData);			
 		}
 	}
 	
@@ -427,7 +427,7 @@ public class CD_LevelData
 		// so with keys 0, 1 and 3, only levels 0 and 1 load and GetLevelCount returns 2.
 		while (table.ContainsKey(count.ToString()))
 		{			
-			Hashtable B = table[count.ToString()] as Hashtable;		
+			Hashtable row = table[count.ToString()] as Hashtable;		
 							
 			Data	newData = new Data();
 				
@@ -437,20 +437,20 @@ public class CD_LevelData
 
 			// The scratch values are cleared before each read, so a missing key gives 0 or an empty
 			// string rather than the previous key's value.
-			RBG.Utils.GetSafe(B, "stringid", ref newData.string_id);
-			RBG.Utils.GetSafe(B, "moves", ref iValue); 				newData.moves = iValue;
-			iValue = 0;	RBG.Utils.GetSafe(B, "star1", ref iValue); 		newData.star1 = iValue;
-			iValue = 0;	RBG.Utils.GetSafe(B, "star2", ref iValue); 		newData.star2 = iValue;
-			iValue = 0;	RBG.Utils.GetSafe(B, "star3", ref iValue); 		newData.star3 = iValue;
-			iValue = 0;	RBG.Utils.GetSafe(B, "mode", ref iValue); 		newData.mode = iValue;
-			iValue = 0;	RBG.Utils.GetSafe(B, "timed", ref iValue); 		newData.timed = iValue;
-			iValue = 0;	RBG.Utils.GetSafe(B, "chance", ref iValue); 		newData.chance = iValue;
+			RBG.Utils.GetSafe(row, "stringid", ref newData.string_id);
+			RBG.Utils.GetSafe(row, "moves", ref iValue); 				newData.moves = iValue;
+			iValue = 0;	RBG.Utils.GetSafe(row, "star1", ref iValue); 		newData.star1 = iValue;
+			iValue = 0;	RBG.Utils.GetSafe(row, "star2", ref iValue); 		newData.star2 = iValue;
+			iValue = 0;	RBG.Utils.GetSafe(row, "star3", ref iValue); 		newData.star3 = iValue;
+			iValue = 0;	RBG.Utils.GetSafe(row, "mode", ref iValue); 		newData.mode = iValue;
+			iValue = 0;	RBG.Utils.GetSafe(row, "timed", ref iValue); 		newData.timed = iValue;
+			iValue = 0;	RBG.Utils.GetSafe(row, "chance", ref iValue); 		newData.chance = iValue;
 
-			RBG.Utils.GetSafe(B, "collect", ref sValue);			newData.collect = sValue;
-			sValue = string.Empty;	RBG.Utils.GetSafe(B, "level", ref sValue);	newData.level = sValue;
+			RBG.Utils.GetSafe(row, "collect", ref sValue);			newData.collect = sValue;
+			sValue = string.Empty;	RBG.Utils.GetSafe(row, "level", ref sValue);	newData.level = sValue;
 
-			sValue = string.Empty;	RBG.Utils.GetSafe(B, "helplevel", ref sValue);	newData.helpLevel = sValue;
-			iValue = 0;	RBG.Utils.GetSafe(B, "help", ref iValue); 		newData.help = iValue;
+			sValue = string.Empty;	RBG.Utils.GetSafe(row, "helplevel", ref sValue);	newData.helpLevel = sValue;
+			iValue = 0;	RBG.Utils.GetSafe(row, "help", ref iValue); 		newData.help = iValue;
 
 			items.Add(count.ToString(), newData);						
 			
@@ -518,16 +518,16 @@ public class CD_AdFreqData
 		{		
 			Data newData = new Data();
 
-			Hashtable B = pair.Value as Hashtable;
+			Hashtable row = pair.Value as Hashtable;
 							
 			// One scratch int receives each value before it is converted to ObscuredInt. It is
 			// cleared before each read, so a missing key gives 0.
 			int			iValue	= 0;
-			RBG.Utils.GetSafe(B, "stringid", ref newData.string_id);
-			RBG.Utils.GetSafe(B, "waitcount", ref iValue); 					newData.waitCount = iValue;
-			iValue = 0;	RBG.Utils.GetSafe(B, "modulo", ref iValue); 			newData.modulo = iValue;
-			iValue = 0;	RBG.Utils.GetSafe(B, "friendchance", ref iValue); 		newData.friendChance = iValue;
-			iValue = 0;	RBG.Utils.GetSafe(B, "introbanners", ref iValue);		newData.introAdmob = iValue;
+			RBG.Utils.GetSafe(row, "stringid", ref newData.string_id);
+			RBG.Utils.GetSafe(row, "waitcount", ref iValue); 					newData.waitCount = iValue;
+			iValue = 0;	RBG.Utils.GetSafe(row, "modulo", ref iValue); 			newData.modulo = iValue;
+			iValue = 0;	RBG.Utils.GetSafe(row, "friendchance", ref iValue); 		newData.friendChance = iValue;
+			iValue = 0;	RBG.Utils.GetSafe(row, "introbanners", ref iValue);		newData.introAdmob = iValue;
 
 			items.Add(pair.Key, newData);			
 		}	
@@ -573,15 +573,15 @@ public class CD_BankData
 		{		
 			Data newData = new Data();
 			
-			Hashtable B = pair.Value as Hashtable;
+			Hashtable row = pair.Value as Hashtable;
 
-			RBG.Utils.GetSafe(B, "stringid", ref newData.string_id);			
+			RBG.Utils.GetSafe(row, "stringid", ref newData.string_id);			
 					
-			RBG.Utils.GetSafe(B, "cash", ref newData.cash);
-			RBG.Utils.GetSafe(B, "discount", ref newData.discount);
-			RBG.Utils.GetSafe(B, "energy", ref newData.energy);
-			RBG.Utils.GetSafe(B, "desc", ref newData.desc);
-			RBG.Utils.GetSafe(B, "usdprice", ref newData.usdPrice);
+			RBG.Utils.GetSafe(row, "cash", ref newData.cash);
+			RBG.Utils.GetSafe(row, "discount", ref newData.discount);
+			RBG.Utils.GetSafe(row, "energy", ref newData.energy);
+			RBG.Utils.GetSafe(row, "desc", ref newData.desc);
+			RBG.Utils.GetSafe(row, "usdprice", ref newData.usdPrice);
 			items.Add(pair.Key, newData);			
 		}
 	}
