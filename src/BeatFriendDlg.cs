@@ -75,13 +75,13 @@ public class BeatFriendDlg : MonoBehaviour
         yield return new WaitForSeconds(1f);
 
         Vector3 ourPos = mYourProfile.gameObject.transform.localPosition;
-        float grav = 5f;
+        float speed = 5f;
         // The drop always starts at y 160, whatever the profile's place in the layout.
         ourPos.y = 160f;
         while (ourPos.y > 88.6f)
         {
-            grav += TimeKeeper.deltaTime * 10f;
-            ourPos.y -= grav;
+            speed += TimeKeeper.deltaTime * 10f;
+            ourPos.y -= speed;
             mYourProfile.transform.localPosition = ourPos;
             yield return null;
         }
@@ -89,24 +89,24 @@ public class BeatFriendDlg : MonoBehaviour
         ourPos.y = 88.6f;
         mYourProfile.transform.localPosition = ourPos;
         // Reverse and halve speed so the bounce starts at half the fall speed.
-        grav = -grav / 2f;
+        speed = -speed / 2f;
         // The friend's picture starts falling at the moment ours lands.
         StartCoroutine(PushFriendDown());
 
         mTrophy.transform.DOLocalMoveX(-150f, 1f).SetEase(Ease.OutQuad);
-        DOVirtual.Float(0f, 1f, 0.4f, vv => { mTrophy.color = new Color(1f, 1f, 1f, vv); });
+        DOVirtual.Float(0f, 1f, 0.4f, alpha => { mTrophy.color = new Color(1f, 1f, 1f, alpha); });
 
         float t = 0f;
         while (t < 3f)
         {
-            grav += TimeKeeper.deltaTime * 10f;
-            ourPos.y -= grav;
+            speed += TimeKeeper.deltaTime * 10f;
+            ourPos.y -= speed;
 
             // Each hit on the 30.8 floor halves the speed, so the bounce dies down.
             if (ourPos.y < 30.8f)
             {
                 ourPos.y = 30.8f;
-                grav = -grav / 2f;
+                speed = -speed / 2f;
             }
 
             mYourProfile.transform.localPosition = ourPos;
@@ -125,23 +125,23 @@ public class BeatFriendDlg : MonoBehaviour
     /// </summary>
     IEnumerator PushFriendDown()
     {
-        Vector3 ourPos = mTheirProfile.gameObject.transform.localPosition;
-        float grav = 5f;
-        ourPos.y = 30.8f;
+        Vector3 theirPos = mTheirProfile.gameObject.transform.localPosition;
+        float speed = 5f;
+        theirPos.y = 30.8f;
 
         float t = 0f;
         while (t < 10f)
         {
-            grav += TimeKeeper.deltaTime * 10f;
-            ourPos.y -= grav;
+            speed += TimeKeeper.deltaTime * 10f;
+            theirPos.y -= speed;
 
-            if (ourPos.y < -61.7f)
+            if (theirPos.y < -61.7f)
             {
-                ourPos.y = -61.7f;
-                grav = -grav / 2f;
+                theirPos.y = -61.7f;
+                speed = -speed / 2f;
             }
 
-            mTheirProfile.transform.localPosition = ourPos;
+            mTheirProfile.transform.localPosition = theirPos;
 
             yield return null;
 
