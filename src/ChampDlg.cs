@@ -63,7 +63,7 @@ public class ChampDlg : MonoBehaviour
         System.DateTime now = System.DateTime.UtcNow.Date;
         int today = now.Day;
 
-        float i = ChampBox.LY(null);
+        float y = ChampBox.LY(null);
         ChampBox champBox = null;
         float height = 20f;
         for (int c = 0; c < 30; ++c)
@@ -76,7 +76,7 @@ public class ChampDlg : MonoBehaviour
             {
                 GameObject box = ChampBox.Clone();
                 box.SetActive(true);
-                box.LY(i);
+                box.LY(y);
 
                 if (c > 0)
                 {
@@ -93,7 +93,7 @@ public class ChampDlg : MonoBehaviour
                 champBox = box.GetComponent<ChampBox>();
 
                 // Each row sits 80 below the last; the scroll height is 20 plus 80 per row.
-                i -= 80f;
+                y -= 80f;
                 height += 80f;
             }
             else
