@@ -15,7 +15,7 @@ public class FBRankTray : MonoBehaviour
     private int TotalSlots;
     private float startX;
     private float leftMostX;
-    private float w;
+    private float slotWidth;
 
     public float adjustY;
     public bool bDoIT;
@@ -39,7 +39,7 @@ public class FBRankTray : MonoBehaviour
         leftMostX = startX = mRankItem.transform.localPosition.x;
         // Card spacing is the template width plus a 5 unit gap, so a 100 wide card puts cards at
         // x, x+105, x+210 and so on.
-        w = mRankItem.GetComponent<RectTransform>().rect.width + 5f;
+        slotWidth = mRankItem.GetComponent<RectTransform>().rect.width + 5f;
         TotalSlots = 0;
 
         // The count is read before the login check, but nothing is built when the player is not
@@ -72,7 +72,7 @@ public class FBRankTray : MonoBehaviour
             go.GetComponent<FBRankItem>().Init(++TotalSlots, fd.FBID, fd.name, fd.lastScore, fd);
 
             DRANORIX.Utils.SetLX(go, startX);
-            startX += w;
+            startX += slotWidth;
             items.Add(go);
 		}
 
@@ -83,7 +83,7 @@ public class FBRankTray : MonoBehaviour
 			go.SetActive(true);
 
 			DRANORIX.Utils.SetLX(go, startX);
-			startX += w;
+			startX += slotWidth;
 			items.Add(go);
 		}
 
@@ -93,7 +93,7 @@ public class FBRankTray : MonoBehaviour
         GameObject go2 = DRANORIX.Utils.DuplicateGOB(mInviteItem);
         go2.SetActive(true);
         DRANORIX.Utils.SetLX(go2, startX);
-        startX += w;
+        startX += slotWidth;
         items.Add(go2);
 
 
@@ -167,7 +167,7 @@ public class FBRankTray : MonoBehaviour
 			SoundManager.inst.PlaySfx("NormalClick");
 			int n = 0;
 			foreach (GameObject go in items) {
-				go.transform.DOLocalMoveX(leftMostX - (SlotIndex * w) + (n * w), 0.5f);
+				go.transform.DOLocalMoveX(leftMostX - (SlotIndex * slotWidth) + (n * slotWidth), 0.5f);
 				n++;
 			}
         }
@@ -181,7 +181,7 @@ public class FBRankTray : MonoBehaviour
             SoundManager.inst.PlaySfx("NormalClick");
             int n = 0;
             foreach (GameObject go in items) {
-                go.transform.DOLocalMoveX(leftMostX - (SlotIndex * w) + (n * w), 0.5f);
+                go.transform.DOLocalMoveX(leftMostX - (SlotIndex * slotWidth) + (n * slotWidth), 0.5f);
                 n++;
             }
         }
