@@ -154,7 +154,7 @@ public class BootScene : MonoBehaviour {
 					// real.
 					if (cPercent > 0) {
 						mUpdatingLabel.text = string.Format ("UPDATING GAME...{0}%", cPercent);
-						mProgressBar.fillAmount = (float)cPercent / 100f;
+						mProgressBar.fillAmount = cPercent / 100f;
 					}
 				}
 				yield return null;

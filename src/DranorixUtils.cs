@@ -74,7 +74,7 @@ namespace DRANORIX
 		/// </summary>
 		public static GameObject DuplicateGOB(GameObject src)
 		{
-			GameObject go = UnityEngine.Object.Instantiate(src) as GameObject;
+			GameObject go = UnityEngine.Object.Instantiate(src);
 			go.transform.SetParent(src.transform.parent, false);
 			go.name = src.name;
 			go.transform.localPosition = src.transform.localPosition;
