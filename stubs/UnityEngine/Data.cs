@@ -22,7 +22,7 @@ namespace UnityEngine
         static string loadedFrom;
         static string FilePath => Engine.DataFolder == null ? null : Path.Combine(Engine.DataFolder, "prefs.json");
 
-        static Store S
+        static Store Current
         {
             get
             {
@@ -35,13 +35,13 @@ namespace UnityEngine
                 return store ??= new Store();
             }
         }
-        static void Remove(string key) { S.ints.Remove(key); S.strings.Remove(key); }
+        static void Remove(string key) { Current.ints.Remove(key); Current.strings.Remove(key); }
 
-        public static int GetInt(string key, int defaultValue = 0) => S.ints.TryGetValue(key, out var v) ? v : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => S.strings.TryGetValue(key, out var v) ? v : defaultValue;
-        public static void SetInt(string key, int value) { Remove(key); S.ints[key] = value; }
-        public static void SetString(string key, string value) { Remove(key); S.strings[key] = value ?? ""; }
-        public static void DeleteAll() { S.ints.Clear(); S.strings.Clear(); }
+        public static int GetInt(string key, int defaultValue = 0) => Current.ints.TryGetValue(key, out var v) ? v : defaultValue;
+        public static string GetString(string key, string defaultValue = "") => Current.strings.TryGetValue(key, out var v) ? v : defaultValue;
+        public static void SetInt(string key, int value) { Remove(key); Current.ints[key] = value; }
+        public static void SetString(string key, string value) { Remove(key); Current.strings[key] = value ?? ""; }
+        public static void DeleteAll() { Current.ints.Clear(); Current.strings.Clear(); }
         public static void Save()
         {
             var p = FilePath;
