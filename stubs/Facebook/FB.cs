@@ -46,7 +46,7 @@ namespace Facebook.Unity
         public string TokenString { get; }
         public string UserId { get; }
         /// <summary>The logged-in local player's token (kept in facebook.json), or null.</summary>
-        public static AccessToken CurrentAccessToken => FB.IsLoggedIn ? new AccessToken(LocalFacebook.S.token, LocalFacebook.S.me.id) : null;
+        public static AccessToken CurrentAccessToken => FB.IsLoggedIn ? new AccessToken(LocalFacebook.State.token, LocalFacebook.State.me.id) : null;
     }
 
     public class FacebookUser
@@ -74,7 +74,7 @@ namespace Facebook.Unity
 
         internal static string FilePath => Path.Combine(Engine.DataFolder ?? ".", "facebook.json");
 
-        internal static FacebookState S
+        internal static FacebookState State
         {
             get
             {
@@ -92,7 +92,7 @@ namespace Facebook.Unity
             File.WriteAllText(statePath, JsonSerializer.Serialize(state, Opts));
         }
 
-        public static IReadOnlyList<FacebookUser> Friends => S.friends;
+        public static IReadOnlyList<FacebookUser> Friends => State.friends;
     }
 
     public static class FB
@@ -100,14 +100,14 @@ namespace Facebook.Unity
         static string initializedFor;   // data folder file the SDK was initialised for
 
         public static bool IsInitialized => initializedFor != null && initializedFor == LocalFacebook.FilePath;
-        public static bool IsLoggedIn => IsInitialized && LocalFacebook.S.loggedIn && LocalFacebook.S.token != null;
+        public static bool IsLoggedIn => IsInitialized && LocalFacebook.State.loggedIn && LocalFacebook.State.token != null;
 
         public static void Init(InitDelegate onInitComplete = null)
         {
             Engine.NextFrame(() =>
             {
                 initializedFor = LocalFacebook.FilePath;
-                var s = LocalFacebook.S;
+                var s = LocalFacebook.State;
                 onInitComplete?.Invoke();
             });
         }
@@ -118,7 +118,7 @@ namespace Facebook.Unity
         {
             Engine.NextFrame(() =>
             {
-                var s = LocalFacebook.S;
+                var s = LocalFacebook.State;
                 FbResult r;
                 if (s.loginCancels) r = new FbResult(null, null, true);
                 else
@@ -134,7 +134,7 @@ namespace Facebook.Unity
 
         public static void LogOut()
         {
-            var s = LocalFacebook.S;
+            var s = LocalFacebook.State;
             s.loggedIn = false;
             s.token = null;
             LocalFacebook.Save();
@@ -147,7 +147,7 @@ namespace Facebook.Unity
         /// <summary>Answers "me" (id, name, first_name, last_name) and "me/invitable_friends"; anything else fails.</summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
-            var s = LocalFacebook.S;
+            var s = LocalFacebook.State;
             string path = (query ?? "").Split('?')[0].Trim('/');
             FbResult r;
             if (!IsLoggedIn) r = new FbResult(null, "not logged in");
@@ -168,7 +168,7 @@ namespace Facebook.Unity
         /// <summary>Sends the invites to `to` at once (no friend selector: without recipients the request is cancelled).</summary>
         public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
         {
-            var s = LocalFacebook.S;
+            var s = LocalFacebook.State;
             var ids = to?.ToList() ?? new List<string>();
             FbResult r;
             if (!IsLoggedIn) r = new FbResult(null, "not logged in");
