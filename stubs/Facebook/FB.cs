@@ -107,7 +107,7 @@ namespace Facebook.Unity
             Engine.NextFrame(() =>
             {
                 initializedFor = LocalFacebook.FilePath;
-                var s = LocalFacebook.State;
+                _ = LocalFacebook.State;   // loads facebook.json, writing a fresh one when there is none
                 onInitComplete?.Invoke();
             });
         }
