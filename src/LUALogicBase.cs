@@ -76,11 +76,11 @@ public class LUALogicBase : MonoBehaviour {
 		return 0;
 	}
 
-	public int 		SendGAEvent(string gaClass, string catagory, string eventName)
+	public int 		SendGAEvent(string gaClass, string category, string eventName)
 	{
 		// The event name is category and event joined by an underscore; gaClass does not change
 		// anything.
-		CAM.inst.SendCustomEvent(catagory+"_"+eventName, null);
+		CAM.inst.SendCustomEvent(category+"_"+eventName, null);
 
 		switch (gaClass)
 		{ 
@@ -96,10 +96,10 @@ public class LUALogicBase : MonoBehaviour {
 		return 0;
 	}
 	
-	private int		SetWaitTimer(float milli)
+	private int		SetWaitTimer(float seconds)
 	{   // SET A WAIT TIMER
-		// The value is counted down in seconds by Update, despite the parameter name.
-		_waitTimer = milli;
+		// The value is counted down in seconds by Update.
+		_waitTimer = seconds;
 		return 0;
 	}
 	
