@@ -63,9 +63,9 @@ public class LetterGenerator : MonoBehaviour {
 		}
 	}
 
-	void GetWeight(ref int consts, ref int vowels)
+	void GetWeight(ref int consonants, ref int vowels)
 	{
-		consts = 0;
+		consonants = 0;
 		vowels = 0;
 		// Without the core loop the challenge board is counted instead, which must then exist.
 		if (CoreLoopBase.inst != null)
@@ -78,7 +78,7 @@ public class LetterGenerator : MonoBehaviour {
 				}
 				else
 				{
-					consts++;
+					consonants++;
 				}
 			}
 		}
@@ -92,7 +92,7 @@ public class LetterGenerator : MonoBehaviour {
 				}
 				else
 				{
-					consts++;
+					consonants++;
 				}
 			}
 		}
@@ -101,11 +101,11 @@ public class LetterGenerator : MonoBehaviour {
 	public Letter GetNextLetter()
 	{
 		int		vowels = 0;
-		int		consts = 0;
-		GetWeight(ref consts, ref vowels);
+		int		consonants = 0;
+		GetWeight(ref consonants, ref vowels);
 
 		// Wants a vowel only when vowels outnumber consonants; a tie counts as not wanting one.
-		bool bWantVowel = consts < vowels;
+		bool bWantVowel = consonants < vowels;
 
 		int index = 0;
 		if (ChallengeGameCode.gameCodeInst != null)
