@@ -51,8 +51,8 @@ public class NeedController : MonoBehaviour
 		{
 			Vector2 sp = startPos.Value;
 
-			AnimationCurve mCurve = NeedManager.inst.mCurves [DRANORIX.Utils.RndRange (0, 2)];
-			AnimationCurve mYCurve = NeedManager.inst.yCurve;
+			AnimationCurve xCurve = NeedManager.inst.mCurves [DRANORIX.Utils.RndRange (0, 2)];
+			AnimationCurve yCurve = NeedManager.inst.yCurve;
 
 			GameObject newIcon = DRANORIX.Utils.DuplicateGOB (mIcon.gameObject);
 			newIcon.transform.position = sp;
@@ -74,8 +74,8 @@ public class NeedController : MonoBehaviour
 					// The copy stays hidden until the delay passes and the first tween update
 					// runs.
 					newIcon.SetActive(true);
-					float y = Mathf.Lerp(sp.y, mIcon.transform.position.y, mYCurve.Evaluate(value));
-					float x = Mathf.Lerp(fromX, toX, value) + mCurve.Evaluate(value) * xMult;
+					float y = Mathf.Lerp(sp.y, mIcon.transform.position.y, yCurve.Evaluate(value));
+					float x = Mathf.Lerp(fromX, toX, value) + xCurve.Evaluate(value) * xMult;
 					Vector3 pos = newIcon.transform.position;
 					pos.x = x;
 					pos.y = y;
