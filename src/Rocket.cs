@@ -3,12 +3,12 @@ using UnityEngine;
 public class Rocket : MonoBehaviour
 {
 	float vel;
-	float startY;
+	float posY;
 	bool bProcessed;
 	void Start()
 	{
 		vel = 0;
-		startY = transform.localPosition.y;
+		posY = transform.localPosition.y;
 		bProcessed = false;
 	}
 
@@ -34,7 +34,7 @@ public class Rocket : MonoBehaviour
 
 		// Speed grows by 30 per second and is added to y every frame.
 		vel += TimeKeeper.deltaTime * 30;
-		startY += vel;
-		DRANORIX.Utils.SetLY (gameObject, startY);
+		posY += vel;
+		DRANORIX.Utils.SetLY (gameObject, posY);
 	}
 }
