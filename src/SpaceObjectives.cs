@@ -62,9 +62,9 @@ public class SpaceObjectives: MonoBehaviour {
 
     public void SubmitWord(Hashtable wordData) {
         //objective 2 check
-        string ThreeLetterWord = wordData["A"].ToString();
+        string word = wordData["A"].ToString();
         // The word must match exactly, case included; each mission's word objective fires once.
-        if(ThreeLetterWord == _obj2Words[_currentObjIndex] && _obj2[_currentObjIndex] == false) {
+        if(word == _obj2Words[_currentObjIndex] && _obj2[_currentObjIndex] == false) {
             _obj2[_currentObjIndex] = true;
             if(onEvent != null) onEvent.Invoke(Utils.Hash("A", string.Format("M{0}O2", _currentObjIndex+1)));
         }
