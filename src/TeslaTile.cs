@@ -12,7 +12,7 @@ public class TeslaTile : Tile
 	public AnimationCurve GlowCurve;
 
 	public bool bTriggered;
-	float tx;
+	float flashTimer;
 
 	public override void SetTile()
 	{
@@ -27,10 +27,10 @@ public class TeslaTile : Tile
 
 	void Update ()
 	{
-		tx += TimeKeeper.deltaTime;
+		flashTimer += TimeKeeper.deltaTime;
 		// About 20 ticks a second, each giving an arc and an emote a 50% chance to flash.
-		if (tx < 0.05f) return;
-		tx = 0;
+		if (flashTimer < 0.05f) return;
+		flashTimer = 0;
 
 		if (DRANORIX.Utils.Chance (50))
 		{
