@@ -40,7 +40,7 @@ public class UFOController : MonoBehaviour {
 		GateKeeper.inst.TriggerEvent("UFO_ENTER");
 
 		Tile[] arr = FindObjectsOfType(typeof(Tile)) as Tile[];
-		List<Tile> candd = new List<Tile>();
+		List<Tile> candidates = new List<Tile>();
 
 		// Only settled, non-special tiles at local y -150 or lower can be picked.
 		foreach(Tile t in arr) {
@@ -48,30 +48,30 @@ public class UFOController : MonoBehaviour {
 			Vector3 tpos = t.transform.localPosition;
 			if(tpos.y > -150f) continue;
 			if(t.IsSpecial()) continue;
-			candd.Add(t);
+			candidates.Add(t);
 		}
 
 		// With no tile to freeze, the UFO stays away and the event ends at once.
-		if(candd.Count == 0) {
+		if(candidates.Count == 0) {
 			GateKeeper.inst.TriggerEvent("UFO_EXIT");
 			onDone();
 			return;
 		}
-		Tile rt = candd[Utils.RndRange(0, candd.Count)];
+		Tile targetTile = candidates[Utils.RndRange(0, candidates.Count)];
 		int ci=0;
 		// If no column lies within 20 units, ci ends at 7 and colPos[ci] is out of range.
 		for(; ci<7; ci++) {
-			Vector3 pos = rt.transform.localPosition;
+			Vector3 pos = targetTile.transform.localPosition;
 			if(Mathf.Abs(pos.x - cols[ci].transform.localPosition.x) < 20f) break;
 		}
 
 		//determine beam row
 		GameObject beam = null;
-		if(rt.transform.localPosition.y < -310f) {
+		if(targetTile.transform.localPosition.y < -310f) {
 			beam = mBeamRow1;
-		} else if(rt.transform.localPosition.y < -230f) {
+		} else if(targetTile.transform.localPosition.y < -230f) {
 			beam = mBeamRow2;
-		} else if(rt.transform.localPosition.y < -150f) {
+		} else if(targetTile.transform.localPosition.y < -150f) {
 			beam = mBeamRow3;
 		}
 
@@ -81,7 +81,7 @@ public class UFOController : MonoBehaviour {
 		startX = ufoPos.x;
 
 		transform.localPosition = ufoPos;
-		StartCoroutine(FlyInCR = FlyShip(colPos[ci], beam, rt, onDone));
+		StartCoroutine(FlyInCR = FlyShip(colPos[ci], beam, targetTile, onDone));
 	}
 	
 	IEnumerator FlyShip(float endX, GameObject beam, Tile freezeTile, Action onDone) {
