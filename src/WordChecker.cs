@@ -53,15 +53,15 @@ public class WordChecker : MonoBehaviour {
 		// A second pass that still holds a star is rejected, so wildcard expansion recurses only
 		// once from this side.
 		if(dig == false) return false;
-		string np = ExpandWildCard(word);
-		return IsValidWord(np, false);
+		string expanded = ExpandWildCard(word);
+		return IsValidWord(expanded, false);
 	}
 	/// <summary>
 	/// Replaces each star with A to Z in turn and returns the first fully valid result; with no
 	/// match the input comes back unchanged.
 	/// </summary>
 	public string ExpandWildCard(string curWord) {
-		string[] hexChars = {"A", "B", "C", "D", "E", "F", "G", "H", "I", "J", "K", "L", "M", "N", "O", "P", "Q", "R", "S", "T", "U", "V", "W", "X", "Y", "Z"};
+		string[] letters = {"A", "B", "C", "D", "E", "F", "G", "H", "I", "J", "K", "L", "M", "N", "O", "P", "Q", "R", "S", "T", "U", "V", "W", "X", "Y", "Z"};
 
 		
 		int star = curWord.IndexOf("*", System.StringComparison.InvariantCulture);
@@ -71,8 +71,8 @@ public class WordChecker : MonoBehaviour {
 		string part2 = curWord.Substring(star+1);
 
 		
-		for(int i=0; i<hexChars.Length; i++) {
-			string newString = part1 + hexChars[i] + part2;
+		for(int i=0; i<letters.Length; i++) {
+			string newString = part1 + letters[i] + part2;
 			
 			//dig further, meaning reduce the last star with the remaining chars recursivley until we get a full word or sub word
 			newString = ExpandWildCard(newString);
