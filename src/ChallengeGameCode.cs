@@ -530,22 +530,22 @@ public class ChallengeGameCode : CoreLoopBase {
     }
 
     /// <summary>
-    /// Fisher-Yates shuffle into a new array. It also overwrites charArray, so callers must not use
+    /// Fisher-Yates shuffle into a new array. It also overwrites positions, so callers must not use
     /// the input afterwards.
     /// </summary>
-    Vector2[] shuffle(Vector2[] charArray)
+    Vector2[] shuffle(Vector2[] positions)
     {
-        Vector2[] newIntArray = new Vector2[charArray.Length];
+        Vector2[] shuffled = new Vector2[positions.Length];
         int j;
         System.Random random = new System.Random();
-        for (int i = charArray.Length; i >= 1; i--)
+        for (int i = positions.Length; i >= 1; i--)
         {
             j = random.Next(1, i + 1) - 1;
-            newIntArray[i - 1] = charArray[j];
-            charArray[j] = charArray[i - 1];
+            shuffled[i - 1] = positions[j];
+            positions[j] = positions[i - 1];
         }
 
-        return newIntArray;
+        return shuffled;
     }
 
     /// <summary>
@@ -775,11 +775,11 @@ public class ChallengeGameCode : CoreLoopBase {
         }
     }
 
-    IEnumerator AWLCR = null;
+    IEnumerator _anyWordsLeftCR = null;
     public void AnyWordsLeft(Action<bool> onDone)
     {
-        if (AWLCR != null) StopCoroutine(AWLCR);
-        StartCoroutine(AWLCR = _AnyWordsLeft(onDone));
+        if (_anyWordsLeftCR != null) StopCoroutine(_anyWordsLeftCR);
+        StartCoroutine(_anyWordsLeftCR = _AnyWordsLeft(onDone));
     }
     /// <summary>
     /// Reports whether a chain longer than 2 letters exists on the board. Unlike FindBigWord, it
