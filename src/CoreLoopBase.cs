@@ -863,22 +863,22 @@ public class CoreLoopBase : MonoBehaviour {
         _nonMoveableList.Clear();
         if (_dragList.Count < 1) return;
         // find closest start pos
-        float _NearestX = float.MaxValue;
-        GameObject startTileForDrag = null;
-        foreach (GameObject _SP in StartPositions) {
-            Vector2 s = _SP.transform.localPosition;
-            s.y = 0;
-            Vector2 _DL = _dragList[0].obj.transform.localPosition;
-            _DL.y = 0;
-            if (Vector2.Distance(s, _DL) < _NearestX) {
-                _NearestX = Vector2.Distance(s, _DL);
-                startTileForDrag = _SP;
+        float bestDist = float.MaxValue;
+        GameObject bestCol = null;
+        foreach (GameObject spot in StartPositions) {
+            Vector2 spotPos = spot.transform.localPosition;
+            spotPos.y = 0;
+            Vector2 dragPos = _dragList[0].obj.transform.localPosition;
+            dragPos.y = 0;
+            if (Vector2.Distance(spotPos, dragPos) < bestDist) {
+                bestDist = Vector2.Distance(spotPos, dragPos);
+                bestCol = spot;
             }
         }
         // snap later tiles to have same x as first tile
-        foreach (ObGob _DG in _dragList) {
-            _DG.obj.GetComponent<Tile>().LockXTo(startTileForDrag.transform.localPosition.x);
-            _DG.obj.GetComponent<Rigidbody2D>().isKinematic = false;
+        foreach (ObGob og in _dragList) {
+            og.obj.GetComponent<Tile>().LockXTo(bestCol.transform.localPosition.x);
+            og.obj.GetComponent<Rigidbody2D>().isKinematic = false;
         }
         _dragList.Clear();
     }

@@ -943,16 +943,16 @@ public class VIPChallenge : MonoBehaviour
 
         foreach(GameObject spot in StartPositions)
         {
-            Vector2 _a = spot.transform.localPosition;
-            _a.y = 0;
-            Vector2 _b = _dragList[0].obj.transform.localPosition;
-            _b.y = 0;
+            Vector2 spotPos = spot.transform.localPosition;
+            spotPos.y = 0;
+            Vector2 dragPos = _dragList[0].obj.transform.localPosition;
+            dragPos.y = 0;
 
             // The drag stack snaps to the start column nearest in x, and physics is turned back
             // on.
-            if(Vector2.Distance(_a, _b) < bestDist)
+            if(Vector2.Distance(spotPos, dragPos) < bestDist)
             {
-                bestDist = Vector2.Distance(_a, _b);
+                bestDist = Vector2.Distance(spotPos, dragPos);
                 bestCol = spot;    
             }
         }
