@@ -968,10 +968,10 @@ public class CoreLoopBase : MonoBehaviour {
         } else {
             if (theTile.GetType() == typeof(LetterTile)) {
                 // Bombs throw 10 fragments with 8× sideways speed. Other clears throw 5.
-                int v = tileType == 1 ? 10 : 5;
+                int chunkCount = tileType == 1 ? 10 : 5;
                 switch (theTile.GetComponent<LetterTile>().mTileColor) {
                 case NeedManager.NeedTypes.BLUE_TILE: {
-                        for (int i = 0; i < v; i++) {
+                        for (int i = 0; i < chunkCount; i++) {
                             GameObject popEffect = pool.Spawn(GobPool.TYPES.BLUE_CHUNK);
                             popEffect.transform.position = theTile.transform.position;
                             popEffect.SetActive(true);
@@ -980,7 +980,7 @@ public class CoreLoopBase : MonoBehaviour {
                         break;
                     }
                 case NeedManager.NeedTypes.GREEN_TILE: {
-                        for (int i = 0; i < v; i++) {
+                        for (int i = 0; i < chunkCount; i++) {
                             GameObject popEffect = pool.Spawn(GobPool.TYPES.GREEN_CHUNK);
                             popEffect.transform.position = theTile.transform.position;
                             if (tileType == 1) popEffect.GetComponent<FakeGravity>().vel.x *= 8f;
@@ -989,7 +989,7 @@ public class CoreLoopBase : MonoBehaviour {
                         break;
                     }
                 case NeedManager.NeedTypes.GOLD_TILE: {
-                        for (int i = 0; i < v; i++) {
+                        for (int i = 0; i < chunkCount; i++) {
                             GameObject popEffect = pool.Spawn(GobPool.TYPES.GOLD_CHUNK);
                             popEffect.transform.position = theTile.transform.position;
                             if (tileType == 1) popEffect.GetComponent<FakeGravity>().vel.x *= 8f;
@@ -998,7 +998,7 @@ public class CoreLoopBase : MonoBehaviour {
                         break;
                     }
                 case NeedManager.NeedTypes.PURPLE_TILE: {
-                        for (int i = 0; i < v; i++) {
+                        for (int i = 0; i < chunkCount; i++) {
                             GameObject popEffect = pool.Spawn(GobPool.TYPES.PURPLE_CHUNK);
                             popEffect.transform.position = theTile.transform.position;
                             if (tileType == 1) popEffect.GetComponent<FakeGravity>().vel.x *= 8f;

@@ -984,14 +984,14 @@ public class VIPChallenge : MonoBehaviour
 
 	public virtual bool BlowUpTile(Tile theTile, int tileType)
 	{
-		bool _effect = false;
+		bool consumed = false;
 		if(theTile.GetType() == typeof(LetterTile))
 		{
-			int iter = (tileType == 1) ? 10 : 5;
+			int chunkCount = (tileType == 1) ? 10 : 5;
 			switch(theTile.GetComponent<LetterTile>().mTileColor)
 			{
 			case NeedManager.NeedTypes.BLUE_TILE:
-				for(int i = 0; i < iter; i++)
+				for(int i = 0; i < chunkCount; i++)
 				{
 					GameObject e = pool.Spawn(GobPool.TYPES.BLUE_CHUNK);
 					e.transform.position = theTile.transform.position;
@@ -1001,7 +1001,7 @@ public class VIPChallenge : MonoBehaviour
 				}
 				break;
 			case NeedManager.NeedTypes.GREEN_TILE:
-				for(int i = 0; i < iter; i++)
+				for(int i = 0; i < chunkCount; i++)
 				{
 					GameObject e = pool.Spawn(GobPool.TYPES.GREEN_CHUNK);
 					e.transform.position = theTile.transform.position;
@@ -1011,7 +1011,7 @@ public class VIPChallenge : MonoBehaviour
 				}
 				break;
 			case NeedManager.NeedTypes.GOLD_TILE:
-				for(int i = 0; i < iter; i++)
+				for(int i = 0; i < chunkCount; i++)
 				{
 					GameObject e = pool.Spawn(GobPool.TYPES.GOLD_CHUNK);
 					e.transform.position = theTile.transform.position;
@@ -1021,7 +1021,7 @@ public class VIPChallenge : MonoBehaviour
 				}
 				break;
 			case NeedManager.NeedTypes.PURPLE_TILE:
-				for(int i = 0; i < iter; i++)
+				for(int i = 0; i < chunkCount; i++)
 				{
 					GameObject e = pool.Spawn(GobPool.TYPES.PURPLE_CHUNK);
 					e.transform.position = theTile.transform.position;
@@ -1034,9 +1034,9 @@ public class VIPChallenge : MonoBehaviour
 		}
 
 		theTile.gameObject.SetActive(false);
-		_effect = true;
+		consumed = true;
 
-		return _effect;
+		return consumed;
 	}
 
 	protected void SlowDownTimer()
