@@ -548,12 +548,12 @@ public class VIPChallenge : MonoBehaviour
 
     _dragList = new List<ObGob>();
 
-    for(int _r = 0; _r < 7; _r++)
-	    _rowList[_r] = new List<Tile>();
+    for(int i = 0; i < 7; i++)
+	    _rowList[i] = new List<Tile>();
 
 	    mGameFrameArea.GetWorldCorners(corners);
-	    for(int _r = 0; _r < 7; _r++)
-		    rndSlots.Add(_r);
+	    for(int i = 0; i < 7; i++)
+		    rndSlots.Add(i);
 
         longestWordThisGame = "--";
 
@@ -568,9 +568,9 @@ public class VIPChallenge : MonoBehaviour
 
   string reverseLevel(string oldLevel)
   {
-    char[] foo = oldLevel.ToCharArray();
-    System.Array.Reverse(foo);
-    return new string(foo);
+    char[] charArray = oldLevel.ToCharArray();
+    System.Array.Reverse(charArray);
+    return new string(charArray);
   }
 
 	public List<Tile> _tileList = new List<Tile>();
@@ -590,12 +590,12 @@ public class VIPChallenge : MonoBehaviour
   public void KillTile(GameObject theTile)
   {
     _tileList.Remove(theTile.GetComponent<Tile>());
-	    int _r = 0;
-	    for( _r = 0; _r < 7; _r++)
+	    int i = 0;
+	    for( i = 0; i < 7; i++)
 	    {
-	    	if(_rowList[_r].Contains(theTile.GetComponent<Tile>()))
+	    	if(_rowList[i].Contains(theTile.GetComponent<Tile>()))
 	    	{
-	      		_rowList[_r].Remove(theTile.GetComponent<Tile>());
+	      		_rowList[i].Remove(theTile.GetComponent<Tile>());
 	      		break;
 	    	}
 	    }
@@ -660,11 +660,11 @@ public class VIPChallenge : MonoBehaviour
 		// then shuffled. Each column is picked once before any repeats.
 		if(rndSlots.Count == 0)
 		{
-			int _r;
-			for(_r = 0; _r < 7; _r++)
+			int i;
+			for(i = 0; i < 7; i++)
 			{
-				if(_rowList[_r].Count < 7)
-				    rndSlots.Add(_r);
+				if(_rowList[i].Count < 7)
+				    rndSlots.Add(i);
 			}
 
 			reshuffle(rndSlots);
@@ -674,9 +674,9 @@ public class VIPChallenge : MonoBehaviour
 		if(rndSlots.Count == 0)
 	    	return -1;
 
-		int _rr = rndSlots[0];
+		int slot = rndSlots[0];
 		rndSlots.RemoveAt(0);
-		return _rr;
+		return slot;
 	}
 
   GameObject GetLevelTile(int column, bool bForceNormal = false)
@@ -703,13 +703,13 @@ public class VIPChallenge : MonoBehaviour
 
   public Tile DropATile(float? ypos)
   {
-    int _rnd = GetRndSlot();
-      if (_rnd < 0)
+    int slot = GetRndSlot();
+      if (slot < 0)
     {
       return null;
     }
       
-    GameObject newGOB = GetNewTile(_rnd);
+    GameObject newGOB = GetNewTile(slot);
     if (newGOB == null) return null;
     newGOB.SetActive(true);
       if (DBM.res.currentLevel > 2)
@@ -720,7 +720,7 @@ public class VIPChallenge : MonoBehaviour
           }
       }
       newGOB.GetComponent<Tile>().Reset();
-      newGOB.GetComponent<Tile>().LockXTo(StartPositions[_rnd].transform.localPosition.x);
+      newGOB.GetComponent<Tile>().LockXTo(StartPositions[slot].transform.localPosition.x);
 
     if(ypos != null)
       DRANORIX.Utils.SetLY(newGOB, (float)ypos);
@@ -773,23 +773,23 @@ public class VIPChallenge : MonoBehaviour
         if (InDragList(obj))
             return;
 
-        Vector3 _offset = obj.transform.localPosition;
+        Vector3 offset = obj.transform.localPosition;
         if(_dragList.Count > 0)
         {
             DRANORIX.Utils.SetLX(obj, _dragList[0].obj.transform.localPosition.x);
 
             if(bForceTop)
             {
-                var lasttile = _dragList[_dragList.Count - 1].obj;
+                var topTile = _dragList[_dragList.Count - 1].obj;
                 // With bForceTop, the tile is stacked 66 units above the current top of the drag
                 // stack.
-                DRANORIX.Utils.SetLY(obj, lasttile.transform.localPosition.y + 66f);
+                DRANORIX.Utils.SetLY(obj, topTile.transform.localPosition.y + 66f);
             }
-            _offset = _dragList[0].obj.transform.localPosition;
+            offset = _dragList[0].obj.transform.localPosition;
         }
 
         // Offsets are stored relative to the first dragged tile.
-        _dragList.Add(new ObGob(obj, obj.transform.localPosition - _offset));
+        _dragList.Add(new ObGob(obj, obj.transform.localPosition - offset));
         obj.GetComponent<Tile>().UnlockX();
 
         // Each tile added to the drag gets a highlight 0.03 stronger than the one before.
@@ -969,17 +969,17 @@ public class VIPChallenge : MonoBehaviour
     
 	protected void UpdateScoreText()
 	{
-		string a = _score.ToString();
+		string newNum = _score.ToString();
 
 		// The score is padded to five digits. For example, 42 is shown as "00042". Five or more
 		// digits are shown as they are.
-		if(a.Length < 5)
+		if(newNum.Length < 5)
 		{
-			string b = "00000".Substring(0, 5 - a.Length);
-			mScore.text = b + a;
+			string pad = "00000".Substring(0, 5 - newNum.Length);
+			mScore.text = pad + newNum;
 		}
 		else
-			mScore.text = a;
+			mScore.text = newNum;
 	}
 
 	public virtual bool BlowUpTile(Tile theTile, int tileType)
