@@ -1966,14 +1966,14 @@ public class CoreLoopBase : MonoBehaviour {
 
     void SetTeslaTile(GameObject oldTile) {
         oldTile.SetActive(false);
-        GameObject theWild = SpawnTileAt(GobPool.TYPES.TESLA_TILE, oldTile.transform.localPosition);
-        theWild.SetActive(true);
+        GameObject theTesla = SpawnTileAt(GobPool.TYPES.TESLA_TILE, oldTile.transform.localPosition);
+        theTesla.SetActive(true);
     }
 
     void SetBomb1Tile(GameObject oldTile) {
         oldTile.SetActive(false);
-        GameObject theWild = SpawnTileAt(GobPool.TYPES.BOMB1_TILE, oldTile.transform.localPosition);
-        theWild.SetActive(true);
+        GameObject theBomb = SpawnTileAt(GobPool.TYPES.BOMB1_TILE, oldTile.transform.localPosition);
+        theBomb.SetActive(true);
     }
     #endregion
 
