@@ -2046,8 +2046,7 @@ public class CoreLoopBase : MonoBehaviour {
         } else {
             DBM.RetryCount++;
             int amt = -1;
-            bool offline = PlayfabManager.mRunningOffline;
-            if (offline) {
+            if (PlayfabManager.mRunningOffline) {
                 switch ((int)DBM.res._continueIndex) {
                 case 0:
                     amt = 2;
