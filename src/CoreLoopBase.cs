@@ -863,22 +863,22 @@ public class CoreLoopBase : MonoBehaviour {
         _nonMoveableList.Clear();
         if (_dragList.Count < 1) return;
         // find closest start pos
-        float _NearestX = float.MaxValue;
-        GameObject startTileForDrag = null;
-        foreach (GameObject _SP in StartPositions) {
-            Vector2 s = _SP.transform.localPosition;
-            s.y = 0;
-            Vector2 _DL = _dragList[0].obj.transform.localPosition;
-            _DL.y = 0;
-            if (Vector2.Distance(s, _DL) < _NearestX) {
-                _NearestX = Vector2.Distance(s, _DL);
-                startTileForDrag = _SP;
+        float bestDist = float.MaxValue;
+        GameObject bestCol = null;
+        foreach (GameObject spot in StartPositions) {
+            Vector2 spotPos = spot.transform.localPosition;
+            spotPos.y = 0;
+            Vector2 dragPos = _dragList[0].obj.transform.localPosition;
+            dragPos.y = 0;
+            if (Vector2.Distance(spotPos, dragPos) < bestDist) {
+                bestDist = Vector2.Distance(spotPos, dragPos);
+                bestCol = spot;
             }
         }
         // snap later tiles to have same x as first tile
-        foreach (ObGob _DG in _dragList) {
-            _DG.obj.GetComponent<Tile>().LockXTo(startTileForDrag.transform.localPosition.x);
-            _DG.obj.GetComponent<Rigidbody2D>().isKinematic = false;
+        foreach (ObGob og in _dragList) {
+            og.obj.GetComponent<Tile>().LockXTo(bestCol.transform.localPosition.x);
+            og.obj.GetComponent<Rigidbody2D>().isKinematic = false;
         }
         _dragList.Clear();
     }
@@ -968,10 +968,10 @@ public class CoreLoopBase : MonoBehaviour {
         } else {
             if (theTile.GetType() == typeof(LetterTile)) {
                 // Bombs throw 10 fragments with 8× sideways speed. Other clears throw 5.
-                int v = tileType == 1 ? 10 : 5;
+                int chunkCount = tileType == 1 ? 10 : 5;
                 switch (theTile.GetComponent<LetterTile>().mTileColor) {
                 case NeedManager.NeedTypes.BLUE_TILE: {
-                        for (int i = 0; i < v; i++) {
+                        for (int i = 0; i < chunkCount; i++) {
                             GameObject popEffect = pool.Spawn(GobPool.TYPES.BLUE_CHUNK);
                             popEffect.transform.position = theTile.transform.position;
                             popEffect.SetActive(true);
@@ -980,7 +980,7 @@ public class CoreLoopBase : MonoBehaviour {
                         break;
                     }
                 case NeedManager.NeedTypes.GREEN_TILE: {
-                        for (int i = 0; i < v; i++) {
+                        for (int i = 0; i < chunkCount; i++) {
                             GameObject popEffect = pool.Spawn(GobPool.TYPES.GREEN_CHUNK);
                             popEffect.transform.position = theTile.transform.position;
                             if (tileType == 1) popEffect.GetComponent<FakeGravity>().vel.x *= 8f;
@@ -989,7 +989,7 @@ public class CoreLoopBase : MonoBehaviour {
                         break;
                     }
                 case NeedManager.NeedTypes.GOLD_TILE: {
-                        for (int i = 0; i < v; i++) {
+                        for (int i = 0; i < chunkCount; i++) {
                             GameObject popEffect = pool.Spawn(GobPool.TYPES.GOLD_CHUNK);
                             popEffect.transform.position = theTile.transform.position;
                             if (tileType == 1) popEffect.GetComponent<FakeGravity>().vel.x *= 8f;
@@ -998,7 +998,7 @@ public class CoreLoopBase : MonoBehaviour {
                         break;
                     }
                 case NeedManager.NeedTypes.PURPLE_TILE: {
-                        for (int i = 0; i < v; i++) {
+                        for (int i = 0; i < chunkCount; i++) {
                             GameObject popEffect = pool.Spawn(GobPool.TYPES.PURPLE_CHUNK);
                             popEffect.transform.position = theTile.transform.position;
                             if (tileType == 1) popEffect.GetComponent<FakeGravity>().vel.x *= 8f;
@@ -1966,14 +1966,14 @@ public class CoreLoopBase : MonoBehaviour {
 
     void SetTeslaTile(GameObject oldTile) {
         oldTile.SetActive(false);
-        GameObject theWild = SpawnTileAt(GobPool.TYPES.TESLA_TILE, oldTile.transform.localPosition);
-        theWild.SetActive(true);
+        GameObject theTesla = SpawnTileAt(GobPool.TYPES.TESLA_TILE, oldTile.transform.localPosition);
+        theTesla.SetActive(true);
     }
 
     void SetBomb1Tile(GameObject oldTile) {
         oldTile.SetActive(false);
-        GameObject theWild = SpawnTileAt(GobPool.TYPES.BOMB1_TILE, oldTile.transform.localPosition);
-        theWild.SetActive(true);
+        GameObject theBomb = SpawnTileAt(GobPool.TYPES.BOMB1_TILE, oldTile.transform.localPosition);
+        theBomb.SetActive(true);
     }
     #endregion
 
@@ -2046,8 +2046,7 @@ public class CoreLoopBase : MonoBehaviour {
         } else {
             DBM.RetryCount++;
             int amt = -1;
-            bool offline = PlayfabManager.mRunningOffline;
-            if (offline) {
+            if (PlayfabManager.mRunningOffline) {
                 switch ((int)DBM.res._continueIndex) {
                 case 0:
                     amt = 2;
