@@ -94,7 +94,7 @@ public class ChallengeGameCode : CoreLoopBase {
     {
         PlayfabManager.inst.LogEventParams("missionStarted", "missionID", "M" + DBM.res.currentLevel.ToString().PadLeft(4, '0'));
 
-        yield return FaderController.inst.WaitForBanner();
+        yield return FaderController.inst.WaitForFade();
 
         DBM.res._continueIndex = 0;
         DBM.RetryCount = 0;

@@ -44,7 +44,7 @@ public class FaderController : MonoBehaviour
 	/// <summary>
 	/// Waits for a running fade to finish, so a scene sets itself up behind a fully black screen.
 	/// </summary>
-	public IEnumerator WaitForBanner()
+	public IEnumerator WaitForFade()
 	{
 		while (_fadeCR != null)
 		{

@@ -202,7 +202,7 @@ public class VIPChallenge : MonoBehaviour
 		DRANORIX.Utils.GenerateSFX("HintSound", "2,.383,,.1941,.034,.137,.3,.3897,,.1251,,,,,,,,,,,.4601,,.6955,,,1,,,,,,");
 		DRANORIX.Utils.GenerateSFX("VIP_GO", "2,.46,,.019,,.411,.3,.336,,.1194,,,,,,,,,,,,,.6,,,1,,,,,,");
 
-		yield return FaderController.inst.WaitForBanner();
+		yield return FaderController.inst.WaitForFade();
 
 		GateKeeper.inst.Add(new DropTilesTrigger(EVDB.TILE_ADDED, EVDB.WORD_SUBMITTED));
 
