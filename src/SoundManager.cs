@@ -21,7 +21,7 @@ public class SoundManager : MonoBehaviour {
     public AudioSource loop2;
     List<AudioSource> _sfxList;
 
-    IEnumerator _IR;
+    IEnumerator _musicCR;
 
     bool _pauseDuck = false;
     bool _adMuted = false;  
@@ -195,12 +195,12 @@ public class SoundManager : MonoBehaviour {
 		if( mCurrentMusic == clip.name ) {
 			return;
 		}
-		if( null != _IR ) {
-			StopCoroutine( _IR );
-			_IR = null;
+		if( null != _musicCR ) {
+			StopCoroutine( _musicCR );
+			_musicCR = null;
 		}
 		mCurrentMusic = clip.name;
-		StartCoroutine( _IR = PlayMusicRoutine( clip, delay, fadeMusic, maxVol ) );
+		StartCoroutine( _musicCR = PlayMusicRoutine( clip, delay, fadeMusic, maxVol ) );
 	}
 
 
@@ -255,9 +255,9 @@ public class SoundManager : MonoBehaviour {
 	}
 
 	public void StopMusic() {
-		if( null != _IR ) {
-			StopCoroutine( _IR );
-			_IR = null;
+		if( null != _musicCR ) {
+			StopCoroutine( _musicCR );
+			_musicCR = null;
 		}
 		mCurrentMusic = string.Empty;
 		_musicSrc.Stop();
@@ -284,14 +284,14 @@ public class SoundManager : MonoBehaviour {
 		}
 		mDucked = true;
 
-		if( null != _IR ) {
-			StopCoroutine( _IR );
-			_IR = null;
+		if( null != _musicCR ) {
+			StopCoroutine( _musicCR );
+			_musicCR = null;
 		}
 		// Captured at the moment of ducking; if a fade-in was cut short, the restored level is
 		// that partial volume.
 		mNormalVolume = _musicSrc.volume;
-		StartCoroutine( _IR = _DuckMusic() );
+		StartCoroutine( _musicCR = _DuckMusic() );
 	}
 
 	IEnumerator _DuckMusic() {
@@ -310,11 +310,11 @@ public class SoundManager : MonoBehaviour {
 		}
 		mDucked = false;
 
-		if( null != _IR ) {
-			StopCoroutine( _IR );
-			_IR = null;
+		if( null != _musicCR ) {
+			StopCoroutine( _musicCR );
+			_musicCR = null;
 		}
-		StartCoroutine( _IR = _UnDuckMusic() );
+		StartCoroutine( _musicCR = _UnDuckMusic() );
 	}
 	IEnumerator _UnDuckMusic() {
 		if( _musicSrc.isPlaying ) {
