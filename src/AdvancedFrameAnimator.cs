@@ -14,7 +14,7 @@ public class AdvancedFrameAnimator : MonoBehaviour
 	public Image mTargetSprite = null;
 	public Sprite[] mSprites = null;
 	
-	float _currentFrameIndex = 0;
+	float _clipTime = 0;
 	int _currentFrame = 0;
 
 	/// <summary>
@@ -62,33 +62,33 @@ public class AdvancedFrameAnimator : MonoBehaviour
 			}
 		}
 
-		_currentFrameIndex = DRANORIX.Utils.RndRange(0, _expandedFrameCount);
+		_clipTime = DRANORIX.Utils.RndRange(0, _expandedFrameCount);
 	}
 
 	public void ResetAnimation()
 	{
-		_currentFrameIndex = 0;
+		_clipTime = 0;
 	}
 	
 	// Update is called once per frame
 	void Update ()
 	{
-		_currentFrameIndex += Time.deltaTime;
+		_clipTime += Time.deltaTime;
 
 		if (mLoop)
 		{
-			if (_currentFrameIndex > mClipDuration) 
-				_currentFrameIndex -= mClipDuration;
+			if (_clipTime > mClipDuration) 
+				_clipTime -= mClipDuration;
 		}
 		else
 		{
-			if (_currentFrameIndex > mClipDuration)
-				_currentFrameIndex = mClipDuration;
+			if (_clipTime > mClipDuration)
+				_clipTime = mClipDuration;
 		}
 
 		// Maps elapsed time onto a slot. With a duration of 1 and 5 slots, time 0.5 gives slot 2,
 		// and time 1 the last slot.
-		_currentFrame = Mathf.Min((int)DRANORIX.Utils.GraphLerp(0, mClipDuration, 0, _expandedFrameCount, _currentFrameIndex), _expandedFrameCount - 1);
+		_currentFrame = Mathf.Min((int)DRANORIX.Utils.GraphLerp(0, mClipDuration, 0, _expandedFrameCount, _clipTime), _expandedFrameCount - 1);
 		// Negative entries, the "*" slots, hide the image.
 		if (_currentFrame < 0 || (_currentFrame < _expandedFrames.Length && _expandedFrames[_currentFrame] < 0))
 		{
