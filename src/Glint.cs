@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// </summary>
 public class Glint : MonoBehaviour
 {
-    private float r = 0;
+    private float angle = 0;
     public AnimationCurve mScaler = new AnimationCurve();
     private float countdown;
 
@@ -20,8 +20,8 @@ public class Glint : MonoBehaviour
 
     void Update () 
     {
-        r += TimeKeeper.deltaTime * 30f;
-        transform.eulerAngles = new Vector3( 0, 0, r );
+        angle += TimeKeeper.deltaTime * 30f;
+        transform.eulerAngles = new Vector3( 0, 0, angle );
         countdown -= TimeKeeper.deltaTime;
         if(countdown<0)
         {
