@@ -8,23 +8,23 @@ public class GodRaysSpin : MonoBehaviour
 {
     public Image sprite;
     private float _spin = 0;
-    private Color alpha = Color.white;
+    private Color color = Color.white;
 
     void Start()
     {
         sprite = GetComponent<Image>();
-        alpha = sprite.color;
+        color = sprite.color;
     }
 
 	void Update () 
     {
         gameObject.transform.eulerAngles = new Vector3(0, 0, _spin += Time.deltaTime * 30f);
         // A fully opaque image is gone after three seconds; alpha is clamped at zero.
-        alpha.a -= Time.deltaTime / 3;
-        if(alpha.a<0)
+        color.a -= Time.deltaTime / 3;
+        if(color.a<0)
         {
-            alpha.a = 0;
+            color.a = 0;
         }
-        sprite.color = alpha;
+        sprite.color = color;
 	}
 }
