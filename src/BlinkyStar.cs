@@ -6,7 +6,7 @@ public class BlinkyStar : MonoBehaviour {
 	private float flickerSpeed;
 	private float topAlpha;
 	private float lowAlpha;
-	private float alpha;
+	private float phase;
 
 	private Image starImg;
 	private Color col = Color.white;
@@ -22,10 +22,10 @@ public class BlinkyStar : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		alpha += TimeKeeper.deltaTime * flickerSpeed;
+		phase += TimeKeeper.deltaTime * flickerSpeed;
 		// Alpha swings between lowAlpha and lowAlpha + topAlpha. For example, 0.2 and 0.8 give 0.2
 		// to 1.0.
-		col.a = lowAlpha + Mathf.PingPong (alpha, topAlpha);
+		col.a = lowAlpha + Mathf.PingPong (phase, topAlpha);
 		starImg.color = col;
 	}
 }
