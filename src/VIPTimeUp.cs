@@ -125,20 +125,20 @@ public class VIPTimeUp : MonoBehaviour
         yield return TimeKeeper.Wait( 1f );
         mScore.text = "0";
         mScore.gameObject.SetActive(true);
-        int tscore = 0;
-        int oScore = 0;
+        int shownScore = 0;
+        int lastHundreds = 0;
         SoundManager.inst.PlaySfx("VIPCountUp");
         // Counts up by 10 per frame with a tick each time the hundreds digit changes, e.g. 0→100
         // gives one tick. The final line snaps to the exact score when it is not a multiple of 10.
-        while( tscore < score ) {
-            if ( tscore/100 != oScore ) {
+        while( shownScore < score ) {
+            if ( shownScore/100 != lastHundreds ) {
                 SoundManager.inst.PlaySfx("VIPCountUp");
-                oScore = tscore/100;
+                lastHundreds = shownScore/100;
             }
             
             yield return null;
-            tscore += 10;
-            mScore.text = tscore.ToString();
+            shownScore += 10;
+            mScore.text = shownScore.ToString();
         }
         mScore.text = score.ToString();
 
