@@ -70,9 +70,9 @@ public class LevelSelectDlg : MonoBehaviour
 			Destroy (btn);
 		}
 		items.Clear ();
-		// A 4-by-2 grid: column is i % 4 and row is i / 4, so button 5 takes xx[1] and yy[1].
-		float[] xx = { -124f, -42.6f, 40f, 121f };
-		float[] yy = { 81.6f, -70.2f };
+		// A 4-by-2 grid: column is i % 4 and row is i / 4, so button 5 takes columnX[1] and rowY[1].
+		float[] columnX = { -124f, -42.6f, 40f, 121f };
+		float[] rowY = { 81.6f, -70.2f };
 		float delay = 0;
 		for (int i = 0; i < 8; i++)
 		{
@@ -90,8 +90,8 @@ public class LevelSelectDlg : MonoBehaviour
 			// Rays mark the last level with saved data.
 			bool bDoRays = (level == DBM.res.GetLevelCount() - 1);
 			go.GetComponent<LevelButton>().Init(DBM.res.GetLevelData(level), level, bDoRays);
-			DRANORIX.Utils.SetLX (go, xx[i % 4]);
-			DRANORIX.Utils.SetLY (go, yy[i / 4]);
+			DRANORIX.Utils.SetLX (go, columnX[i % 4]);
+			DRANORIX.Utils.SetLY (go, rowY[i / 4]);
 			items.Add (go);
 		}
 
