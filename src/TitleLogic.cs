@@ -83,9 +83,9 @@ public class TitleLogic : MonoBehaviour
 
         // Ratio of cleared levels to all levels; 12 of 60 shows "(20% DONE)", truncated, not
         // rounded.
-        float LCP = ((float)DBM.res.GetLevelCount() / (float)CDM.inst.mLevels.GetLevelCount());
+        float completedRatio = ((float)DBM.res.GetLevelCount() / (float)CDM.inst.mLevels.GetLevelCount());
 
-		mLevelsComplete.text = string.Format("({0}% DONE)", (int)(LCP * 100f));
+		mLevelsComplete.text = string.Format("({0}% DONE)", (int)(completedRatio * 100f));
 		SoundManager.inst.PlayMusic(mMusic);
 
  
@@ -236,8 +236,8 @@ public class TitleLogic : MonoBehaviour
 
 			// 12 is the length of "request_ids=", so the substring starts at the id list.
 			string notIDs = urlP.Substring(urlP.IndexOf("request_ids=") + 12);
-			string[] notPs = notIDs.Split (new char[] { '&' }) [0].Split (new char[] { ',' });
-			foreach (string notStr in notPs) {
+			string[] requestIds = notIDs.Split (new char[] { '&' }) [0].Split (new char[] { ',' });
+			foreach (string notStr in requestIds) {
 				if (DBM.res.IsNotificationRead(notStr)) {
 					continue;
 				}
