@@ -131,12 +131,8 @@ public class NewHighScoreDlg : MonoBehaviour {
 			int width 	= rt.width;
 			int height 	= rt.height;
 
-			TextureFormat tFormat;
-
-			tFormat = TextureFormat.RGB24;
-
 			// The snapshot matches the camera's render texture size and has no mipmaps.
-			Texture2D tex = new Texture2D(width, height, tFormat, false);
+			Texture2D tex = new Texture2D(width, height, TextureFormat.RGB24, false);
 
 			mHighScoreCamera.GetComponent<Camera>().Render();
 
