@@ -114,7 +114,6 @@ public class EndOfLevelDlg : MonoBehaviour
         }
         friendItems.Clear();
 
-        int friendCount = PlayfabManager.inst.mRankings.Count;
         float tempY = mFriendItem.transform.localPosition.y;
         int count=0;
         for (count = 0; count < 3; count++)
